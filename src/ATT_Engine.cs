@@ -2259,13 +2259,13 @@ public class ATT_Engine : Engine
             {
                 nArmy = (int)gameContext.m_TrainInfo.AttackerSide;
             }
-            else if (gameContext.m_TrainInfo.AttackerSide == ARMY_SIDE.SOUTH)
+            else if (gameContext.m_TrainInfo.AttackerSide == ARMY_SIDE.AS_South)
             {
-                nArmy = (int)ARMY_SIDE.NORTH;
+                nArmy = (int)ARMY_SIDE.AS_North;
             }
             else
             {
-                nArmy = (int)ARMY_SIDE.SOUTH;
+                nArmy = (int)ARMY_SIDE.AS_South;
             }
 
             info.AddPlayerInfo(nArmy, PlayerInfo.InfoType.TrainWin, 1);
@@ -2426,7 +2426,7 @@ public class ATT_Engine : Engine
         // -1 means the bonus is looked up from the shop count for the attacker's army.
         if (nBonus == -1)
         {
-            nBonus = GameSingleton.Instance.GetBonusCount( (m_bIsAttackerInNorthArmy) ? ARMY_SIDE.NORTH : ARMY_SIDE.SOUTH, ShopItemList.SI_ShootSpeed);
+            nBonus = GameSingleton.Instance.GetBonusCount( (m_bIsAttackerInNorthArmy) ? ARMY_SIDE.AS_North : ARMY_SIDE.AS_South, ShopItemList.SI_ShootSpeed);
         }
 
         m_player.SetShootBonusCount(nBonus);

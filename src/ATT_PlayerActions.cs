@@ -190,7 +190,7 @@ public class ATT_PlayerActions : PlayerActions
 		// remapped jump ratio.
 		if (m_action == PLAYER_ACTION.PA_SHOOT && !m_bHasPlayerShot && fRatio >= 0.1f)
 		{
-			if (ATTEngine.m_NetBehavior == NetworkBehavior.NoNet
+			if (ATTEngine.m_NetBehavior == NetworkBehavior.None
 				|| !ATTEngine.IsDefender()
 				)
 			{
@@ -406,7 +406,7 @@ public class ATT_PlayerActions : PlayerActions
 	public void SendNetworkAction(ATT_PlayerActions.PLAYER_ACTION action, bool bIsMyOwnDecision)
 	{
 		ATT_Engine ATTEngine = ATT_Engine.Instance;
-		if (bIsMyOwnDecision && ATTEngine.m_NetBehavior != NetworkBehavior.NoNet)
+		if (bIsMyOwnDecision && ATTEngine.m_NetBehavior != NetworkBehavior.None)
 		{
 			ATTEngine.m_NetInterface.SetNetworkPlayerAction((int)action);
 		}

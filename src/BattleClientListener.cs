@@ -78,10 +78,10 @@ public class BattleClientListener : MonoBehaviour
         BattleAssetHolder AssetHolder = BattleSingleton.Instance.AssetHolder;
         // One marker per unit type, indexed by the UNIT_TYPE value; if BattlePosition is null
         // every slot stays null.
-        m_RegTargetArray = new PackedSprite[(int)UNIT_TYPE.UType_Max];
+        m_RegTargetArray = new PackedSprite[(int)UNIT_TYPE.UType_Count];
         if (AssetHolder.BattlePosition != null)
         {
-			for(int i=0; i<(int)UNIT_TYPE.UType_Max; ++i)
+			for(int i=0; i<(int)UNIT_TYPE.UType_Count; ++i)
             {
                 m_RegTargetArray[i] = Instantiate(AssetHolder.BattlePosition) as PackedSprite;
 				// Scale is saved before reparenting and restored after, because changing the

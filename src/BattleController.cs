@@ -173,7 +173,7 @@ public partial class BattleController
             }
         }
 
-        if (Reg.m_UType == UNIT_TYPE.UType_Archer)
+        if (Reg.m_UType == UNIT_TYPE.UType_Infantry)
         {
             if (bMoveToLPos)
             {

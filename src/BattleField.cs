@@ -75,7 +75,7 @@ public class BattleField
 			// at the same index. Order is not preserved.
 			for(int i = 0; i < m_ASpriteArray.Length; )
 			{
-				if(m_ASpriteArray[i].UpdateAnim() == AnimationResult.Animation_finished)
+				if(m_ASpriteArray[i].UpdateAnim() == AnimReturn.Anim_End)
 				{
 					// destroy and remove the animation doing this
 					if(i != m_ASpriteArray.Length-1)

@@ -354,7 +354,7 @@ public class CAP_Enemy : Enemy
         CAP_Engine cap	= CAP_Engine.Instance;
 		// The warning exists only in network play; in standalone play it is always hidden and the
 		// flag is left untouched.
-		if(cap.m_NetBehavior != NetworkBehavior.Standalone)
+		if(cap.m_NetBehavior != NetworkBehavior.None)
 		{
 			// The flag is kept on every peer, even where the sprite stays hidden, because
 			// IsWarningContain and the idle logic read it.
@@ -390,7 +390,7 @@ public class CAP_Enemy : Enemy
     public bool IsWarningContain(Vector2 v2Pos)
     {
         CAP_Engine cap	= CAP_Engine.Instance;
-        if(cap.m_NetBehavior != NetworkBehavior.Standalone)
+        if(cap.m_NetBehavior != NetworkBehavior.None)
         {
             if(m_bIsWarning && m_WarningPs != null)
             {

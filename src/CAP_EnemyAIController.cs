@@ -159,7 +159,7 @@ public class CAP_EnemyAIController : CAP_EnemyActionsArray
             EnemyActionInfo info	= m_enemyActionInfoArray[nNumEnemyActionInfo];
             CAP_Engine cap			= CAP_Engine.Instance;
             // In network play an enemy that is already showing is not asked to show again.
-            if(cap.m_NetBehavior != NetworkBehavior.Standalone && m_actionArray[info.nNumEnemy].m_action == CAP_EnemyActions.ENEMY_ACTION.EA_SHOW)
+            if(cap.m_NetBehavior != NetworkBehavior.None && m_actionArray[info.nNumEnemy].m_action == CAP_EnemyActions.ENEMY_ACTION.EA_SHOW)
             {
                 return;
             }

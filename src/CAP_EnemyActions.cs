@@ -132,7 +132,7 @@ public class CAP_EnemyActions : EnemyActions
         {
 			// Only standalone play moves from show to shoot here; in network play shooting is
 			// driven from elsewhere.
-			if(cap.m_NetBehavior == NetworkBehavior.Standalone)
+			if(cap.m_NetBehavior == NetworkBehavior.None)
 			{
 				if(m_enemy.m_nRankInPlace == 0 && Time.time > m_fActionStartTime + m_fNextShootDelay)
                 {

@@ -186,7 +186,7 @@ public class MapEvent {
 		for (int nI=0;nI<AnimSpriteArray.Length;nI++) {
 			AnimReturn ret = AnimSpriteArray[nI].UpdateAnim();
 			if (!bPlayOnly) {
-				if (ret == AnimReturn.AnimCbk) {
+				if (ret == AnimReturn.Anim_Cbk) {
 					switch(mapEventType) {
 					case MapEventType.Evt_Indian:
 						map.ResolveEventAttack();

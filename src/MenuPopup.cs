@@ -177,7 +177,7 @@ public class MenuPopup : MonoBehaviour
 		if (null != m_MapSpec)
 		{
 			m_MapSpec.Resume();
-			if (m_MapSpec.m_NetBehavior != NetworkBehavior.Nil)
+			if (m_MapSpec.m_NetBehavior != NetworkBehavior.None)
 			{// Tell the other player that the battle has resumed.
 				m_MapSpec.m_NetInterface.OnMenuResume();
 			}
@@ -228,7 +228,7 @@ public class MenuPopup : MonoBehaviour
 			m_MapSpec.CheckSaveBeforeExit();
 		}
 		
-		if (m_MapSpec.m_NetBehavior != NetworkBehavior.Nil)
+		if (m_MapSpec.m_NetBehavior != NetworkBehavior.None)
 		{
 			m_MapSpec.m_NetInterface.OnMenuQuit();
 		}

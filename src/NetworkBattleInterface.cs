@@ -146,8 +146,8 @@ public class NetworkBattleInterface : MonoBehaviour
         if(m_Battle != null)
         {
             HudInfos Hud = null;
-            // Any value other than LEFT_SIDE selects the right HUD.
-            if(Bs == (int)BATTLE_SIDE.LEFT_SIDE)
+            // Any value other than BS_Left selects the right HUD.
+            if(Bs == (int)BATTLE_SIDE.BS_Left)
                 Hud = m_Battle.m_HudLeftSide;
             else
                 Hud = m_Battle.m_HudRightSide;
@@ -171,7 +171,7 @@ public class NetworkBattleInterface : MonoBehaviour
         if(m_Battle != null)
         {
             HudInfos Hud = null;
-            if(Bs == (int)BATTLE_SIDE.LEFT_SIDE)
+            if(Bs == (int)BATTLE_SIDE.BS_Left)
                 Hud = m_Battle.m_HudLeftSide;
             else
                 Hud = m_Battle.m_HudRightSide;
@@ -195,7 +195,7 @@ public class NetworkBattleInterface : MonoBehaviour
         if(m_Battle != null)
         {
             HudInfos Hud = null;
-            if(Bs == (int)BATTLE_SIDE.LEFT_SIDE)
+            if(Bs == (int)BATTLE_SIDE.BS_Left)
                 Hud = m_Battle.m_HudLeftSide;
             else
                 Hud = m_Battle.m_HudRightSide;

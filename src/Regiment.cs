@@ -1484,7 +1484,7 @@ public class Regiment
 
     public void InitRoot(string sName, Vector3 vPos, Battle battle)
     {
-        if (battle.m_NetBehavior == NetworkBehavior.Local)
+        if (battle.m_NetBehavior == NetworkBehavior.None)
         {
             m_Root = new GameObject();
             Tools.SetParentCamera(m_Root, m_Army.GetCamTransform().gameObject);

@@ -194,55 +194,55 @@ public class TransitionPopup : MonoBehaviour
         {
             case TransitionType.Trans_Battle:
                 sTxt = langMgr.GetString("str_trans_05");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 // Uses the singular side name for %CAMP2% locally, but the client string below
                 // sends the plural id, so the two players can see different wording.
-                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP2%", sTxtCountry);
                 sTxtClient = "str_trans_05"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes")
-                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 SceneFromRes = SceneFrom.From_Battle;
                 break;
             case TransitionType.Trans_BattleLose:
                 sTxt = langMgr.GetString("str_trans_07");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_07"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 break;
             case TransitionType.Trans_BattleWin:
                 sTxt = langMgr.GetString("str_trans_06");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_06"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 break;
             case TransitionType.Trans_FortAttack:
                 sTxt = langMgr.GetString("str_trans_08");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
-                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP2%", sTxtCountry);
                 sTxtClient = "str_trans_08"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes")
-                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 SceneFromRes = SceneFrom.From_Fort;
                 break;
             case TransitionType.Trans_FortLose:
                 sTxt = langMgr.GetString("str_trans_10");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_10"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 break;
             case TransitionType.Trans_FortWin:
                 sTxt = langMgr.GetString("str_trans_09");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_09"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 break;
             case TransitionType.Trans_Move:
                 switch (mode)
@@ -273,67 +273,67 @@ public class TransitionPopup : MonoBehaviour
                     // Local mode builds no client string either.
                     case MultiMode.Local:
                         sTxt = langMgr.GetString("str_trans_04_C");
-                        sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                        sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                         sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                         break;
                 }
                 break;
             case TransitionType.Trans_Train:
                 sTxt = langMgr.GetString("str_trans_00");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_00"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 break;
             case TransitionType.Trans_TrainAttack:
                 sTxt = langMgr.GetString("str_trans_01");
-                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP2%", sTxtCountry);
                 sTxtClient = "str_trans_01"
-                    + "#%CAMP%;" + (turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes")
-                    + "#%CAMP2%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                    + "#%CAMP%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP2%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 SceneFromRes = SceneFrom.From_Train;
                 break;
             case TransitionType.Trans_TrainGain:
                 sTxt = langMgr.GetString("str_trans_03");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 // The count shown is always taken from the turn side, even in the robbed case
                 // below, where %CAMP% names the other side.
                 nValue = map.GetRailStationCount(turnSide);
                 sTxt = sTxt.Replace("%COUNT%", nValue.ToString());
                 sTxtClient = "str_trans_03"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
                     + "#%COUNT%;" + nValue.ToString();
                 break;
             case TransitionType.Trans_TrainRobed:
                 sTxt = langMgr.GetString("str_trans_03");
-                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste");
+                sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 nValue = map.GetRailStationCount(turnSide);
                 sTxt = sTxt.Replace("%COUNT%", nValue.ToString());
                 sTxtClient = "str_trans_03"
-                    + "#%CAMP%;" + (turnSide != ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
                     + "#%COUNT%;" + nValue.ToString();
                 break;
             case TransitionType.Trans_TreasureFound:
                 sTxt = langMgr.GetString("str_trans_17");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 // data must be a boxed int here. Any other type throws InvalidCastException.
                 sTxt = sTxt.Replace("%COUNT%", ((int)data).ToString());
                 sTxtClient = "str_trans_17"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
                     + "#%COUNT%;" + ((int)data).ToString();
                 break;
             case TransitionType.Trans_Weather:
                 sTxt = langMgr.GetString("str_trans_11");
-                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_11"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 break;
             case TransitionType.Trans_IndianAttk:
                 // data must be a boxed bool for this case and for Trans_IndianResult.
@@ -374,12 +374,12 @@ public class TransitionPopup : MonoBehaviour
                     // When the attack is avoided, the plural side name is used; otherwise the
                     // singular one. The id is kept in sTxtAdd so the client string carries the
                     // same id as the local text.
-                    sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes";
+                    sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes";
                     sTxtCountry = langMgr.GetString(sTxtAdd);
                 }
                 else
                 {
-                    sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.ARMY_NORTH ? "str_nordiste" : "str_sudiste";
+                    sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste";
                     sTxtCountry = langMgr.GetString(sTxtAdd);
                 }
 
@@ -396,7 +396,7 @@ public class TransitionPopup : MonoBehaviour
                 break;
             case TransitionType.Trans_RenfortSuccess:
                 sTxt = langMgr.GetString("str_trans_15");
-                sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.ARMY_NORTH ? "str_nordistes" : "str_sudistes";
+                sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes";
                 sTxtCountry = langMgr.GetString(sTxtAdd);
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_15" + "#%CAMP%;" + sTxtAdd;
