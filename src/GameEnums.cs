@@ -1,5 +1,3 @@
-using UnityEngine;
-
 // The game's shared value sets. Each is sent or saved as an int, so the order must not change.
 
 public enum ARMY_SIDE
