@@ -1,1 +1,162 @@
-class Program { static int Main(string[] args) { return 0; } }
+// The example that does Unity's part: it registers the scene table, starts the game at a scene
+// (default Logo) and runs the frame loop on typed commands read from standard input, one a line.
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+		SceneTable.Register();
+		UnityHost.LoadScene(args.Length > 0 ? args[0] : "Logo");
+		string sLine;
+		while (!UnityHost.QuitRequested && (sLine = Console.ReadLine()) != null)
+		{
+			if (!Execute(sLine.Trim()))
+			{
+				break;
+			}
+		}
+		return 0;
+	}
+
+	// Runs one command; false ends the host.
+	public static bool Execute(string sLine)
+	{
+		string[] words = sLine.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return true;
+		}
+		string sArg = words.Length > 1 ? words[1] : "";
+		switch (words[0])
+		{
+		case "quit":
+			return false;
+		case "scene":
+			UnityHost.LoadScene(sArg);
+			break;
+		case "run":
+			UnityHost.Run(float.Parse(sArg, CultureInfo.InvariantCulture));
+			break;
+		case "press":
+			Press(sArg);
+			break;
+		case "call":
+			Call(sArg);
+			break;
+		case "key":
+			UnityHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), sArg, true));
+			break;
+		case "click":
+			string[] xy = sArg.Split(' ');
+			UnityHost.Click(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+			break;
+		case "gui":
+			UnityHost.ClickGui(sArg);
+			break;
+		case "show":
+			Show();
+			break;
+		default:
+			Console.WriteLine("? unknown command: " + words[0]);
+			break;
+		}
+		return !UnityHost.QuitRequested;
+	}
+
+	// The active GameObject of that name (or the inactive one when no active one has it).
+	public static GameObject FindObject(string sName)
+	{
+		GameObject found = null;
+		foreach (GameObject go in UnityHost.AllGameObjects())
+		{
+			if (go.name == sName && (found == null || (go.active && !found.active)))
+			{
+				found = go;
+			}
+		}
+		return found;
+	}
+
+	// The plugin control on that object fires, as a tap does.
+	public static bool Press(string sName)
+	{
+		GameObject go = FindObject(sName);
+		if (go != null)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				MethodInfo press = c.GetType().GetMethod("HostPress");
+				if (press != null)
+				{
+					press.Invoke(c, null);
+					return true;
+				}
+			}
+		}
+		Console.WriteLine("? no control on " + sName);
+		return false;
+	}
+
+	static void Call(string sArg)
+	{
+		string[] words = sArg.Split(' ', 3);
+		GameObject go = FindObject(words[0]);
+		if (go == null || words.Length < 2)
+		{
+			Console.WriteLine("? call OBJECT METHOD [ARG]");
+			return;
+		}
+		if (words.Length < 3)
+		{
+			go.SendMessage(words[1]);
+			return;
+		}
+		int nValue;
+		float fValue;
+		if (int.TryParse(words[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out nValue))
+		{
+			go.SendMessage(words[1], nValue);
+		}
+		else if (float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
+		{
+			go.SendMessage(words[1], fValue);
+		}
+		else
+		{
+			go.SendMessage(words[1], words[2]);
+		}
+	}
+
+	// Active GameObjects with their texts and control states, then what the last OnGUI drew.
+	static void Show()
+	{
+		Console.WriteLine("scene " + Application.loadedLevelName);
+		foreach (GameObject go in UnityHost.AllGameObjects())
+		{
+			if (!go.active)
+			{
+				continue;
+			}
+			string sInfo = "";
+			foreach (SpriteText txt in go.GetComponents<SpriteText>())
+			{
+				sInfo += " text=\"" + txt.Text + "\"";
+			}
+			foreach (UIButton btn in go.GetComponents<UIButton>())
+			{
+				sInfo += " state=" + btn.controlState + (btn.controlIsEnabled ? "" : " disabled");
+			}
+			Console.WriteLine("  " + go.name + sInfo);
+		}
+		foreach (string sDrawn in UnityHost.GuiDrawn)
+		{
+			Console.WriteLine("  gui " + sDrawn);
+		}
+	}
+}
