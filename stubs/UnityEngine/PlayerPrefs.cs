@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, string> s_Values;
 
-		static string FilePath { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PlayerPrefs.txt"); } }
+		static string FilePath { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PlayerPrefs.txt"); } }
 
 		static Dictionary<string, string> Values
 		{
