@@ -32,16 +32,18 @@ namespace UnityEngine
 			if (!(c is MonoBehaviour))
 				return false;
 			MethodInfo best = null;
+			bool bBestExact = false;
 			foreach (MethodInfo m in Find(c.GetType(), name))
 			{
 				ParameterInfo[] p = m.GetParameters();
-				if (p.Length == 1 && (arg == null ? !p[0].ParameterType.IsValueType : p[0].ParameterType.IsInstanceOfType(arg)))
+				if (p.Length == 1 && !(arg == null ? !p[0].ParameterType.IsValueType : p[0].ParameterType.IsInstanceOfType(arg)))
+					continue;
+				bool bExact = (p.Length == 1) == bHasArg;
+				if (best == null || (bExact && !bBestExact))
 				{
-					if (bHasArg || best == null)
-						best = m;
-				}
-				else if (p.Length == 0 && (best == null || !bHasArg))
 					best = m;
+					bBestExact = bExact;
+				}
 			}
 			if (best == null)
 				return false;

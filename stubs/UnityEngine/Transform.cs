@@ -64,6 +64,7 @@ namespace UnityEngine
 			if (p != null)
 				p.m_Children.Add(this);
 		}
+		public bool IsChildOf(Transform parent) { return this == parent || (m_Parent != null && m_Parent.IsChildOf(parent)); }
 		internal List<Transform> Children() { return m_Children; }
 		internal Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 
