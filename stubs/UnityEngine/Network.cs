@@ -10,6 +10,7 @@ namespace UnityEngine
 		{
 			return Object.Instantiate(prefab, position, rotation);
 		}
+		public static void Destroy(GameObject gameObject) { Object.Destroy(gameObject); }
 		public static void RemoveRPCs(NetworkPlayer player) { }
 		public static void RemoveRPCsInGroup(int group) { }
 		public static void SetSendingEnabled(int group, bool enabled) { }
