@@ -1,0 +1,28 @@
+// Replacement for the sprite/GUI plugin: a panel that is brought in (shown) or dismissed (hidden).
+using UnityEngine;
+
+public class UIPanel : MonoBehaviour
+{
+	EZTransition[] m_Transitions;
+
+	public void BringIn() { gameObject.SetActiveRecursively(true); }
+	public void Dismiss() { gameObject.SetActiveRecursively(false); }
+
+	// Transitions are kept for their settings only; a panel shows or hides at once.
+	public EZTransition GetTransition(UIPanelManager.SHOW_MODE mode)
+	{
+		if (m_Transitions == null)
+			m_Transitions = new[] { new EZTransition(), new EZTransition(), new EZTransition(), new EZTransition() };
+		return m_Transitions[(int)mode];
+	}
+}
+
+public class EZTransition
+{
+	public AnimParams[] animParams = { new AnimParams() };
+}
+
+public class AnimParams
+{
+	public Vector3 vec;
+}
