@@ -43,9 +43,9 @@ public class PopupOpenAnim
                 v3Pos = m_v3ClosePosition;
                 break;
             case POPUP_ANIM_STATE.POPST_OPENING:
-                // A popup still closed when opening is asked for goes straight to open, without a
-                // slide.
-                if (m_PopState == POPUP_ANIM_STATE.POPST_CLOSE)
+                // Opening an already open popup stays open instead of sliding from the closed
+                // position.
+                if (m_PopState == POPUP_ANIM_STATE.POPST_OPEN)
                 {
                     state = POPUP_ANIM_STATE.POPST_OPEN;
                     v3Pos = m_v3OpenPosition;

@@ -196,13 +196,11 @@ public class TransitionPopup : MonoBehaviour
                 sTxt = langMgr.GetString("str_trans_05");
                 sTxtCountry = langMgr.GetString(turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
-                // Uses the singular side name for %CAMP2% locally, but the client string below
-                // sends the plural id, so the two players can see different wording.
                 sTxtCountry = langMgr.GetString(turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 sTxt = sTxt.Replace("%CAMP2%", sTxtCountry);
                 sTxtClient = "str_trans_05"
                     + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
-                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 SceneFromRes = SceneFrom.From_Battle;
                 break;
             case TransitionType.Trans_BattleLose:
@@ -227,7 +225,7 @@ public class TransitionPopup : MonoBehaviour
                 sTxt = sTxt.Replace("%CAMP2%", sTxtCountry);
                 sTxtClient = "str_trans_08"
                     + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
-                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
+                    + "#%CAMP2%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste");
                 SceneFromRes = SceneFrom.From_Fort;
                 break;
             case TransitionType.Trans_FortLose:
@@ -305,7 +303,7 @@ public class TransitionPopup : MonoBehaviour
                 nValue = map.GetRailStationCount(turnSide);
                 sTxt = sTxt.Replace("%COUNT%", nValue.ToString());
                 sTxtClient = "str_trans_03"
-                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP%;" + (turnSide == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste")
                     + "#%COUNT%;" + nValue.ToString();
                 break;
             case TransitionType.Trans_TrainRobed:
@@ -315,7 +313,7 @@ public class TransitionPopup : MonoBehaviour
                 nValue = map.GetRailStationCount(turnSide);
                 sTxt = sTxt.Replace("%COUNT%", nValue.ToString());
                 sTxtClient = "str_trans_03"
-                    + "#%CAMP%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")
+                    + "#%CAMP%;" + (turnSide != ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste")
                     + "#%COUNT%;" + nValue.ToString();
                 break;
             case TransitionType.Trans_TreasureFound:
