@@ -1,0 +1,2 @@
+// Three files import this namespace; nothing of it is used.
+namespace Common.Log { }

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+// The battle figures of one unit type (GameConfig.UnitInfoArray, indexed by UNIT_TYPE).
+[System.Serializable]
+public class UnitInfo
+{
+	public float fUnitSpeed;
+	public float fFireRange;
+	public float fFireRate;
+	public float fFireSpeed;
+	public Vector2 vFireOffset;
+}
