@@ -12,6 +12,9 @@ public static class SceneTable
 	{
 		UnityHost.RegisterScene("Logo", BuildLogo);
 		UnityHost.RegisterScene("Loading", () => Root<Loading>("Loading"));
+		UnityHost.RegisterScene("Title", BuildTitle);
+		UnityHost.RegisterScene("Settings", BuildSettings);
+		UnityHost.RegisterScene("Map", () => Camera());
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -33,14 +36,31 @@ public static class SceneTable
 		return new GameObject(sName).AddComponent<T>();
 	}
 
-	// A plugin button whose inspector calls a method of the scene's script by name.
-	static UIButton Button(MonoBehaviour script, string sName, string sMethod)
+	// A component on a new child object.
+	static T Child<T>(Component parent, string sName) where T : Component
 	{
-		UIButton btn = new GameObject(sName).AddComponent<UIButton>();
-		btn.transform.parent = script.transform;
+		GameObject go = new GameObject(sName);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	// A plugin button whose inspector calls a method of the scene's script by name.
+	static UIButton Button(Component parent, MonoBehaviour script, string sName, string sMethod)
+	{
+		return Button<UIButton>(parent, script, sName, sMethod);
+	}
+	static T Button<T>(Component parent, MonoBehaviour script, string sName, string sMethod) where T : UIButton
+	{
+		T btn = Child<T>(parent, sName);
 		btn.scriptWithMethodToInvoke = script;
 		btn.methodToInvoke = sMethod;
 		return btn;
+	}
+
+	// A panel that starts hidden.
+	static UIPanel Panel(Component parent, string sName)
+	{
+		return Child<UIPanel>(parent, sName);
 	}
 
 	static void BuildLogo()
@@ -49,5 +69,47 @@ public static class SceneTable
 		GameObject logButton = new GameObject("LorledorLogButton");
 		logButton.AddComponent<UIBtnLoadScene>().scene = "Title";
 		logButton.AddComponent<LogoButtonScript>().bIsLoadScene = true;
+	}
+
+	static void BuildTitle()
+	{
+		MNU_Title title = Root<MNU_Title>("Title");
+		title.m_playBtn = Child<UIActionBtn>(title, "m_playBtn");
+		title.m_successBtn = Button<UIActionBtn>(title, title, "m_successBtn", "OnSuccessButton");
+		title.m_optionsBtn = Button<UIActionBtn>(title, title, "m_optionsBtn", "OnOptionsButton");
+		title.m_quitBtn = Button<UIActionBtn>(title, title, "m_quitBtn", "OnQuitButton");
+		UIPanel popup = title.m_popupPanel = Panel(title, "m_popupPanel");
+		title.m_profile1Btn = Button(popup, title, "m_profile1Btn", "OnProfile1Button");
+		title.m_profile2Btn = Button(popup, title, "m_profile2Btn", "OnProfile2Button");
+		title.m_profile3Btn = Button(popup, title, "m_profile3Btn", "OnProfile3Button");
+		title.m_continueBtn = Button(popup, title, "m_continueBtn", "OnPopupYesButton");
+		title.m_newBtn = Button(popup, title, "m_newBtn", "OnPopupNewButton");
+		title.m_cancelBtn = Button(popup, title, "m_cancelBtn", "OnPopupCrossButton");
+		title.m_statusLabel = Child<SpriteText>(popup, "m_statusLabel");
+		title.m_savedateLabel = Child<SpriteText>(popup, "m_savedateLabel");
+		UIPanel confirm = title.m_confirmPanel = Panel(title, "m_confirmPanel");
+		Button(confirm, title, "ConfirmValidate", "OnConfirmValidateButton");
+		Button(confirm, title, "ConfirmCancel", "OnConfirmCancelButton");
+		UIPanel multi = title.m_MultiPanel = Panel(title, "m_MultiPanel");
+		title.m_MultiHotseatBtn = Child<UIButton>(multi, "m_MultiHotseatBtn");
+		title.m_MultiLocalBtn = Child<UIButton>(multi, "m_MultiLocalBtn");
+		title.m_MulticancelBtn = Child<UIButton>(multi, "m_MulticancelBtn");
+		popup.gameObject.SetActiveRecursively(false);
+		confirm.gameObject.SetActiveRecursively(false);
+		multi.gameObject.SetActiveRecursively(false);
+	}
+
+	static void BuildSettings()
+	{
+		ScenarioMng mng = Root<ScenarioMng>("ScenarioMng");
+		ScenarioItem item = new GameObject("ScenarioItem").AddComponent<ScenarioItem>();
+		item.HelpBtn = Child<UIButton>(item, "HelpBtn");
+		item.ScenarioBtn = Child<UIButton>(item, "ScenarioBtn");
+		item.sTitle = Child<SpriteText>(item, "ScenarioTitle");
+		item.Padlock = new GameObject("Padlock");
+		item.Padlock.transform.parent = item.transform;
+		UnityHost.MarkPrefab(item.gameObject);
+		mng.ScenarioitemPrefab = item;
+		mng.ScenarioPositionArray = new[] { new Vector2(-300f, 0f), new Vector2(0f, 0f), new Vector2(300f, 0f) };
 	}
 }

@@ -73,6 +73,14 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public T[] GetComponents<T>()
+		{
+			List<T> list = new List<T>();
+			foreach (Component c in m_Components)
+				if (!c.m_bDestroyed && c is T t)
+					list.Add(t);
+			return list.ToArray();
+		}
 
 		public Component GetComponentInChildren(Type type)
 		{
@@ -129,6 +137,8 @@ namespace UnityEngine
 			return c;
 		}
 
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)

@@ -46,7 +46,8 @@ namespace UnityEngine
 		{
 			return t.GetConstructor(FLAGS & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 		}
-		internal static bool IsEngineType(Type t) { return t.Namespace == "UnityEngine"; }
+		// The engine's and the plugin's own components: their scene data is what they hold from the start.
+		internal static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
 	}
 
 	internal static class Cloner
