@@ -1,6 +1,7 @@
 // The example that does Unity's part: it registers the scene table, starts the game at a scene
 // (default Logo) and runs the frame loop on typed commands read from standard input, one a line.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Threading;
@@ -69,18 +70,30 @@ public static class Program
 		return !UnityHost.QuitRequested;
 	}
 
-	// The active GameObject of that name (or the inactive one when no active one has it).
+	// The object of that name, "NAME#N" for the Nth of several (as `show` numbers them); an active
+	// one first.
 	public static GameObject FindObject(string sName)
 	{
-		GameObject found = null;
+		int nIndex = 1;
+		int nSharp = sName.LastIndexOf('#');
+		if (nSharp > 0 && int.TryParse(sName.Substring(nSharp + 1), out nIndex))
+		{
+			sName = sName.Substring(0, nSharp);
+		}
+		GameObject inactive = null;
 		foreach (GameObject go in UnityHost.AllGameObjects())
 		{
-			if (go.name == sName && (found == null || (go.active && !found.active)))
+			if (go.name != sName)
 			{
-				found = go;
+				continue;
 			}
+			if (go.active && --nIndex == 0)
+			{
+				return go;
+			}
+			inactive = inactive ?? go;
 		}
-		return found;
+		return inactive;
 	}
 
 	// The plugin control on that object fires, as a tap does.
@@ -137,13 +150,17 @@ public static class Program
 	static void Show()
 	{
 		Console.WriteLine("scene " + Application.loadedLevelName);
+		Dictionary<string, int> counts = new Dictionary<string, int>();
 		foreach (GameObject go in UnityHost.AllGameObjects())
 		{
 			if (!go.active)
 			{
 				continue;
 			}
-			string sInfo = "";
+			int nCount;
+			counts.TryGetValue(go.name, out nCount);
+			counts[go.name] = ++nCount;
+			string sInfo = nCount > 1 ? "#" + nCount : "";
 			foreach (SpriteText txt in go.GetComponents<SpriteText>())
 			{
 				sInfo += " text=\"" + txt.Text + "\"";

@@ -32,7 +32,8 @@ namespace UnityEngine
 				Frame();
 		}
 
-		public static IEnumerable<GameObject> AllGameObjects() { return PlayerLoop.s_GameObjects.Where(go => !go.m_bDestroyed).ToList(); }
+		// The scene's objects (and the persistent ones); prefabs are assets, not in the scene.
+		public static IEnumerable<GameObject> AllGameObjects() { return PlayerLoop.s_GameObjects.Where(go => !go.m_bDestroyed && !go.InPrefab).ToList(); }
 		public static void MarkPrefab(GameObject go)
 		{
 			go.m_bPrefab = true;
