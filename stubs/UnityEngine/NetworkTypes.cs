@@ -5,9 +5,10 @@ namespace UnityEngine
 {
 	public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15 }
+	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15, CreateSocketOrThreadFailure = -2 }
+	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
 
-	public partial struct NetworkViewID
+	public struct NetworkViewID
 	{
 		internal int m_nId;
 		internal NetworkViewID(int id) { m_nId = id; }
@@ -18,9 +19,11 @@ namespace UnityEngine
 		public override string ToString() { return "ViewID " + m_nId.ToString(CultureInfo.InvariantCulture); }
 	}
 
-	public partial struct NetworkPlayer
+	// The server is player 0; each client that joins gets the next index.
+	public struct NetworkPlayer
 	{
 		internal int m_nIndex;
+		internal NetworkPlayer(int index) { m_nIndex = index; }
 		public override string ToString() { return m_nIndex.ToString(CultureInfo.InvariantCulture); }
 	}
 }

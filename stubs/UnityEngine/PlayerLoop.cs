@@ -60,6 +60,7 @@ namespace UnityEngine
 
 		internal static void Frame()
 		{
+			Network.Poll();
 			Input.BeginFrame();
 			GUI.BeginFrame();
 			foreach (Component c in s_Components.ToArray())
@@ -147,6 +148,7 @@ namespace UnityEngine
 				foreach (GameObject go in s_GameObjects.ToArray())
 					if (!go.m_bDestroyed && go.transform.parent == null && !go.m_bPersistent)
 						DestroyNow(go);
+				NetworkView.RestartSceneIDs();
 				Application.s_sLoadedLevelName = name;
 			}
 			List<Component> held = s_Held = new List<Component>();

@@ -48,6 +48,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			Network.Reset();
 			PlayerLoop.Reset();
 			Time.Reset();
 			Input.Reset();
