@@ -11,6 +11,9 @@ public class GameSetting
 	public string sAppName = string.Empty;
 	public bool bIsSplash;
 	public bool bIsDebugMenu;
+	// Where online games are hosted and looked for (GAME_NET_ADDRESS / GAME_NET_PORT override them).
+	public string sNetAddress = string.Empty;
+	public int nNetPort;
 	private string[] m_sOptionArray = new string[0];
 
 	public static GameSetting Load(string sFileName)
@@ -23,6 +26,8 @@ public class GameSetting
 			setting.sAppName = Tools.GetXmlAttribute(xr, "sAppName", string.Empty);
 			setting.bIsSplash = Tools.ReadBool(xr.GetAttribute("bIsSplash"), false);
 			setting.bIsDebugMenu = Tools.ReadBool(xr.GetAttribute("bIsDebugMenu"), false);
+			setting.sNetAddress = Tools.GetXmlAttribute(xr, "sNetAddress", string.Empty);
+			setting.nNetPort = Tools.GetXmlIntAttribute(xr, "nNetPort", 0);
 			setting.m_sOptionArray = Tools.GetXmlAttribute(xr, "sOptions", string.Empty).Split(';');
 		}
 		return setting;

@@ -173,11 +173,15 @@ public class GameSingleton : MonoBehaviour
 		Application.LoadLevel("Loading");
 	}
 
-	// Online the host loads the scene on both sides.
+	// Online the host loads the scene on both sides, once: calls while a load runs are ignored.
 	public void LoadNetworkScene(string sScene)
 	{
 		if (m_bIsOnlineGame)
 		{
+			if (!Network.isMessageQueueRunning)
+			{
+				return;
+			}
 			m_NetLvlLoad.StartLevel(sScene);
 		}
 		else
@@ -186,13 +190,25 @@ public class GameSingleton : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Hosts the game of that slot and goes to its map; the player who joins it plays the side of
+	/// Ctrl_Online (the South in a new game).
+	/// </summary>
 	public void StartOnlineGame(int nProfile, bool bNewGame)
 	{
-		// online: hosts the game of that slot; a client joining starts it (NetworkLevelLoad.StartMultiGame)
 		saveData.m_OptionsInfo.nSelectedProfile = nProfile;
+		MapInfo Info = GetMapInfo();
+		if (bNewGame)
+		{
+			Info.SouthCtrl = ControllerMode.Ctrl_Online;
+		}
+		GameContext.NetInfo Net = gameContext.m_NetInfo;
+		Net.m_ServerSide = (Info.NorthCtrl == ControllerMode.Ctrl_Online) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
+		Net.m_DifficultyArray[0] = Info.GetDifficulty(Net.m_ServerSide);
+		Net.m_DifficultyArray[1] = Info.GetDifficulty((Net.m_ServerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North);
 		m_bIsOnlineGame = true;
 		m_bClientGame = false;
-		m_UDPServer.Host(bNewGame);
+		m_UDPServer.Host();
 	}
 
 	public MapInfo GetMapInfo()

@@ -1,10 +1,12 @@
 using UnityEngine;
 
-// One game's line in the game lists: its date and the side to play, from MapInfo.GetEncodedString.
+// One game's line in the game lists: its date and the side to play, from MapInfo.GetEncodedString;
+// in the online games list its button joins the game.
 public class ServerItemList : MonoBehaviour
 {
 	public SpriteText m_DateLabel;
 	public SpriteText m_SideLabel;
+	public UIButton m_JoinBtn;
 
 	public void Show(bool bShow)
 	{

@@ -1,26 +1,164 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 
-// online: finds and announces online games and opens the connection; written with the online play.
+/// <summary>
+/// Online games: the host opens its game on the game port and answers, on the same port over UDP,
+/// the players looking for a game with the game's info; a joining player asks the game address,
+/// lists the answers and connects to one. Address and port: GAME_NET_ADDRESS and GAME_NET_PORT,
+/// else the game settings.
+/// </summary>
 public class UDPServer : MonoBehaviour
 {
+	const string QUERY = "GAME?";
+	const float QUERY_DELAY = 1.0f;
+
+	// A game that answered: where from, and "MapInfo.GetEncodedString;host side;host difficulty;joiner difficulty".
+	public class GameFound
+	{
+		public IPEndPoint m_EndPoint;
+		public string m_sInfo;
+	}
+
+	public List<GameFound> m_GameList = new List<GameFound>();
+	private UdpClient m_Udp;
+	private string m_sInfo;
+	private float m_fNextQuery;
+
 	public bool IsServer()
 	{
-		// online:
 		return Network.isServer;
 	}
 
-	public void Host(bool bNewGame)
+	public void Host()
 	{
-		// online:
+		GameSingleton Gs = GameSingleton.Instance;
+		GameContext.NetInfo Net = Gs.gameContext.m_NetInfo;
+		m_sInfo = Gs.GetMapInfo().GetEncodedString() + ";" + (int)Net.m_ServerSide + ";" + (int)Net.GetDifficulty(0) + ";" + (int)Net.GetDifficulty(1);
+		CloseUdp();
+		if (Network.InitializeServer(1, GetPort(), false) == NetworkConnectionError.NoError)
+		{
+			m_Udp = new UdpClient(new IPEndPoint(IPAddress.Any, GetPort()));
+		}
 	}
 
+	// Starts looking for games; m_GameList fills as they answer.
 	public void Join()
 	{
-		// online:
+		CloseUdp();
+		m_GameList.Clear();
+		m_Udp = new UdpClient();
+		m_fNextQuery = Time.time;
+	}
+
+	// Joins a game of the list with the host's side and difficulties.
+	public void Connect(int nGame)
+	{
+		GameFound Game = m_GameList[nGame];
+		string[] sInfoArray = Game.m_sInfo.Split(';');
+		GameContext.NetInfo Net = GameSingleton.Instance.gameContext.m_NetInfo;
+		Net.m_ServerSide = (ARMY_SIDE)int.Parse(sInfoArray[3]);
+		Net.m_DifficultyArray[0] = (GameDifficulty)int.Parse(sInfoArray[4]);
+		Net.m_DifficultyArray[1] = (GameDifficulty)int.Parse(sInfoArray[5]);
+		CloseUdp();
+		Network.Connect(Game.m_EndPoint.Address.ToString(), Game.m_EndPoint.Port);
 	}
 
 	public void Disconnect()
 	{
-		// online:
+		Network.Disconnect();
+		CloseUdp();
+		m_GameList.Clear();
+	}
+
+	void Update()
+	{
+		if (m_Udp == null)
+		{
+			return;
+		}
+		while (m_Udp != null && m_Udp.Available > 0)
+		{
+			IPEndPoint From = null;
+			string sMsg;
+			try
+			{
+				sMsg = Encoding.UTF8.GetString(m_Udp.Receive(ref From));
+			}
+			catch (SocketException)
+			{
+				continue;
+			}
+			if (IsServer() && sMsg == QUERY)
+			{
+				byte[] Answer = Encoding.UTF8.GetBytes(m_sInfo);
+				m_Udp.Send(Answer, Answer.Length, From);
+			}
+			else if (!IsServer() && m_GameList.FindIndex(g => g.m_EndPoint.Equals(From)) < 0)
+			{
+				m_GameList.Add(new GameFound { m_EndPoint = From, m_sInfo = sMsg });
+			}
+		}
+		if (!IsServer() && Time.time >= m_fNextQuery)
+		{
+			m_fNextQuery = Time.time + QUERY_DELAY;
+			byte[] Query = Encoding.UTF8.GetBytes(QUERY);
+			m_Udp.Send(Query, Query.Length, GetAddress(), GetPort());
+		}
+	}
+
+	// The host loads the map at once; the player who joins loads it from the buffered load.
+	void OnServerInitialized()
+	{
+		GameSingleton.Instance.m_NetLvlLoad.StartMultiGame();
+	}
+
+	// The game is full: it is no longer offered.
+	void OnPlayerConnected(NetworkPlayer Player)
+	{
+		CloseUdp();
+	}
+
+	void OnConnectedToServer()
+	{
+		GameSingleton Gs = GameSingleton.Instance;
+		Gs.m_bIsOnlineGame = true;
+		Gs.m_bClientGame = true;
+	}
+
+	// The joiner tells the host in each new scene whether it runs the free version.
+	void OnNetworkLoadedLevel()
+	{
+		if (GameSingleton.Instance.m_bClientGame)
+		{
+			GameSingleton.Instance.m_NetLvlLoad.SendClientFreemiumState();
+		}
+	}
+
+	void OnDestroy()
+	{
+		CloseUdp();
+	}
+
+	void CloseUdp()
+	{
+		if (m_Udp != null)
+		{
+			m_Udp.Close();
+			m_Udp = null;
+		}
+	}
+
+	string GetAddress()
+	{
+		return System.Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") ?? GameSingleton.Instance.m_GameSetting.sNetAddress;
+	}
+
+	int GetPort()
+	{
+		string sPort = System.Environment.GetEnvironmentVariable("GAME_NET_PORT");
+		return (sPort != null) ? int.Parse(sPort) : GameSingleton.Instance.m_GameSetting.nNetPort;
 	}
 }

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+public class OnlineTests
+{
+	// One host process with a data folder of its own, driven through its standard input.
+	sealed class Peer : IDisposable
+	{
+		const string MARK = "? unknown command: mark";
+		readonly Process m_Process;
+		readonly BlockingCollection<string> m_Lines = new BlockingCollection<string>();
+		public readonly List<string> Log = new List<string>();
+
+		public Peer(int nPort)
+		{
+			string sDir = Path.Combine(Path.GetTempPath(), "game-online-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(sDir);
+			ProcessStartInfo Info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" Title")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				WorkingDirectory = AppContext.BaseDirectory,
+			};
+			Info.Environment["XDG_CONFIG_HOME"] = sDir;
+			Info.Environment["GAME_NET_PORT"] = nPort.ToString();
+			m_Process = Process.Start(Info);
+			m_Process.OutputDataReceived += (s, e) => { if (e.Data != null) m_Lines.Add(e.Data); };
+			m_Process.BeginOutputReadLine();
+		}
+
+		public void Send(params string[] Commands)
+		{
+			foreach (string sCommand in Commands)
+				m_Process.StandardInput.WriteLine(sCommand);
+			m_Process.StandardInput.WriteLine("mark");
+		}
+
+		// What the commands sent printed, once they have run.
+		public List<string> Wait()
+		{
+			List<string> Printed = new List<string>();
+			string sLine;
+			while (m_Lines.TryTake(out sLine, TimeSpan.FromSeconds(30)) && sLine != MARK)
+				Printed.Add(sLine);
+			Assert.True(sLine == MARK, "the host stopped answering: " + string.Join("\n", Printed));
+			Log.AddRange(Printed);
+			return Printed;
+		}
+
+		public List<string> Do(params string[] Commands)
+		{
+			Send(Commands);
+			return Wait();
+		}
+
+		// Runs frames, the other peer's too, until `show` or the log prints a line holding sText.
+		public void RunUntil(string sText, Peer Other = null)
+		{
+			Stopwatch Clock = Stopwatch.StartNew();
+			while (Clock.Elapsed < TimeSpan.FromSeconds(30))
+			{
+				Other?.Send("run 0.2");
+				List<string> Printed = Do("run 0.2", "show");
+				Other?.Wait();
+				if (Printed.Exists(l => l.Contains(sText)))
+					return;
+			}
+			Assert.Fail("never printed '" + sText + "':\n" + string.Join("\n", Log));
+		}
+
+		public void Quit()
+		{
+			m_Process.StandardInput.WriteLine("quit");
+			m_Process.WaitForExit(10000);
+		}
+
+		public void Dispose()
+		{
+			if (!m_Process.HasExited)
+				m_Process.Kill();
+			m_Process.Dispose();
+		}
+	}
+
+	static int FreePort()
+	{
+		TcpListener Listener = new TcpListener(IPAddress.Any, 0);
+		Listener.Start();
+		int nPort = ((IPEndPoint)Listener.LocalEndpoint).Port;
+		Listener.Stop();
+		return nPort;
+	}
+
+	// The host: an online slot, New, online mode, the free scenario and its wait; then the joiner:
+	// the online slots, Join, the game found.
+	static void HostAndJoin(Peer Host, Peer Joiner)
+	{
+		Host.Do("run 0.5", "press m_OnlineBtn", "press m_newBtn", "press m_MultiLocalBtn", "run 1", "press ScenarioBtn#2", "run 11", "press TempoPopupContinue");
+		Host.RunUntil("Loading level Map with prefix 1", Joiner);
+		Joiner.Do("run 0.5", "press m_OnlineBtn", "press m_OnlineJoinBtn");
+		Joiner.RunUntil("m_JoinBtn", Host);
+		Joiner.Do("press m_JoinBtn");
+		Joiner.RunUntil("Loading level Map with prefix 1", Host);
+	}
+
+	// The host waits on its map; the joiner finds the game, connects, replays the buffered load and
+	// reaches the map. When the joiner leaves, the host is told, and its OK goes back to the title
+	// with the online slot emptied.
+	[Fact]
+	public void JoinerReachesTheHostsMapAndLeavingReturnsTheHostToTitle()
+	{
+		int nPort = FreePort();
+		using Peer Host = new Peer(nPort);
+		using Peer Joiner = new Peer(nPort);
+		HostAndJoin(Host, Joiner);
+		Joiner.RunUntil("scene Map", Host);
+
+		Joiner.Quit();
+		Host.RunUntil("The connection to the other player is lost.");
+		Host.Do("press InfoPopupOk");
+		Host.RunUntil("scene Title");
+		Assert.Contains(Host.Do("press m_OnlineBtn", "show"), l => l.Contains("m_statusLabel text=\"Empty\""));
+	}
+}
