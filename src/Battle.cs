@@ -683,10 +683,8 @@ public class Battle : MonoBehaviour
         }
         else
         {
-	        //! Update BallSet
+	        //! BallSet is updated by its own Update, once a frame
 	        ShotContainer pShotContainer = ShotContainer.Instance;
-	        
-	        pShotContainer.Update();
 
             //! Resolve recursive effects
             int nBFrameDrop = 0;

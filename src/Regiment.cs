@@ -17,7 +17,13 @@ public enum RegimentAction {
     ActR_FireBackward,
     ActR_Halt,
     ActR_Retire,
-    ActR_Count
+    ActR_Count,
+    ActR_Endfire,
+    MActR_Left = (int)InputMask.Input_Left,
+    MActR_Right = (int)InputMask.Input_Right,
+    MActR_Up = (int)InputMask.Input_Up,
+    MActR_Down = (int)InputMask.Input_Down,
+    MActR_Charge = 16
 }
 
 public enum RegMoveMode {
