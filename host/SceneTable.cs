@@ -15,6 +15,8 @@ public static class SceneTable
 		UnityHost.RegisterScene("Title", BuildTitle);
 		UnityHost.RegisterScene("Settings", BuildSettings);
 		UnityHost.RegisterScene("Map", () => Camera());
+		UnityHost.RegisterScene("Battle", BuildBattle);
+		UnityHost.RegisterResource("Textures/", sPath => new Texture2D(64, 64) { name = sPath });
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -111,5 +113,135 @@ public static class SceneTable
 		UnityHost.MarkPrefab(item.gameObject);
 		mng.ScenarioitemPrefab = item;
 		mng.ScenarioPositionArray = new[] { new Vector2(-300f, 0f), new Vector2(0f, 0f), new Vector2(300f, 0f) };
+	}
+
+	// A sprite of the battle's assets: a prefab of size w x h whose animations last 1 s each.
+	static PackedSprite Sprite(string sName, float w, float h, int nAnimCount, bool bPrefab)
+	{
+		PackedSprite ps = new GameObject(sName).AddComponent<PackedSprite>();
+		ps.SetSize(w, h);
+		ps.animations = new UVAnimation[nAnimCount];
+		for (int i = 0; i < nAnimCount; i++)
+			ps.animations[i] = new UVAnimation { name = "Anim" + i };
+		if (bPrefab)
+			UnityHost.MarkPrefab(ps.gameObject);
+		return ps;
+	}
+
+	// A unit: its sprite, its feet box (moves), its "HitCollision" box (shots) and its "Selection" mark.
+	static PackedSprite Unit(string sName, float w, float h)
+	{
+		PackedSprite ps = Sprite(sName, w, h, (int)UNIT_ANIM.Anim_Count, true);
+		ps.gameObject.AddComponent<NetworkView>();
+		BoxCollider feet = ps.gameObject.AddComponent<BoxCollider>();
+		feet.center = new Vector3(0f, 4f - h / 2f, 0f);
+		feet.size = new Vector3(w - 4f, 8f, 1f);
+		BoxCollider hit = Child<BoxCollider>(ps, "HitCollision");
+		hit.size = new Vector3(w - 4f, h - 2f, 1f);
+		Child<PackedSprite>(ps, "Selection").SetSize(w, 8f);
+		return ps;
+	}
+
+	static PackedSprite Horse(string sName)
+	{
+		PackedSprite ps = Sprite(sName, 32f, 28f, 2, true);
+		ps.gameObject.AddComponent<NetworkView>();
+		ps.gameObject.AddComponent<Horse>();
+		return ps;
+	}
+
+	// A river running down x = 0, 48 wide: its mask is black where the water is.
+	static PackedSprite River(string sName)
+	{
+		PackedSprite ps = Sprite(sName, 64f, 768f, 1, true);
+		Texture2D mask = new Texture2D(64, 768);
+		for (int y = 0; y < 768; y++)
+			for (int x = 8; x < 56; x++)
+				mask.SetPixel(x, y, Color.black);
+		ps.transform.localPosition = new Vector3(0f, 0f, 1300f);
+		ps.gameObject.AddComponent<River>().m_TextureMask = mask;
+		return ps;
+	}
+
+	static Bridge Bridge(string sName, float fY, bool bBreakable)
+	{
+		PackedSprite ps = Sprite(sName, 120f, 48f, 3, true);
+		ps.transform.localPosition = new Vector3(0f, fY, 1200f);
+		Bridge bridge = ps.gameObject.AddComponent<Bridge>();
+		bridge.m_bIsBreakable = bBreakable;
+		return bridge;
+	}
+
+	static PackedSprite Prop(string sName, float w, float h, float fBase)
+	{
+		PackedSprite ps = Sprite(sName, w, h, 2, true);
+		BoxCollider box = ps.gameObject.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, fBase / 2f - h / 2f, 0f);
+		box.size = new Vector3(w, fBase, 1f);
+		return ps;
+	}
+
+	// An inspector reference left empty (None): a destroyed object, which scene loading does not fill
+	// and the code sees as null.
+	static T None<T>(T c) where T : Component
+	{
+		UnityEngine.Object.DestroyImmediate(c.gameObject);
+		return c;
+	}
+
+	static void BuildBattle()
+	{
+		GameObject cam = Camera();
+		BattleAssetHolder ah = new GameObject("BattleAssetHolder").AddComponent<BattleAssetHolder>();
+		ah.NorthInfPrefab = Unit("NorthInfPrefab", 20f, 32f);
+		ah.SouthInfPrefab = Unit("SouthInfPrefab", 20f, 32f);
+		ah.NorthCavPrefab = Unit("NorthCavPrefab", 32f, 36f);
+		ah.SouthCavPrefab = Unit("SouthCavPrefab", 32f, 36f);
+		ah.NorthArtPrefab = Unit("NorthArtPrefab", 40f, 28f);
+		ah.SouthArtPrefab = Unit("SouthArtPrefab", 40f, 28f);
+		ah.NorthHorsePrefab = Horse("NorthHorsePrefab");
+		ah.SouthHorsePrefab = Horse("SouthHorsePrefab");
+		ah.BattleBullet = Sprite("BattleBullet", 4f, 4f, 1, true);
+		ah.BattleCannonBall = Sprite("BattleCannonBall", 8f, 8f, 1, true);
+		ah.BattleCannonBallImpact = Sprite("BattleCannonBallImpact", 24f, 24f, 1, true);
+		ah.BattleCrater = Sprite("BattleCrater", 24f, 16f, 3, true);
+		ah.BattlePosition = Sprite("BattlePosition", 24f, 24f, 2, true);
+		ah.BattleExplosion = Sprite("BattleExplosion", 48f, 48f, 2, true);
+		ah.LifeSquare = Sprite("LifeSquare", 6f, 6f, 2, true);
+		ah.RiverPrefabArray = new[] { River("RiverPrefab0") };
+		ah.BridgePrefabArray = new[] { Bridge("WoodBridgePrefab", 120f, true), Bridge("StoneBridgePrefab", -160f, false) };
+		ah.BattlePropsArray = new[] { Prop("HousePrefab", 80f, 70f, 30f), Prop("TreePrefab", 40f, 60f, 12f), Prop("FencePrefab", 90f, 20f, 10f) };
+		ah.BattleSfxArray = new AudioClip[13];
+		ah.BattleAmbArray = new AudioClip[4];
+		for (int i = 0; i < ah.BattleSfxArray.Length; i++)
+			ah.BattleSfxArray[i] = new AudioClip { name = "BattleSfx" + i };
+		for (int i = 0; i < ah.BattleAmbArray.Length; i++)
+			ah.BattleAmbArray[i] = new AudioClip { name = "BattleAmb" + i };
+		ah.NetworkRootReg = new GameObject("NetworkRootReg");
+		ah.NetworkRootReg.AddComponent<NetworkView>();
+		UnityHost.MarkPrefab(ah.NetworkRootReg);
+
+		Battle battle = new GameObject("Battle").AddComponent<Battle>();
+		battle.m_MainCamera = cam.GetComponent<Camera>();
+		battle.m_BkgMesh = Child<MeshRenderer>(cam.GetComponent<Camera>(), "Background");
+		battle.m_CausticMesh = Child<MeshRenderer>(cam.GetComponent<Camera>(), "Caustic");
+		battle.m_PauseButton = Child<UIActionBtn>(battle, "PauseButton");
+		new GameObject("TouchPad");
+		battle.m_TactPad = new GameObject("TactPad");
+		Child<UIActionBtn>(battle.m_TactPad.transform, "Tact_RetreatButton");
+		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
+		menu.MenuButtonPrefab = Child<UIActionBtn>(menu, "MenuButton");
+		Child<TranslationScript>(menu.MenuButtonPrefab, "MenuButtonText");
+		UnityHost.MarkPrefab(menu.gameObject);
+		battle.MenuPopupPrefab = menu;
+		NetworkBattleInterface net = new GameObject("None").AddComponent<NetworkBattleInterface>();
+		net.m_Battle = battle;
+		battle.m_NetInterface = None(net);
+		BattleClientListener listener = new GameObject("None").AddComponent<BattleClientListener>();
+		listener.m_RetreatButton = None(new GameObject("None").AddComponent<UIActionBtn>());
+		battle.m_BattleClientListener = None(listener);
+		battle.BattleListenerPrefab = new GameObject("BattleListenerPrefab").AddComponent<BattleClientListener>();
+		battle.BattleListenerPrefab.gameObject.AddComponent<NetworkView>();
+		UnityHost.MarkPrefab(battle.BattleListenerPrefab.gameObject);
 	}
 }

@@ -33,14 +33,14 @@ public class Army
 		m_bIsClient = Ctrl == ControllerMode.Ctrl_Online;
 
 		// The AI plays at its side's difficulty, a player's side at the inverse one (as Engine does).
-		int nDifficulty = (int)GameSingleton.Instance.GetMapInfo().GetDifficulty(Team.m_ArmySide);
+		GameDifficulty Difficulty = GameSingleton.Instance.GetMapInfo().GetDifficulty(Team.m_ArmySide);
 		switch (Ctrl)
 		{
 			case ControllerMode.Ctrl_IA:
-				m_Controller = new BattleControllerIA(nDifficulty);
+				m_Controller = new BattleControllerIA((int)Difficulty);
 				break;
 			case ControllerMode.Ctrl_Online:
-				m_Controller = new BattleControllerOnline((int)Tools.GetInverseDifficulty(nDifficulty));
+				m_Controller = new BattleControllerOnline((int)Tools.GetInverseDifficulty(Difficulty));
 				break;
 			default:
 				m_TouchPad = TouchPad;
@@ -48,7 +48,7 @@ public class Army
 				{
 					m_TouchPad.SetActiveRecursively(true);
 				}
-				m_Controller = new BattleControllerTouch(m_TouchPad, (int)Tools.GetInverseDifficulty(nDifficulty));
+				m_Controller = new BattleControllerTouch(m_TouchPad, (int)Tools.GetInverseDifficulty(Difficulty));
 				break;
 		}
 		m_Controller.AllowRetreat(false);

@@ -68,7 +68,7 @@ public class GameContext
 	public TrainInfo m_TrainInfo = new TrainInfo();
 	public EndInfo m_EndInfo = new EndInfo();
 	public NetInfo m_NetInfo = new NetInfo();
-	public int BattleMapId = -1;
+	public int BattleMapId = 0;
 	public bool m_bIsBattleReload;
 	public bool m_bIsDebugLaunch;
 	public AudioSource m_AmbianceSrc;

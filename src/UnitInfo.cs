@@ -9,4 +9,10 @@ public class UnitInfo
 	public float fFireRate;
 	public float fFireSpeed;
 	public Vector2 vFireOffset;
+
+	// A regiment's own copy, which ApplyBattleSpeed may change.
+	public UnitInfo Clone()
+	{
+		return (UnitInfo)MemberwiseClone();
+	}
 }

@@ -31,6 +31,8 @@ namespace UnityEngine
 			y = Mathf.Clamp(y, 0, m_nHeight - 1);
 			return m_Pixels[y * m_nWidth + x];
 		}
+		// For the host, which paints the textures an unwritten scene holds (e.g. a river mask).
+		public void SetPixel(int x, int y, Color color) { m_Pixels[y * m_nWidth + x] = color; }
 	}
 
 	public class RenderTexture : Texture
