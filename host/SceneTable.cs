@@ -230,8 +230,11 @@ public static class SceneTable
 		battle.m_TactPad = new GameObject("TactPad");
 		Child<UIActionBtn>(battle.m_TactPad.transform, "Tact_RetreatButton");
 		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		menu.MenuButtonPrefab = Child<UIActionBtn>(menu, "MenuButton");
-		Child<TranslationScript>(menu.MenuButtonPrefab, "MenuButtonText");
+		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
+		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
+		menuButton.gameObject.AddComponent<TranslationScript>();
+		UnityHost.MarkPrefab(menuButton.gameObject);
+		menu.MenuButtonPrefab = menuButton;
 		UnityHost.MarkPrefab(menu.gameObject);
 		battle.MenuPopupPrefab = menu;
 		NetworkBattleInterface net = new GameObject("None").AddComponent<NetworkBattleInterface>();

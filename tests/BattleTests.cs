@@ -143,7 +143,7 @@ public class BattleTests
 		UnityHost.Run(1f);
 		TestGame.Find<UIActionBtn>(b => b.name == "PauseButton").HostPress();
 		UnityHost.Run(0.1f);
-		TestGame.Find<TranslationScript>(t => t.m_sTextID == "str_battle_popmenu_btn_quit").transform.parent.GetComponent<UIActionBtn>().HostPress();
+		TestGame.Find<TranslationScript>(t => t.m_sTextID == "str_battle_popmenu_btn_quit").GetComponent<UIActionBtn>().HostPress();
 		Assert.True(RunToEndPopup(5f));
 		Assert.Equal(BattleResult.BR_Att_Retreat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
 		Assert.Equal(6, Map.ArmyArray[0].nInf);
