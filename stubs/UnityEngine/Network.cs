@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: static Network, Unity's legacy networking between two processes over TCP
 // (one server, one client). Reads arrive on background threads and are applied at the start of a frame
 // (Poll); while a server is up or a connection is open or being made, a frame lasts at least 1/30 s of
-// wall-clock time. Without a connection it acts as a lone peer.
+// wall-clock time. Views made by Network.Instantiate show their maker's Transform on the other peer.
+// Without a connection it acts as a lone peer.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -138,7 +139,10 @@ namespace UnityEngine
 			finally { s_Given = null; s_Spawned = null; }
 			if (clone != null)
 				foreach (NetworkView v in (clone as GameObject ?? ((Component)clone).gameObject).GetComponentsInChildren<NetworkView>(true))
+				{
 					v.group = group;
+					v.m_bOwned = given == null;
+				}
 			return clone;
 		}
 		internal static NetworkViewID NextSpawnID()
@@ -238,8 +242,31 @@ namespace UnityEngine
 					Thread.Sleep(left);
 			}
 			s_LastFrame = s_Clock.Elapsed;
+			if (IsConnected)
+				SendStates();
 			while (s_Inbox.TryPeek(out NetEvent e) && (isMessageQueueRunning || e.m_Kind != Ev.Data) && s_Inbox.TryDequeue(out e))
 				Handle(e);
+		}
+
+		// The Transforms of the views this peer instantiated, where they changed since last sent.
+		static void SendStates()
+		{
+			foreach (NetworkView v in NetworkView.s_Views.Values)
+			{
+				if (v == null || !v.m_bOwned)
+					continue;
+				Transform t = v.transform;
+				var state = (t.localPosition, t.localRotation, t.localScale);
+				if (state.Equals(v.m_Sent))
+					continue;
+				v.m_Sent = state;
+				BinaryWriter w = Begin('S', false, v.group);
+				w.Write(v.viewID.m_nId);
+				WriteVector(w, t.localPosition);
+				w.Write(t.localRotation.x); w.Write(t.localRotation.y); w.Write(t.localRotation.z); w.Write(t.localRotation.w);
+				WriteVector(w, t.localScale);
+				Send(v.group, End(w), false);
+			}
 		}
 
 		static void Handle(NetEvent e)
@@ -336,6 +363,16 @@ namespace UnityEngine
 			}
 			NetworkViewID id = new NetworkViewID(r.ReadInt32());
 			NetworkView view = NetworkView.Find(id);
+			if (kind == 'S')
+			{
+				if (view != null)
+				{
+					view.transform.localPosition = ReadVector(r);
+					view.transform.localRotation = new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
+					view.transform.localScale = ReadVector(r);
+				}
+				return;
+			}
 			string sName = kind == 'R' ? r.ReadString() : "Destroy";
 			if (view == null)
 				Debug.LogError("Could't invoke RPC function '" + sName + "' because the networkView '" + id + "' doesn't exist");

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the wire of the legacy networking. A message is a little-endian int32
-// length and a body: a kind byte ('W' welcome, 'R' RPC, 'I' instantiate, 'D' destroy, 'X' remove RPCs),
-// for R/I/D a header (buffered, group, level prefix), then its fields; RPC arguments are tagged values.
+// length and a body: a kind byte ('W' welcome, 'R' RPC, 'I' instantiate, 'D' destroy, 'S' Transform
+// state, 'X' remove RPCs), for R/I/D/S a header (buffered, group, level prefix), then its fields; RPC
+// arguments are tagged values.
 using System;
 using System.IO;
 using System.Net.Sockets;

@@ -11,10 +11,13 @@ namespace UnityEngine
 	{
 		const BindingFlags FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static int s_nSceneViews;
-		static readonly Dictionary<NetworkViewID, NetworkView> s_Views = new Dictionary<NetworkViewID, NetworkView>();
+		internal static readonly Dictionary<NetworkViewID, NetworkView> s_Views = new Dictionary<NetworkViewID, NetworkView>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> s_Methods = new Dictionary<(Type, string), MethodInfo[]>();
 		public int group;
 		NetworkViewID m_ViewID;
+		// A view made by Network.Instantiate observes its Transform: the peer that made it sends it when it changes.
+		internal bool m_bOwned;
+		internal (Vector3, Quaternion, Vector3) m_Sent;
 
 		// Views of a level (scene built or added later) are numbered in creation order under the level prefix,
 		// so two peers building the same level get the same ids; Network.Instantiate hands out its own ids.
