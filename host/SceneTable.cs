@@ -14,7 +14,11 @@ public static class SceneTable
 		UnityHost.RegisterScene("Loading", () => Root<Loading>("Loading"));
 		UnityHost.RegisterScene("Title", BuildTitle);
 		UnityHost.RegisterScene("Settings", BuildSettings);
-		UnityHost.RegisterScene("Map", () => Camera());
+		UnityHost.RegisterScene("Map", BuildMap);
+		UnityHost.RegisterScene("MapEditor", BuildMapEditor);
+		UnityHost.RegisterResource("MapBoard", BuildMapBoard);
+		UnityHost.RegisterResource("Country/", sPath => new Texture2D(180, 180));
+		UnityHost.RegisterResource("EventSprites/", sPath => Prefab<PackedSprite>(sPath).gameObject);
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -111,5 +115,53 @@ public static class SceneTable
 		UnityHost.MarkPrefab(item.gameObject);
 		mng.ScenarioitemPrefab = item;
 		mng.ScenarioPositionArray = new[] { new Vector2(-300f, 0f), new Vector2(0f, 0f), new Vector2(300f, 0f) };
+	}
+
+	// An inactive object the code instantiates.
+	static T Prefab<T>(string sName) where T : Component
+	{
+		T c = new GameObject(sName).AddComponent<T>();
+		UnityHost.MarkPrefab(c.gameObject);
+		return c;
+	}
+
+	// The campaign board prefab: regions and army sprites go under BackGroundMap.
+	static UnityEngine.Object BuildMapBoard(string sPath)
+	{
+		MapBoard board = Prefab<MapBoard>(sPath);
+		board.BackGroundMap = new GameObject("BackGroundMap");
+		board.BackGroundMap.transform.parent = board.transform;
+		board.FlagPrefab = Prefab<PackedSprite>("FlagPrefab");
+		return board.gameObject;
+	}
+
+	static void BuildMap()
+	{
+		MapSpec map = Root<MapSpec>("Map");
+		map.m_NetInterface = Child<NetworkMapInterface>(map, "m_NetInterface");
+		map.m_NetInterface.m_mapSpec = map;
+		map.m_MenuPopup = Child<MenuPopup>(map, "m_MenuPopup");
+		UIActionBtn menuBtn = map.m_MenuPopup.MenuButtonPrefab = Prefab<UIActionBtn>("MenuButtonPrefab");
+		Child<SpriteText>(menuBtn, "Label").gameObject.AddComponent<TranslationScript>();
+		ArmyGoldPopup gold = map.m_GoldPopup = Child<ArmyGoldPopup>(map, "m_GoldPopup");
+		gold.m_ArmyInfoArray = new GoldArmyInfo[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GoldArmyInfo info = gold.m_ArmyInfoArray[i] = new GoldArmyInfo();
+			info.GoldLabel = Child<SpriteText>(gold, "Gold" + (ARMY_SIDE)i);
+			info.PsBonusArray = new PackedSprite[3];
+			for (int j = 0; j < 3; j++)
+			{
+				info.PsBonusArray[j] = Child<PackedSprite>(info.GoldLabel, "Bonus" + j);
+			}
+		}
+	}
+
+	static void BuildMapEditor()
+	{
+		MapEditor editor = Root<MapEditor>("MapEditor");
+		editor.sMapName = "MapBoard";
+		editor.sSpecFile = "Maps/Map01";
+		editor.sMapSaveName = "Map01_saved.xml";
 	}
 }

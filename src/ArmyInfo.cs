@@ -144,8 +144,8 @@ public class ArmyInfo
 		// into 3 infantry, then drop 2 infantry, leaving 1 artillery and 1 infantry.
 		while (nNewStren > 0)
 		{
-			// A pass that removed nothing ends the loop, so a remainder that cannot be met does
-			// not spin forever.
+			// A pass that removed and broke nothing ends the loop, so a remainder that cannot be
+			// met does not spin forever.
 			if (nPreviousNewStren == nNewStren)
 			{
 				break;
@@ -177,11 +177,13 @@ public class ArmyInfo
 				{
 					--RegimentArmyCurrent.nArt;
 					RegimentArmyCurrent.nInf += ArmyInfo.ART_STRENGTH;
+					nPreviousNewStren = -1;
 				}
 				else if (RegimentArmyCurrent.nCav > 0)
 				{
 					--RegimentArmyCurrent.nCav;
 					RegimentArmyCurrent.nInf += ArmyInfo.CAV_STRENGTH;
+					nPreviousNewStren = -1;
 				}
 			}
 		}

@@ -144,7 +144,7 @@ public class Country
 			float u 		= vPos.x;
 			if( m_Texture.width != m_Sprite.width )
 			{
-				u 			= Mathf.Min( m_Sprite.width-1, ( u/m_Sprite.width ) * m_Texture.width );
+				u 			= Mathf.Min( m_Texture.width-1, ( u/m_Sprite.width ) * m_Texture.width );
 			}
 			Color color		= m_Texture.GetPixel( (int)u, (int)vPos.y );
 			return color.a >= 0.20f;

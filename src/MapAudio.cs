@@ -4,5 +4,7 @@ public enum MapAudio
 	Aud_Btn,
 	MapAud_RenfortAme,
 	MapAud_RenfortFr,
+	MapAud_Attack,
+	MapAud_Gold,
 	Aud_Count,
 }

@@ -31,6 +31,14 @@ public class MapInfo
 	[OptionalField] public float fBattleSpeed = 0.6f;
 	[OptionalField] public int[] UnitMoveArray = new int[2];
 	[OptionalField] public TreasureInfo[] TreasureInfoArray;
+	// The campaign's board and events, its first date, each side's gold, and the singular map
+	// events already seen (bit = event index).
+	[OptionalField] public string sMapFile = string.Empty;
+	[OptionalField] public string sMapPrefab = string.Empty;
+	[OptionalField] public string sEventFile = string.Empty;
+	[OptionalField] public int nStartDate;
+	[OptionalField] public int[] MoneyArray = new int[2];
+	[OptionalField] public int nEventDoneMask;
 	private MultiMode m_MultiMode = MultiMode.Solo;
 
 	public MapInfo()
@@ -168,5 +176,32 @@ public class MapInfo
 		{
 			TreasureInfoArray = Array.FindAll(TreasureInfoArray, Info => Info.nMapId != nMapId);
 		}
+	}
+
+	public void SetCountrySide(int nMapId, ARMY_SIDE As)
+	{
+		foreach (OccupiedCountry Ctry in CountryArray)
+		{
+			if (Ctry.nId == nMapId)
+			{
+				Ctry.nSide = As;
+				return;
+			}
+		}
+		OccupiedCountry New = new OccupiedCountry();
+		New.nId = nMapId;
+		New.nSide = As;
+		Array.Resize(ref CountryArray, CountryArray.Length + 1);
+		CountryArray[CountryArray.Length - 1] = New;
+	}
+
+	// The army leaves the array; the armies after it move down one index.
+	public void RemoveArmy(int nArmyId)
+	{
+		for (int i = nArmyId; i < ArmyArray.Length - 1; i++)
+		{
+			ArmyArray[i] = ArmyArray[i + 1];
+		}
+		Array.Resize(ref ArmyArray, ArmyArray.Length - 1);
 	}
 }

@@ -1,4 +1,7 @@
-// map: the kinds of scene the ScenePlayer plays; written with the campaign map.
+// The map's cut-scenes (MapScenePlayer.PlayScene); sent as an int to the other player.
+
 public enum Sce_Type
 {
+	Sce_Train,
+	Sce_Treasure,
 }
