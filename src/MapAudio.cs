@@ -6,5 +6,6 @@ public enum MapAudio
 	MapAud_RenfortFr,
 	MapAud_Attack,
 	MapAud_Gold,
+	MapAud_Train,
 	Aud_Count,
 }

@@ -157,6 +157,11 @@ public class MapSpec : MonoBehaviour
 		Tools.SetBtnDelegate( m_MenuButton, new EZValueChangedDelegate( OnMenuButtonPress ), null );
 		Tools.SetBtnDelegate( m_ShopButton, new EZValueChangedDelegate( OnShopButtonPress ), null );
 		gs.OnBackPressed		= OnBackPressed;
+		gs.gameContext.PlayAmbiance( AmbScene.Title );
+		for( int i=0; i<(int)MapAudio.Aud_Count; ++i )
+		{
+			s_SfxClipArray[ i ]	= Resources.Load( "Sounds/" + (MapAudio)i ) as AudioClip;
+		}
 		m_AttackPopup.ShowHide( false );
 		m_LeftArmyInfo.ShowHide( false );
 		m_RightArmyInfo.ShowHide( false );
@@ -176,14 +181,6 @@ public class MapSpec : MonoBehaviour
 		else if( m_NetBehavior == NetworkBehavior.None )
 		{
 			InitMapScene();
-		}
-	}
-
-	void OnDestroy()
-	{
-		foreach( MapEvent ev in m_MapEventArray )
-		{
-			ev.DisableMapEvent();
 		}
 	}
 
@@ -578,13 +575,10 @@ public class MapSpec : MonoBehaviour
 		ARMY_SIDE AsGain		= bRobbed ? GetOtherSide( As ) : As;
 		int nMoney				= m_MapBoard.GetRailStationCount( As );
 		PlayScene( Sce_Type.Sce_Train, AsGain, nMoney, bRobbed ? 1 : 0 );
-		for( int i=0; i<nMoney; ++i )
-		{
-			yield return StartCoroutine( Wait( GOLD_STEP_TIME ) );
-			m_ScenePlayer.AddMoney( i );
-			m_NetInterface.AddScenePlayerMoney( i );
-			AddMoney( AsGain, 1 );
-		}
+		PlaySceneSound( MapAudio.MapAud_Train, true );
+		yield return StartCoroutine( CountGold( AsGain, nMoney ) );
+		m_ScenePlayer.StopSound( (int)MapAudio.MapAud_Train );
+		m_NetInterface.StopSceSound( (int)MapAudio.MapAud_Train );
 		yield return StartCoroutine( Transition( bRobbed ? TransitionType.Trans_TrainRobed : TransitionType.Trans_TrainGain, null ) );
 		ForceStopScene();
 		m_NetInterface.StopScene();
@@ -986,13 +980,7 @@ public class MapSpec : MonoBehaviour
 		{
 			m_NetInterface.DeleteTreasure( nMapId );
 			PlayScene( Sce_Type.Sce_Treasure, As, nGold, 0 );
-			for( int i=0; i<nGold; ++i )
-			{
-				yield return StartCoroutine( Wait( GOLD_STEP_TIME ) );
-				m_ScenePlayer.AddMoney( i );
-				m_NetInterface.AddScenePlayerMoney( i );
-				AddMoney( As, 1 );
-			}
+			yield return StartCoroutine( CountGold( As, nGold ) );
 			yield return StartCoroutine( Transition( TransitionType.Trans_TreasureFound, nGold ) );
 			ForceStopScene();
 			m_NetInterface.StopScene();
@@ -1244,6 +1232,7 @@ public class MapSpec : MonoBehaviour
 		{
 			Br					= ( gc.m_FortInfo.Fr == FortResult.FR_Att_Complete ) ? BattleResult.BR_Def_Defeat : BattleResult.BR_Att_Retreat;
 			UseFightBonus( att.nSide, false );
+			UseFightBonus( GetOtherSide( att.nSide ), false );
 		}
 		bool bAttWin			= ( Br == BattleResult.BR_Def_Retreat || Br == BattleResult.BR_Def_Defeat );
 		if( bFort && !bAttWin )
@@ -1254,8 +1243,9 @@ public class MapSpec : MonoBehaviour
 		// The counts go down from what they were before the fight.
 		ArmyInfo[] armies		= { att, def };
 		ArmyInfoPopup.BattleResult[] results = new ArmyInfoPopup.BattleResult[ 2 ];
-		results[ 0 ]			= bAttWin ? ArmyInfoPopup.BattleResult.Win : ( Br == BattleResult.BR_Att_Defeat || att.GetSoldiersCount() == 0 ) ? ArmyInfoPopup.BattleResult.Defeat : ArmyInfoPopup.BattleResult.Retreat;
-		results[ 1 ]			= !bAttWin ? ArmyInfoPopup.BattleResult.Win : ( Br == BattleResult.BR_Def_Defeat || def == null || def.GetSoldiersCount() == 0 ) ? ArmyInfoPopup.BattleResult.Defeat : ArmyInfoPopup.BattleResult.Retreat;
+		// An army left with no soldier is lost, whatever the result says.
+		results[ 0 ]			= ( Br == BattleResult.BR_Att_Defeat || att.GetSoldiersCount() == 0 ) ? ArmyInfoPopup.BattleResult.Defeat : bAttWin ? ArmyInfoPopup.BattleResult.Win : ArmyInfoPopup.BattleResult.Retreat;
+		results[ 1 ]			= ( Br == BattleResult.BR_Def_Defeat || def == null || def.GetSoldiersCount() == 0 ) ? ArmyInfoPopup.BattleResult.Defeat : !bAttWin ? ArmyInfoPopup.BattleResult.Win : ArmyInfoPopup.BattleResult.Retreat;
 		for( int i=0; i<2; ++i )
 		{
 			if( armies[ i ] == null )
@@ -1332,7 +1322,7 @@ public class MapSpec : MonoBehaviour
 			RemoveArmy( att );
 		}
 		RefreshArmies();
-		if( bAttWin )
+		if( bAttWin && results[ 0 ] != ArmyInfoPopup.BattleResult.Defeat )
 		{
 			yield return StartCoroutine( EnterCountry( att, nMapId ) );
 		}
@@ -1366,7 +1356,8 @@ public class MapSpec : MonoBehaviour
 		yield return StartCoroutine( MoveRoutine( true ) );
 	}
 
-	// A mini-game uses up the extra life of a human side, and the attacker's faster shooting.
+	// A mini-game uses up the extra life of a human side taking part, and the train attacker's faster
+	// shooting.
 	private void UseFightBonus( ARMY_SIDE As, bool bShootSpeed )
 	{
 		if( !IsControllerIA( (int)As ) )
@@ -1629,6 +1620,25 @@ public class MapSpec : MonoBehaviour
 	{
 		m_ScenePlayer.PlayScene( Sce, As, nMoney, nVariante );
 		m_NetInterface.PlayScene( Sce, As, nMoney, nVariante );
+	}
+
+	// The scene's gold arrives one bag at a time, each with its sound.
+	private IEnumerator CountGold( ARMY_SIDE As, int nMoney )
+	{
+		for( int i=0; i<nMoney; ++i )
+		{
+			yield return StartCoroutine( Wait( GOLD_STEP_TIME ) );
+			m_ScenePlayer.AddMoney( i );
+			m_NetInterface.AddScenePlayerMoney( i );
+			PlaySceneSound( MapAudio.MapAud_Gold, false );
+			AddMoney( As, 1 );
+		}
+	}
+
+	private void PlaySceneSound( MapAudio Aud, bool bLoop )
+	{
+		m_ScenePlayer.PlaySound( (int)Aud, bLoop, -1 );
+		m_NetInterface.PlaySceSound( (int)Aud, bLoop, -1 );
 	}
 
 	public void ForceStopScene()
