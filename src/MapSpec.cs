@@ -1147,16 +1147,13 @@ public class MapSpec : MonoBehaviour
 		return ArmyInfo.GetStandardArmyStrength() / 2;
 	}
 
-	// The battlefield is picked from the region's ground: plain, canyon or river.
+	// The battlefield is picked from the region's ground: open (plain, canyon) gives field 0, the
+	// river share field 1.
 	private int GetBattleMapId( int nMapId )
 	{
 		CountryInfos infos		= GetCountry( nMapId ).m_Infos;
-		float fRand				= Random.Range( 0.0f, 1.0f ) * ( infos.m_fPlainPercent + infos.m_fCanyonPercent + infos.m_fRiverPercent );
-		if( fRand < infos.m_fPlainPercent )
-		{
-			return 0;
-		}
-		return ( fRand < infos.m_fPlainPercent + infos.m_fCanyonPercent ) ? 1 : 2;
+		float fOpen				= infos.m_fPlainPercent + infos.m_fCanyonPercent;
+		return ( Random.Range( 0.0f, fOpen + infos.m_fRiverPercent ) < fOpen ) ? 0 : 1;
 	}
 
 	/// <summary>

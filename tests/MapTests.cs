@@ -112,7 +112,7 @@ public class MapTests
 		Assert.Equal(ARMY_SIDE.AS_North, gc.m_BattleInfo.AttackerSide);
 		Assert.Equal(0, gc.m_BattleInfo.nArmyIdAtt);
 		Assert.Equal(3, gc.m_BattleInfo.nArmyIdDef);
-		Assert.InRange(gc.BattleMapId, 0, 2);
+		Assert.InRange(gc.BattleMapId, 0, 1);
 
 		info.UpdateArmy(0, new ArmyRegimentInfo { nInf = 4, nCav = 1, nArt = 1 });
 		info.UpdateArmy(3, new ArmyRegimentInfo { nInf = 2 });
