@@ -493,11 +493,11 @@ public class MapSpec : MonoBehaviour
 	{
 		m_State					= MapState.MS_Wait;
 		ARMY_SIDE As			= GetTurnSide();
-		ARMY_SIDE AsEnemy		= GetOtherSide( As );
 		Debug.Log( "Map : turn of " + As + ", date " + GameSingleton.Instance.GetDate() );
-		int nStations			= m_MapBoard.GetRailStationCount( As );
-		if( nStations > 0 )
+		if( m_MapBoard.GetRailStationCount( As ) > 0 )
 		{
+			GameContext.TrainInfo ti = GameSingleton.Instance.gameContext.m_TrainInfo;
+			ti.Tr				= TrainResult.TR_Att_Defeat;
 			yield return StartCoroutine( Transition( TransitionType.Trans_Train, null ) );
 			if( IsTrainInReach( As ) && Random.Range( 0.0f, 1.0f ) < TRAIN_ATTACK_CHANCE )
 			{
@@ -507,16 +507,10 @@ public class MapSpec : MonoBehaviour
 					LaunchTrainAttack( false );
 					yield break;
 				}
-				float fChance	= 0.5f;
-				yield return StartCoroutine( AttackGauge( AsEnemy, fChance, Random.Range( 0.0f, 1.0f ) ) );
-				GameSingleton.Instance.gameContext.m_TrainInfo.Tr = m_AttackPopup.IsSuccess() ? TrainResult.TR_Att_Complete : TrainResult.TR_Att_Defeat;
-				yield return StartCoroutine( TrainGain() );
+				yield return StartCoroutine( AttackGauge( GetOtherSide( As ), 0.5f, Random.Range( 0.0f, 1.0f ) ) );
+				ti.Tr			= m_AttackPopup.IsSuccess() ? TrainResult.TR_Att_Complete : TrainResult.TR_Att_Defeat;
 			}
-			else
-			{
-				GameSingleton.Instance.gameContext.m_TrainInfo.Tr = TrainResult.TR_Att_Defeat;
-				yield return StartCoroutine( TrainGain() );
-			}
+			yield return StartCoroutine( TrainGain() );
 		}
 		yield return StartCoroutine( EventRoutine() );
 		if( IsStormStop( As ) )
