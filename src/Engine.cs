@@ -1056,9 +1056,7 @@ public class Engine : MonoBehaviour
 
             if (GUI.Button(new Rect(Screen.width * 0.5f - 50, Screen.height * 0.5f + 20, 100, 40), "QUIT"))
 			{
-				Destroy();
-				Init();
-				Restart();
+				ChangeState(GAME_STATE.GS_QUIT);
 			}
 
             break;
