@@ -2,12 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// A defender of the train. It waits hidden at a place of a wagon (a window, or a spot on a roof
-/// or in an open wagon), shows itself, and may jump down on the rider's path, where it scrolls with
-/// the ground. Positions are in screen units (origin at the bottom left).
+/// or in an open wagon), shows itself, and may leap at the rider and land on his path, where it
+/// scrolls with the ground. Positions are in screen units (origin at the bottom left).
 /// </summary>
 public class ATT_Enemy : Enemy
 {
-	private const float JUMP_TIME = 0.5f;
+	private const float JUMP_TIME = 1.0f;
 	private const float JUMP_HEIGHT = 80.0f;
 	private const float HIT_WIDTH = 80.0f;
 	private const float HIT_HEIGHT = 120.0f;
@@ -24,11 +24,14 @@ public class ATT_Enemy : Enemy
 	private float m_fTrainDeltaY = 0.0f;
 
 	private bool m_bHasJumped = false;
+	private bool m_bHasLanded = false;
 	private float m_fJumpStartTime = 0.0f;
+	private float m_fJumpStartX = 0.0f;
 	private float m_fJumpStartY = 0.0f;
+	private float m_fJumpEndX = 0.0f;
 	private float m_fJumpEndY = 0.0f;
 
-	// Once off the train: x = m_fFixPosX + m_fDeltaSpeedX * (time - m_fFixTime).
+	// Once landed: x = m_fFixPosX + m_fDeltaSpeedX * (time - m_fFixTime).
 	private float m_fFixPosX = 0.0f;
 	private float m_fFixTime = 0.0f;
 	private float m_fDeltaSpeedX = 0.0f;
@@ -178,24 +181,35 @@ public class ATT_Enemy : Enemy
 	}
 
 	/// <summary>
-	/// Starts the fall from the train down to fLandY, scrolling at fDeltaSpeedX.
+	/// Starts the leap at the rider: it lands at (fLandX, fLandY) after JUMP_TIME, then scrolls at
+	/// fDeltaSpeedX with the ground.
 	/// </summary>
-	public void StartFall(float fLandY, float fDeltaSpeedX)
+	public void StartFall(float fLandX, float fLandY, float fDeltaSpeedX)
 	{
 		m_fJumpStartTime = Time.time;
+		m_fJumpStartX = GetX();
 		m_fJumpStartY = GetY();
+		m_fJumpEndX = fLandX;
 		m_fJumpEndY = fLandY;
-
-		SetFixPosX(GetX(), fDeltaSpeedX);
+		m_fDeltaSpeedX = fDeltaSpeedX;
+		m_bHasLanded = false;
 	}
 
 	/// <summary>
-	/// Places a jumped enemy: an arc down to the ground, growing to its full size.
+	/// Places a jumped enemy: an arc down to the landing place, growing to its full size, then along
+	/// the ground. Returns true on the frame it lands.
 	/// </summary>
-	public void UpdateFall()
+	public bool UpdateFall()
 	{
 		float fRatio = Mathf.Clamp01((Time.time - m_fJumpStartTime) / JUMP_TIME);
-		float fX = m_fFixPosX + m_fDeltaSpeedX * (Time.time - m_fFixTime);
+		bool bLands = !m_bHasLanded && fRatio >= 1.0f;
+		if (bLands)
+		{
+			m_bHasLanded = true;
+			SetFixPosX(m_fJumpEndX, m_fDeltaSpeedX);
+		}
+
+		float fX = m_bHasLanded ? m_fFixPosX + m_fDeltaSpeedX * (Time.time - m_fFixTime) : Mathf.Lerp(m_fJumpStartX, m_fJumpEndX, fRatio);
 		float fY = Mathf.Lerp(m_fJumpStartY, m_fJumpEndY, fRatio) + Mathf.Sin(fRatio * Mathf.PI) * JUMP_HEIGHT;
 
 		SetTransform(fX, fY, Mathf.Lerp(m_fBaseScale, 1.0f, fRatio));
@@ -205,6 +219,8 @@ public class ATT_Enemy : Enemy
 		{
 			engine.m_NetInterface.SendTransformChange(m_nId, fX, fY, GetScale());
 		}
+
+		return bLands;
 	}
 
 	public void DelayFall(float fDelay)
@@ -216,16 +232,20 @@ public class ATT_Enemy : Enemy
 	{
 		if (fDeltaSpeedX != m_fDeltaSpeedX)
 		{
-			SetFixPosX(GetX(), fDeltaSpeedX);
+			if (m_bHasLanded)
+				SetFixPosX(GetX(), fDeltaSpeedX);
+			else
+				m_fDeltaSpeedX = fDeltaSpeedX;
 		}
 	}
 
 	/// <summary>
-	/// Restarts the scrolling from where the enemy stands, for a change of speed.
+	/// Restarts the scrolling of a landed enemy from where it stands, for a change of speed.
 	/// </summary>
 	public void FixInitialPosX()
 	{
-		SetFixPosX(GetX(), m_fDeltaSpeedX);
+		if (m_bHasLanded)
+			SetFixPosX(GetX(), m_fDeltaSpeedX);
 	}
 
 	public void SetFixPosX(float fPosX, float fDeltaSpeedX)

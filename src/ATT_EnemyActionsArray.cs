@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Drives the train's enemies: their animations, the jump of an idle enemy that is ahead of the
-/// rider and in sight, the fall of the jumped ones down to the rider's path, and the rider's shots.
+/// Drives the train's enemies: their animations, the leap at the rider of an idle enemy that is
+/// ahead of him and in sight, the fall of the jumped ones, and the rider's shots.
 /// Who shows the enemies is up to the controller that derives from it.
 /// </summary>
 public class ATT_EnemyActionsArray
@@ -69,7 +69,7 @@ public class ATT_EnemyActionsArray
 				else if (fX < fScreenWidth - OUT_OF_SCREEN)
 				{
 					Action(ATT_EnemyActions.ENEMY_ACTION.EA_JUMP, i, true);
-					m_enemyArray[i].StartFall(m_fPlayerPosY, -m_fPlayerSpeed);
+					m_enemyArray[i].StartFall(m_fPlayerPosX, m_fPlayerPosY, -m_fPlayerSpeed);
 				}
 				else
 				{
@@ -100,12 +100,10 @@ public class ATT_EnemyActionsArray
 			ATT_Enemy enemy = m_enemyArray[i];
 			if (!bIsOnline && enemy.HasJumped() && enemy.IsVisible())
 			{
-				float fOldX = enemy.GetX();
 				enemy.SetDeltaSpeedX(-m_fPlayerSpeed);
-				enemy.UpdateFall();
 
-				// An enemy reaching the rider is an obstacle to jump over.
-				if (bCheckHits && !enemy.IsDead() && fOldX >= m_fPlayerPosX && enemy.GetX() < m_fPlayerPosX && m_onObstacleCbk != null)
+				// An enemy landing on the rider is an obstacle to jump over.
+				if (enemy.UpdateFall() && bCheckHits && !enemy.IsDead() && m_onObstacleCbk != null)
 				{
 					m_onObstacleCbk(ATT_Obstacle.OBSTACLE_TYPE.OT_COUNT);
 				}
