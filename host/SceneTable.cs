@@ -15,6 +15,8 @@ public static class SceneTable
 		UnityHost.RegisterScene("Title", BuildTitle);
 		UnityHost.RegisterScene("Settings", BuildSettings);
 		UnityHost.RegisterScene("Map", () => Camera());
+		UnityHost.RegisterScene("TrainAttack", BuildTrainAttack);
+		UnityHost.RegisterResource("ATT/", AttResource);
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -111,5 +113,101 @@ public static class SceneTable
 		UnityHost.MarkPrefab(item.gameObject);
 		mng.ScenarioitemPrefab = item;
 		mng.ScenarioPositionArray = new[] { new Vector2(-300f, 0f), new Vector2(0f, 0f), new Vector2(300f, 0f) };
+	}
+
+	// A prefab: an inactive object whose copies come alive.
+	static GameObject Prefab(string sName, float fX, float fY)
+	{
+		GameObject go = new GameObject(sName);
+		go.transform.localPosition = new Vector3(fX, fY, 0f);
+		UnityHost.MarkPrefab(go);
+		return go;
+	}
+
+	static PackedSprite PrefabSprite(string sName, float fX, float fY, params string[] anims)
+	{
+		PackedSprite ps = Prefab(sName, fX, fY).AddComponent<PackedSprite>();
+		ps.animations = Array.ConvertAll(anims, a => new UVAnimation { name = a });
+		return ps;
+	}
+
+	// A sprite whose animations are named clips of a child packed sprite: "Name:frames" plays once
+	// at 15 frames a second, "Name:frames:-1" loops, "Name:frames+frames" chains two clips.
+	static SuperSprite Clips(GameObject go, params string[] anims)
+	{
+		PackedSprite ps = Child<PackedSprite>(go.transform, go.name + "_clips");
+		SuperSprite ss = go.AddComponent<SuperSprite>();
+		foreach (string sAnim in anims)
+		{
+			string[] w = sAnim.Split(':');
+			int nLoops = w.Length > 2 ? int.Parse(w[2]) : 0;
+			string[] counts = w[1].Split('+');
+			SuperSpriteAnimElement[] elems = new SuperSpriteAnimElement[counts.Length];
+			for (int i = 0; i < counts.Length; i++)
+			{
+				string sClip = w[0] + (counts.Length > 1 ? i.ToString() : "");
+				Array.Resize(ref ps.animations, ps.animations.Length + 1);
+				ps.animations[ps.animations.Length - 1] = new UVAnimation { name = sClip, frameCount = int.Parse(counts[i]), framerate = 15f, loopCycles = nLoops };
+				elems[i] = new SuperSpriteAnimElement { sprite = ps, animName = sClip };
+			}
+			Array.Resize(ref ss.animations, ss.animations.Length + 1);
+			ss.animations[ss.animations.Length - 1] = new SuperSpriteAnim { name = w[0], loopCycles = nLoops, spriteAnims = elems };
+		}
+		return ss;
+	}
+
+	// The riders and the train's enemies that ATT_Engine loads by path.
+	static UnityEngine.Object AttResource(string sPath)
+	{
+		if (sPath.StartsWith("ATT/Rider"))
+		{
+			GameObject rider = Prefab(sPath.Substring(4), 0f, -230f);
+			Clips(rider, "Run:8:-1", "Shoot:6", "BendDown:4", "GetUp:4", "Jump:4+4", "HitRock:8", "HitTree:8", "HitFall:10", "Win:8", "Lose:8", "Reload:6");
+			return rider;
+		}
+		GameObject enemy = Prefab(sPath.Substring(4), 0f, 0f);
+		Clips(enemy, "Show:6", "Idle:8:-1", "Jump:8", "Hit:6");
+		return enemy;
+	}
+
+	static void BuildTrainAttack()
+	{
+		ATT_Engine att = Root<ATT_Engine>("TrainAttack");
+		att.m_MainCamera = UnityEngine.Camera.main;
+		att.m_PlayerPath = new[] { "ATT/Rider_North", "ATT/Rider_South" };
+		att.m_enemyPath = new[] { "ATT/Enemy_North", "ATT/Enemy_South" };
+		att.m_wagonTemplates = Array.ConvertAll(Enum.GetNames(typeof(ATT_Wagon.WAGON_TYPE)), n => PrefabSprite(n, 0f, -20f).gameObject);
+		att.m_wheelTemplates = new[] { PrefabSprite("LocoWheels", 0f, 0f).gameObject, PrefabSprite("Wheel", 0f, 0f).gameObject };
+		GameObject machinist = Prefab("Machinist", 0f, 0f);
+		Clips(machinist, "Idle:8:-1", "HandsUp:8:-1", "Laugh:8:-1");
+		att.m_machinistPrefab = machinist;
+		att.m_obstaclesTemplate = PrefabSprite("Obstacle", 0f, -260f).gameObject;
+		att.m_nObstacleCountToInstanciate = 2;
+		PackedSprite arrow = PrefabSprite("Arrow", 0f, 0f);
+		arrow.width = arrow.height = 60f;
+		att.m_arrowTemplate = arrow.gameObject;
+		att.m_nArrowCount = 8;
+		att.m_heartLifeTemplate = PrefabSprite("Heart", 0f, 0f, "Full", "Empty").gameObject;
+		att.m_bulletTemplate = PrefabSprite("Bullet", 470f, -370f, "Full", "Empty", "Left").gameObject;
+		GameObject counter = PrefabSprite("EnemyCount", 440f, 340f, "North", "South").gameObject;
+		Child<SpriteText>(counter.transform, "EnemyCountLabel");
+		att.m_enemyCountTemplate = counter;
+		// Background layers; the third is the ground, whose speed is the rider's.
+		float[] speeds = { 100f, 300f, 700f };
+		att.m_animateBkgArray = Array.ConvertAll(speeds, f => Child<AnimateBkg>(att, "Bkg" + f));
+		for (int i = 0; i < speeds.Length; i++)
+		{
+			att.m_animateBkgArray[i].m_v2OffsetBySecond = new Vector2(speeds[i], 0f);
+		}
+		// Online, Awake puts the interface on the root; offline it only needs to point at the engine.
+		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
+		att.m_NetInterface.m_Att = att;
+		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
+		menu.MenuButtonPrefab = Child<UIActionBtn>(menu, "MenuButton");
+		Child<SpriteText>(menu.MenuButtonPrefab, "MenuButtonText").gameObject.AddComponent<TranslationScript>();
+		UnityHost.MarkPrefab(menu.gameObject);
+		att.MenuPopupPrefab = menu;
+		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");
+		att.m_bendDownBtn = Child<UIButton>(att, "BendDownBtn");
 	}
 }

@@ -47,7 +47,7 @@ public class ATT_Config : MonoBehaviour
 	public int m_nWheelWagonCount = 8;
 
 	// The good part of the jump, as a fraction of the two jump clips.
-	public float StartJumpRatio = 0.2f;
+	public float StartJumpRatio = 0.1f;
 	public float EndJumpRatio = 0.8f;
 
 	public float m_fWarningDownCoeff = -0.25f;

@@ -117,8 +117,8 @@ public class ATT_EnemyActionsArray
 	}
 
 	/// <summary>
-	/// Screen place of the enemy that can be shot and is nearest to the rider, ahead of him or
-	/// just passed; zero when there is none.
+	/// Screen place of the enemy that can be shot and is nearest ahead of the rider; zero when
+	/// there is none.
 	/// </summary>
 	public Vector2 GetNearEnemyPos()
 	{
@@ -129,8 +129,8 @@ public class ATT_EnemyActionsArray
 		{
 			if (m_actionArray[i].IsTarget())
 			{
-				float fDist = Mathf.Abs(m_enemyArray[i].GetX() - m_fPlayerPosX);
-				if (fDist < fBestDist)
+				float fDist = m_enemyArray[i].GetX() - m_fPlayerPosX;
+				if (fDist >= 0 && fDist < fBestDist)
 				{
 					fBestDist = fDist;
 					v2Pos = new Vector2(m_enemyArray[i].GetX(), m_enemyArray[i].GetY());

@@ -1,12 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// The computer rider: jumps rocks and cracks and bends under trees once they come within its jump
-/// range, and shoots the nearest enemy within its shoot range, at its shoot delay plus a random
-/// part.
+/// The computer rider: jumps rocks, cracks and landing enemies and bends under trees once they come
+/// within its jump range, and shoots the nearest enemy within its shoot range, at its shoot delay
+/// plus a random part.
 /// </summary>
 public class ATT_PlayerAIController : ATT_PlayerActions
 {
+	private const float LANDING_HEIGHT = 100.0f;
+
 	private float m_fObstaclePosX = -1.0f;
 	private ATT_Obstacle.OBSTACLE_TYPE m_obstacleType = ATT_Obstacle.OBSTACLE_TYPE.OT_ROCK_0;
 	private Vector2 m_v2EnemyPos = Vector2.zero;
@@ -39,11 +41,22 @@ public class ATT_PlayerAIController : ATT_PlayerActions
 		ATT_Params p = engine.Params;
 
 		// The last obstacle seen stays known after it has gone by, so only one still ahead counts.
-		float fDist = m_fObstaclePosX - m_player.GetCollisionX();
-		if (fDist > 0 && fDist < p.m_fAiJumpRange && !IsJumping())
+		float fCollisionX = m_player.GetCollisionX();
+		float fDist = m_fObstaclePosX - fCollisionX;
+		bool bObstacleNear = fDist > 0 && fDist < p.m_fAiJumpRange;
+		bool bIsTree = m_obstacleType >= ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_0 && m_obstacleType <= ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_2;
+
+		// An enemy come down almost to the rider's height is about to land on his path.
+		float fEnemyDist = m_v2EnemyPos.x - fCollisionX;
+		bool bEnemyLanding = m_v2EnemyPos != Vector2.zero && m_v2EnemyPos.y < m_player.GetY() + LANDING_HEIGHT && fEnemyDist >= 0 && fEnemyDist < p.m_fAiJumpRange;
+
+		if (!IsJumping() && ((bObstacleNear && !bIsTree) || bEnemyLanding))
 		{
-			bool bIsTree = m_obstacleType >= ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_0 && m_obstacleType <= ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_2;
-			Action(bIsTree ? PLAYER_ACTION.PA_BEND_DOWN : PLAYER_ACTION.PA_JUMP);
+			Action(PLAYER_ACTION.PA_JUMP);
+		}
+		else if (bObstacleNear && bIsTree)
+		{
+			Action(PLAYER_ACTION.PA_BEND_DOWN);
 		}
 		else if (IsBendingDown())
 		{
