@@ -199,7 +199,9 @@ public static class SceneTable
 		{
 			att.m_animateBkgArray[i].m_v2OffsetBySecond = new Vector2(speeds[i], 0f);
 		}
-		// Online, Awake puts the interface on the root; offline it only needs to point at the engine.
+		// Online, Awake puts the interface on the root, whose view carries its calls; offline the
+		// field only needs to point at the engine.
+		att.gameObject.AddComponent<NetworkView>();
 		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
 		att.m_NetInterface.m_Att = att;
 		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();

@@ -215,7 +215,7 @@ public class ATT_EnemyActionsArray
 		return -1;
 	}
 
-	public virtual void OnPause()
+	public void OnPause()
 	{
 		for (int i = 0; i < m_actionArray.Length; ++i)
 		{
@@ -223,7 +223,7 @@ public class ATT_EnemyActionsArray
 		}
 	}
 
-	public virtual void OnResume()
+	public void OnResume()
 	{
 		for (int i = 0; i < m_actionArray.Length; ++i)
 		{
