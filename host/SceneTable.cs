@@ -340,8 +340,11 @@ public static class SceneTable
 		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
 		att.m_NetInterface.m_Att = att;
 		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		menu.MenuButtonPrefab = Child<UIActionBtn>(menu, "MenuButton");
-		Child<SpriteText>(menu.MenuButtonPrefab, "MenuButtonText").gameObject.AddComponent<TranslationScript>();
+		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
+		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
+		menuButton.gameObject.AddComponent<TranslationScript>();
+		UnityHost.MarkPrefab(menuButton.gameObject);
+		menu.MenuButtonPrefab = menuButton;
 		UnityHost.MarkPrefab(menu.gameObject);
 		att.MenuPopupPrefab = menu;
 		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");

@@ -42,7 +42,7 @@ public class TrainAttackTests
 
 	static void PressMenu(string sTextId)
 	{
-		TestGame.Find<TranslationScript>(t => t.m_sTextID == sTextId && t.gameObject.active).transform.parent.GetComponent<UIButton>().HostPress();
+		TestGame.Find<TranslationScript>(t => t.m_sTextID == sTextId && t.gameObject.active).GetComponent<UIButton>().HostPress();
 		UnityHost.Frame();
 	}
 
