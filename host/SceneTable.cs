@@ -16,6 +16,8 @@ public static class SceneTable
 		UnityHost.RegisterScene("Settings", BuildSettings);
 		UnityHost.RegisterScene("Map", BuildMap);
 		UnityHost.RegisterScene("MapEditor", BuildMapEditor);
+		UnityHost.RegisterScene("Credits", () => Root<CreditsScript>("Credits"));
+		UnityHost.RegisterScene("FacebookCamera", BuildFacebookCamera);
 		UnityHost.RegisterResource("MapBoard", BuildMapBoard);
 		UnityHost.RegisterResource("Country/", sPath => new Texture2D(180, 180));
 		UnityHost.RegisterResource("EventSprites/", sPath => Prefab<PackedSprite>(sPath).gameObject);
@@ -401,5 +403,13 @@ public static class SceneTable
 		att.MenuPopupPrefab = menu;
 		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");
 		att.m_bendDownBtn = Child<UIButton>(att, "BendDownBtn");
+	}
+
+	// The web version's screen: a camera rendering the game into the texture of "RenderPlane".
+	static void BuildFacebookCamera()
+	{
+		new GameObject("FacebookCamera").AddComponent<Camera>().gameObject.AddComponent<FacebookScreen>();
+		new GameObject("RenderPlane").AddComponent<Sprite>();
+		new GameObject("Wall");
 	}
 }

@@ -11,6 +11,7 @@ namespace UnityEngine
 		readonly byte[] m_Bytes;
 		internal TextAsset(string name, byte[] bytes) { this.name = name; m_Bytes = bytes; }
 		public string text { get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); } }
+		public override string ToString() { return text; }
 	}
 
 	public static class Resources
