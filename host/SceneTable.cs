@@ -14,9 +14,17 @@ public static class SceneTable
 		UnityHost.RegisterScene("Loading", () => Root<Loading>("Loading"));
 		UnityHost.RegisterScene("Title", BuildTitle);
 		UnityHost.RegisterScene("Settings", BuildSettings);
-		UnityHost.RegisterScene("Map", () => Camera());
+		UnityHost.RegisterScene("Map", BuildMap);
+		UnityHost.RegisterScene("MapEditor", BuildMapEditor);
+		UnityHost.RegisterScene("Credits", () => Root<CreditsScript>("Credits"));
+		UnityHost.RegisterScene("FacebookCamera", BuildFacebookCamera);
+		UnityHost.RegisterResource("MapBoard", BuildMapBoard);
+		UnityHost.RegisterResource("Country/", sPath => new Texture2D(180, 180));
+		UnityHost.RegisterResource("EventSprites/", sPath => Prefab<PackedSprite>(sPath).gameObject);
 		UnityHost.RegisterScene("Battle", BuildBattle);
 		UnityHost.RegisterResource("Textures/", sPath => new Texture2D(64, 64) { name = sPath });
+		UnityHost.RegisterScene("TrainAttack", BuildTrainAttack);
+		UnityHost.RegisterResource("ATT/", AttResource);
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -113,6 +121,54 @@ public static class SceneTable
 		UnityHost.MarkPrefab(item.gameObject);
 		mng.ScenarioitemPrefab = item;
 		mng.ScenarioPositionArray = new[] { new Vector2(-300f, 0f), new Vector2(0f, 0f), new Vector2(300f, 0f) };
+	}
+
+	// An inactive object the code instantiates.
+	static T Prefab<T>(string sName) where T : Component
+	{
+		T c = new GameObject(sName).AddComponent<T>();
+		UnityHost.MarkPrefab(c.gameObject);
+		return c;
+	}
+
+	// The campaign board prefab: regions and army sprites go under BackGroundMap.
+	static UnityEngine.Object BuildMapBoard(string sPath)
+	{
+		MapBoard board = Prefab<MapBoard>(sPath);
+		board.BackGroundMap = new GameObject("BackGroundMap");
+		board.BackGroundMap.transform.parent = board.transform;
+		board.FlagPrefab = Prefab<PackedSprite>("FlagPrefab");
+		return board.gameObject;
+	}
+
+	static void BuildMap()
+	{
+		MapSpec map = Root<MapSpec>("Map");
+		map.m_NetInterface = Child<NetworkMapInterface>(map, "m_NetInterface");
+		map.m_NetInterface.m_mapSpec = map;
+		map.m_MenuPopup = Child<MenuPopup>(map, "m_MenuPopup");
+		UIActionBtn menuBtn = map.m_MenuPopup.MenuButtonPrefab = Prefab<UIActionBtn>("MenuButtonPrefab");
+		Child<SpriteText>(menuBtn, "Label").gameObject.AddComponent<TranslationScript>();
+		ArmyGoldPopup gold = map.m_GoldPopup = Child<ArmyGoldPopup>(map, "m_GoldPopup");
+		gold.m_ArmyInfoArray = new GoldArmyInfo[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GoldArmyInfo info = gold.m_ArmyInfoArray[i] = new GoldArmyInfo();
+			info.GoldLabel = Child<SpriteText>(gold, "Gold" + (ARMY_SIDE)i);
+			info.PsBonusArray = new PackedSprite[3];
+			for (int j = 0; j < 3; j++)
+			{
+				info.PsBonusArray[j] = Child<PackedSprite>(info.GoldLabel, "Bonus" + j);
+			}
+		}
+	}
+
+	static void BuildMapEditor()
+	{
+		MapEditor editor = Root<MapEditor>("MapEditor");
+		editor.sMapName = "MapBoard";
+		editor.sSpecFile = "Maps/Map01";
+		editor.sMapSaveName = "Map01_saved.xml";
 	}
 
 	// A sprite of the battle's assets: a prefab of size w x h whose animations last 1 s each.
@@ -246,5 +302,114 @@ public static class SceneTable
 		battle.BattleListenerPrefab = new GameObject("BattleListenerPrefab").AddComponent<BattleClientListener>();
 		battle.BattleListenerPrefab.gameObject.AddComponent<NetworkView>();
 		UnityHost.MarkPrefab(battle.BattleListenerPrefab.gameObject);
+	}
+
+	// A prefab: an inactive object whose copies come alive.
+	static GameObject Prefab(string sName, float fX, float fY)
+	{
+		GameObject go = new GameObject(sName);
+		go.transform.localPosition = new Vector3(fX, fY, 0f);
+		UnityHost.MarkPrefab(go);
+		return go;
+	}
+
+	static PackedSprite PrefabSprite(string sName, float fX, float fY, params string[] anims)
+	{
+		PackedSprite ps = Prefab(sName, fX, fY).AddComponent<PackedSprite>();
+		ps.animations = Array.ConvertAll(anims, a => new UVAnimation { name = a });
+		return ps;
+	}
+
+	// A sprite whose animations are named clips of a child packed sprite: "Name:frames" plays once
+	// at 15 frames a second, "Name:frames:-1" loops, "Name:frames+frames" chains two clips.
+	static SuperSprite Clips(GameObject go, params string[] anims)
+	{
+		PackedSprite ps = Child<PackedSprite>(go.transform, go.name + "_clips");
+		SuperSprite ss = go.AddComponent<SuperSprite>();
+		foreach (string sAnim in anims)
+		{
+			string[] w = sAnim.Split(':');
+			int nLoops = w.Length > 2 ? int.Parse(w[2]) : 0;
+			string[] counts = w[1].Split('+');
+			SuperSpriteAnimElement[] elems = new SuperSpriteAnimElement[counts.Length];
+			for (int i = 0; i < counts.Length; i++)
+			{
+				string sClip = w[0] + (counts.Length > 1 ? i.ToString() : "");
+				Array.Resize(ref ps.animations, ps.animations.Length + 1);
+				ps.animations[ps.animations.Length - 1] = new UVAnimation { name = sClip, frameCount = int.Parse(counts[i]), framerate = 15f, loopCycles = nLoops };
+				elems[i] = new SuperSpriteAnimElement { sprite = ps, animName = sClip };
+			}
+			Array.Resize(ref ss.animations, ss.animations.Length + 1);
+			ss.animations[ss.animations.Length - 1] = new SuperSpriteAnim { name = w[0], loopCycles = nLoops, spriteAnims = elems };
+		}
+		return ss;
+	}
+
+	// The riders and the train's enemies that ATT_Engine loads by path.
+	static UnityEngine.Object AttResource(string sPath)
+	{
+		if (sPath.StartsWith("ATT/Rider"))
+		{
+			GameObject rider = Prefab(sPath.Substring(4), 0f, -230f);
+			Clips(rider, "Run:8:-1", "Shoot:6", "BendDown:4", "GetUp:4", "Jump:4+4", "HitRock:8", "HitTree:8", "HitFall:10", "Win:8", "Lose:8", "Reload:6");
+			return rider;
+		}
+		GameObject enemy = Prefab(sPath.Substring(4), 0f, 0f);
+		Clips(enemy, "Show:6", "Idle:8:-1", "Jump:8", "Hit:6");
+		return enemy;
+	}
+
+	static void BuildTrainAttack()
+	{
+		ATT_Engine att = Root<ATT_Engine>("TrainAttack");
+		att.m_MainCamera = UnityEngine.Camera.main;
+		att.m_PlayerPath = new[] { "ATT/Rider_North", "ATT/Rider_South" };
+		att.m_enemyPath = new[] { "ATT/Enemy_North", "ATT/Enemy_South" };
+		att.m_wagonTemplates = Array.ConvertAll(Enum.GetNames(typeof(ATT_Wagon.WAGON_TYPE)), n => PrefabSprite(n, 0f, -20f).gameObject);
+		att.m_wheelTemplates = new[] { PrefabSprite("LocoWheels", 0f, 0f).gameObject, PrefabSprite("Wheel", 0f, 0f).gameObject };
+		GameObject machinist = Prefab("Machinist", 0f, 0f);
+		Clips(machinist, "Idle:8:-1", "HandsUp:8:-1", "Laugh:8:-1");
+		att.m_machinistPrefab = machinist;
+		att.m_obstaclesTemplate = PrefabSprite("Obstacle", 0f, -260f).gameObject;
+		att.m_nObstacleCountToInstanciate = 2;
+		PackedSprite arrow = PrefabSprite("Arrow", 0f, 0f);
+		arrow.width = arrow.height = 60f;
+		att.m_arrowTemplate = arrow.gameObject;
+		att.m_nArrowCount = 8;
+		att.m_heartLifeTemplate = PrefabSprite("Heart", 0f, 0f, "Full", "Empty").gameObject;
+		att.m_bulletTemplate = PrefabSprite("Bullet", 470f, -370f, "Full", "Empty", "Left").gameObject;
+		GameObject counter = PrefabSprite("EnemyCount", 440f, 340f, "North", "South").gameObject;
+		Child<SpriteText>(counter.transform, "EnemyCountLabel");
+		att.m_enemyCountTemplate = counter;
+		// Background layers; the third is the ground, whose speed is the rider's.
+		float[] speeds = { 100f, 300f, 700f };
+		att.m_animateBkgArray = Array.ConvertAll(speeds, f => Child<AnimateBkg>(att, "Bkg" + f));
+		for (int i = 0; i < speeds.Length; i++)
+		{
+			att.m_animateBkgArray[i].m_v2OffsetBySecond = new Vector2(speeds[i], 0f);
+		}
+		// Online, Awake puts the interface on the root, whose view carries its calls; offline the
+		// field only needs to point at the engine.
+		att.gameObject.AddComponent<NetworkView>();
+		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
+		att.m_NetInterface.m_Att = att;
+		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
+		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
+		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
+		menuButton.gameObject.AddComponent<TranslationScript>();
+		UnityHost.MarkPrefab(menuButton.gameObject);
+		menu.MenuButtonPrefab = menuButton;
+		UnityHost.MarkPrefab(menu.gameObject);
+		att.MenuPopupPrefab = menu;
+		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");
+		att.m_bendDownBtn = Child<UIButton>(att, "BendDownBtn");
+	}
+
+	// The web version's screen: a camera rendering the game into the texture of "RenderPlane".
+	static void BuildFacebookCamera()
+	{
+		new GameObject("FacebookCamera").AddComponent<Camera>().gameObject.AddComponent<FacebookScreen>();
+		new GameObject("RenderPlane").AddComponent<Sprite>();
+		new GameObject("Wall");
 	}
 }

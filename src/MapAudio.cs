@@ -4,5 +4,8 @@ public enum MapAudio
 	Aud_Btn,
 	MapAud_RenfortAme,
 	MapAud_RenfortFr,
+	MapAud_Attack,
+	MapAud_Gold,
+	MapAud_Train,
 	Aud_Count,
 }
