@@ -146,6 +146,12 @@ public static class SceneTable
 		MapSpec map = Root<MapSpec>("Map");
 		map.m_NetInterface = Child<NetworkMapInterface>(map, "m_NetInterface");
 		map.m_NetInterface.m_mapSpec = map;
+		map.ArmyPrefab = Prefab<PackedSprite>("ArmyPrefab");
+		map.ArmyPrefab.gameObject.AddComponent<NetworkView>();
+		map.ClientListenerPrefab = Prefab<MapClientListener>("MapClientListenerPrefab");
+		map.ClientListenerPrefab.gameObject.AddComponent<NetworkView>();
+		map.m_TransitionPopup = Child<TransitionPopup>(map, "m_TransitionPopup");
+		map.m_TransitionPopup.gameObject.AddComponent<NetworkView>();
 		map.m_MenuPopup = Child<MenuPopup>(map, "m_MenuPopup");
 		UIActionBtn menuBtn = map.m_MenuPopup.MenuButtonPrefab = Prefab<UIActionBtn>("MenuButtonPrefab");
 		Child<SpriteText>(menuBtn, "Label").gameObject.AddComponent<TranslationScript>();

@@ -197,18 +197,24 @@ public class GameSingleton : MonoBehaviour
 	public void StartOnlineGame(int nProfile, bool bNewGame)
 	{
 		saveData.m_OptionsInfo.nSelectedProfile = nProfile;
-		MapInfo Info = GetMapInfo();
 		if (bNewGame)
 		{
-			Info.SouthCtrl = ControllerMode.Ctrl_Online;
+			GetMapInfo().SouthCtrl = ControllerMode.Ctrl_Online;
 		}
+		SetOnlineGame(false);
+		m_UDPServer.Host();
+	}
+
+	// The online match of the selected slot: the host plays the side that is not Ctrl_Online.
+	public void SetOnlineGame(bool bClientGame)
+	{
+		MapInfo Info = GetMapInfo();
 		GameContext.NetInfo Net = gameContext.m_NetInfo;
 		Net.m_ServerSide = (Info.NorthCtrl == ControllerMode.Ctrl_Online) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 		Net.m_DifficultyArray[0] = Info.GetDifficulty(Net.m_ServerSide);
 		Net.m_DifficultyArray[1] = Info.GetDifficulty((Net.m_ServerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North);
 		m_bIsOnlineGame = true;
-		m_bClientGame = false;
-		m_UDPServer.Host();
+		m_bClientGame = bClientGame;
 	}
 
 	public MapInfo GetMapInfo()

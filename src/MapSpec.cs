@@ -48,6 +48,7 @@ public class MapSpec : MonoBehaviour
 	public static Color			COLORHL					= new Color( 1.0f, 1.0f, 0.0f, 0.8f );
 
 	public PackedSprite			ArmyPrefab;
+	public MapClientListener	ClientListenerPrefab;
 	public MapTreasureMng		TreasureMng;
 	public ScenePlayer			m_ScenePlayer;
 	public NetworkMapInterface	m_NetInterface;
@@ -337,14 +338,30 @@ public class MapSpec : MonoBehaviour
 		}
 	}
 
+	// The client is ready: its taps go to the host through its listener.
 	public void SetNetInitialized()
 	{
 		m_bNetInitialized		= true;
+		MapClientListener Lst	= Network.Instantiate( ClientListenerPrefab, Vector3.zero, Quaternion.identity, 0 ) as MapClientListener;
+		Lst.m_MapSpec			= this;
+		Lst.m_bClient			= true;
+		m_NetInterface.SetMapClientListener( Lst );
 	}
 
 	public void SetClientListener( MapClientListener Lst )
 	{
 		m_ClientListener		= Lst;
+		Lst.m_MapSpec			= this;
+	}
+
+	// On the host, the online client's tap: its side plays it in its turn.
+	public void OnClientMapClick( Vector2 vMapPos )
+	{
+		ARMY_SIDE As			= GetTurnSide();
+		if( m_State == MapState.MS_Play && !m_bIsPaused && IsControllerClient( (int)As ) )
+		{
+			( (MapControllerPlayer)m_ControllerArray[ (int)As ] ).OnMapClick( vMapPos );
+		}
 	}
 
 	//------------------------------------------------------------------
@@ -881,12 +898,19 @@ public class MapSpec : MonoBehaviour
 			// An attack stops halfway, at the border.
 			m_MoveInfo.InitMove( vStart, bEnemy ? ( vStart + vEnd ) * 0.5f : vEnd, Time.time, MOVE_TIME, nMapId );
 		}
-		// The free version makes a human side wait longer at each move.
-		m_MoveInfo.bIsFreemium	= GameSingleton.IsFreemiumVersion() && !IsControllerIA( (int)As );
+		// The free version makes a human side wait longer at each move. The online client's side
+		// waits on the client's version; its countdown is shown there, the host waits its time.
+		bool bClient			= IsControllerClient( (int)As );
+		m_MoveInfo.bIsFreemium	= ( bClient ? gs.gameContext.m_NetInfo.m_bClientFreemium : GameSingleton.IsFreemiumVersion() ) && !IsControllerIA( (int)As );
 		if( m_MoveInfo.bIsFreemium )
 		{
 			m_MoveInfo.Pause();
-			gs.m_FreeManager.ShowTempoPopup( "str_free_wait_move", gs.m_FreeManager.GetAddTime( (int)As ), new FreePopupTempo.DelegateOnEndTimer( OnFreeWaitEnd ), As, FreePopupTempo.PopupAlign.Center );
+			float fWait			= gs.m_FreeManager.GetAddTime( (int)As );
+			gs.m_FreeManager.ShowTempoPopup( "str_free_wait_move", fWait, new FreePopupTempo.DelegateOnEndTimer( OnFreeWaitEnd ), As, FreePopupTempo.PopupAlign.Center );
+			if( bClient )
+			{
+				Invoke( "OnFreeWaitEnd", fWait );
+			}
 		}
 
 		PackedSprite ps			= m_ArmySpriteList[ nArmyId ];

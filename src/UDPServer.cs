@@ -7,15 +7,16 @@ using UnityEngine;
 /// <summary>
 /// Online games: the host opens its game on the game port and answers, on the same port over UDP,
 /// the players looking for a game with the game's info; a joining player asks the game address,
-/// lists the answers and connects to one. Address and port: GAME_NET_ADDRESS and GAME_NET_PORT,
-/// else the game settings.
+/// lists the answers and connects to one, which its selected slot then mirrors. Address and port:
+/// GAME_NET_ADDRESS and GAME_NET_PORT, else the game settings.
 /// </summary>
 public class UDPServer : MonoBehaviour
 {
 	const string QUERY = "GAME?";
 	const float QUERY_DELAY = 1.0f;
 
-	// A game that answered: where from, and "MapInfo.GetEncodedString;host side;host difficulty;joiner difficulty".
+	// A game that answered: where from, and "MapInfo.GetEncodedString;North and South controllers;
+	// North and South difficulties;board prefab;board file;event file".
 	public class GameFound
 	{
 		public IPEndPoint m_EndPoint;
@@ -24,6 +25,7 @@ public class UDPServer : MonoBehaviour
 
 	public List<GameFound> m_GameList = new List<GameFound>();
 	private UdpClient m_Udp;
+	// The game joined.
 	private string m_sInfo;
 	private float m_fNextQuery;
 
@@ -34,9 +36,6 @@ public class UDPServer : MonoBehaviour
 
 	public void Host()
 	{
-		GameSingleton Gs = GameSingleton.Instance;
-		GameContext.NetInfo Net = Gs.gameContext.m_NetInfo;
-		m_sInfo = Gs.GetMapInfo().GetEncodedString() + ";" + (int)Net.m_ServerSide + ";" + (int)Net.GetDifficulty(0) + ";" + (int)Net.GetDifficulty(1);
 		CloseUdp();
 		if (Network.InitializeServer(1, GetPort(), false) == NetworkConnectionError.NoError)
 		{
@@ -53,15 +52,10 @@ public class UDPServer : MonoBehaviour
 		m_fNextQuery = Time.time;
 	}
 
-	// Joins a game of the list with the host's side and difficulties.
 	public void Connect(int nGame)
 	{
 		GameFound Game = m_GameList[nGame];
-		string[] sInfoArray = Game.m_sInfo.Split(';');
-		GameContext.NetInfo Net = GameSingleton.Instance.gameContext.m_NetInfo;
-		Net.m_ServerSide = (ARMY_SIDE)int.Parse(sInfoArray[3]);
-		Net.m_DifficultyArray[0] = (GameDifficulty)int.Parse(sInfoArray[4]);
-		Net.m_DifficultyArray[1] = (GameDifficulty)int.Parse(sInfoArray[5]);
+		m_sInfo = Game.m_sInfo;
 		CloseUdp();
 		Network.Connect(Game.m_EndPoint.Address.ToString(), Game.m_EndPoint.Port);
 	}
@@ -93,7 +87,8 @@ public class UDPServer : MonoBehaviour
 			}
 			if (IsServer() && sMsg == QUERY)
 			{
-				byte[] Answer = Encoding.UTF8.GetBytes(m_sInfo);
+				MapInfo Info = GameSingleton.Instance.GetMapInfo();
+				byte[] Answer = Encoding.UTF8.GetBytes(string.Join(";", Info.GetEncodedString(), (int)Info.NorthCtrl, (int)Info.SouthCtrl, (int)Info.NorthDifficulty, (int)Info.SouthDifficulty, Info.sMapPrefab, Info.sMapFile, Info.sEventFile));
 				m_Udp.Send(Answer, Answer.Length, From);
 			}
 			else if (!IsServer() && m_GameList.FindIndex(g => g.m_EndPoint.Equals(From)) < 0)
@@ -121,11 +116,21 @@ public class UDPServer : MonoBehaviour
 		CloseUdp();
 	}
 
+	// The joiner's slot takes the host's sides, difficulties and board.
 	void OnConnectedToServer()
 	{
 		GameSingleton Gs = GameSingleton.Instance;
-		Gs.m_bIsOnlineGame = true;
-		Gs.m_bClientGame = true;
+		MapInfo Info = Gs.GetMapInfo();
+		string[] sInfoArray = m_sInfo.Split(';');
+		Info.SetMultiMode(MultiMode.Online);
+		Info.NorthCtrl = (ControllerMode)int.Parse(sInfoArray[3]);
+		Info.SouthCtrl = (ControllerMode)int.Parse(sInfoArray[4]);
+		Info.NorthDifficulty = (GameDifficulty)int.Parse(sInfoArray[5]);
+		Info.SouthDifficulty = (GameDifficulty)int.Parse(sInfoArray[6]);
+		Info.sMapPrefab = sInfoArray[7];
+		Info.sMapFile = sInfoArray[8];
+		Info.sEventFile = sInfoArray[9];
+		Gs.SetOnlineGame(true);
 	}
 
 	// The joiner tells the host in each new scene whether it runs the free version.
