@@ -238,6 +238,11 @@ public class ATT_Engine : Engine
 
     public void InitAtt()
     {
+        // Online the client may say more than once that it is ready: the host sets up once.
+        if (m_bNetInitialized)
+        {
+            return;
+        }
         m_bNetInitialized = true;
 
         string sWagons = InitWagons();
