@@ -52,8 +52,9 @@ public class CAP_Enemy : Enemy
         if(m_place != null)
         {
             // Frees this enemy's slot in the old place so the count stays equal to the enemies
-            // standing there.
+            // standing there; those behind it move up one rank.
             m_place.m_nEnemyCount--;
+            CAP_Engine.Instance.ReRankHidingPlace(m_nNumHidingPlace, m_nRankInPlace);
         }
 
         m_place					= place;

@@ -117,8 +117,8 @@ public class CAP_EnemyActions : EnemyActions
                 }
                 case ENEMY_ACTION.EA_SPAWN:
                 {
-                    // The spawn wait is m_nEnemyAtSameTime read as seconds.
-                    if(Time.time > m_fActionStartTime + CAP_Engine.Instance.Params.m_nEnemyAtSameTime)
+                    // A front enemy waits its spawn time before it idles.
+                    if(Time.time > m_fActionStartTime + CAP_Engine.Instance.Params.m_fEnemyTimeToSpawn)
                     {
                         Action(ENEMY_ACTION.EA_IDLE);
                     }
