@@ -1,0 +1,30 @@
+// What the tests need of the host: a data folder of their own and the host's scene table.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class TestGame
+{
+	// A fresh engine whose save and PlayerPrefs live in a new temporary folder.
+	public static void Start()
+	{
+		string sDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(sDir);
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", sDir);
+		UnityHost.Reset();
+		SceneTable.Register();
+	}
+
+	public static MNU_Title Title { get { return Find<MNU_Title>(t => true); } }
+
+	public static T Find<T>(Func<T, bool> match) where T : UnityEngine.Object
+	{
+		foreach (T each in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+			if (match(each))
+				return each;
+		return null;
+	}
+}
