@@ -15,6 +15,8 @@ public static class SceneTable
 		UnityHost.RegisterScene("Title", BuildTitle);
 		UnityHost.RegisterScene("Settings", BuildSettings);
 		UnityHost.RegisterScene("Map", () => Camera());
+		UnityHost.RegisterScene("FortAttack", BuildFortAttack);
+		UnityHost.RegisterResource("CAP/", FortSprite);
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -111,5 +113,55 @@ public static class SceneTable
 		UnityHost.MarkPrefab(item.gameObject);
 		mng.ScenarioitemPrefab = item;
 		mng.ScenarioPositionArray = new[] { new Vector2(-300f, 0f), new Vector2(0f, 0f), new Vector2(300f, 0f) };
+	}
+
+	// The fort: seven hiding places across its wall, higher ones further back.
+	static void BuildFortAttack()
+	{
+		CAP_Engine cap = Root<CAP_Engine>("FortAttack");
+		cap.m_MainCamera = UnityEngine.Camera.main;
+		cap.m_PlayerPath = new[] { "CAP/PlayerNorth", "CAP/PlayerSouth" };
+		cap.m_enemyPath = new[] { "CAP/EnemyNorth0", "CAP/EnemyNorth1", "CAP/EnemySouth0", "CAP/EnemySouth1" };
+		cap.m_hidingPlaceArray = new CAP_HidingPlace[7];
+		for (int i = 0; i < 7; ++i)
+		{
+			CAP_HidingPlace place = cap.m_hidingPlaceArray[i] = Child<CAP_HidingPlace>(cap, "HidingPlace" + i);
+			place.transform.localPosition = new Vector3(-360f + i * 120f, (i % 2 == 0) ? -120f : 40f, 0f);
+		}
+		cap.m_hideBtn = Child<UIButton>(cap, "m_hideBtn");
+		cap.m_PauseBtn = Button<UIActionBtn>(cap, cap, "m_PauseBtn", "OnPause");
+		cap.m_shootSprites = Child<PackedSprite>(cap, "m_shootSprites");
+		cap.m_heartLifeTemplate = SpriteTemplate("m_heartLifeTemplate");
+		cap.m_bulletTemplate = SpriteTemplate("m_bulletTemplate");
+		cap.m_enemyCountTemplate = SpriteTemplate("m_enemyCountTemplate");
+		Child<SpriteText>(cap.m_enemyCountTemplate.transform, "EnemyCount");
+		// The engine object carries its network interface (offline it sends nothing).
+		if (cap.m_NetInterface == null)
+		{
+			cap.m_NetInterface = cap.gameObject.AddComponent<NetworkCapInterface>();
+			cap.m_NetInterface.m_Cap = cap;
+		}
+	}
+
+	// A HUD sprite the engine instantiates.
+	static GameObject SpriteTemplate(string sName)
+	{
+		GameObject go = new GameObject(sName);
+		go.AddComponent<PackedSprite>();
+		UnityHost.MarkPrefab(go);
+		return go;
+	}
+
+	// A soldier of the fort attack (resource "CAP/..."): its animations; an enemy has its warning.
+	static UnityEngine.Object FortSprite(string sPath)
+	{
+		GameObject go = new GameObject(sPath.Substring(4));
+		go.AddComponent<SuperSprite>();
+		if (sPath.StartsWith("CAP/Enemy"))
+		{
+			Child<PackedSprite>(go.transform, "CAP_Warning");
+		}
+		UnityHost.MarkPrefab(go);
+		return go;
 	}
 }

@@ -420,13 +420,13 @@ public class CAP_Engine : Engine
 		m_enemyActions.ComputeActiveEnemies();
 	}
 
-	// A place has emptied: the last enemy of the longest queue moves to a free place of the fort.
+	// A place has emptied: the next in line of the longest queue moves to a free place of the fort.
 	private void RefillHidingPlace()
 	{
 		CAP_Enemy waiting = null;
 		for (int i = 0; i < m_enemyArray.Length; ++i)
 		{
-			if (m_enemyArray[i].m_nRankInPlace > 0 && (waiting == null || m_enemyArray[i].m_nRankInPlace > waiting.m_nRankInPlace))
+			if (m_enemyArray[i].m_nRankInPlace == 1 && (waiting == null || GetHidingPlace(m_enemyArray[i].GetNumHidingPlace()).m_nEnemyCount > GetHidingPlace(waiting.GetNumHidingPlace()).m_nEnemyCount))
 			{
 				waiting = m_enemyArray[i];
 			}
