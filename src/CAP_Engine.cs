@@ -55,7 +55,7 @@ public class CAP_Engine : Engine
 	#endregion
 
 	public static new CAP_Engine Instance { get { return s_instance as CAP_Engine; } }
-	public new CAP_Params Params { get { return m_params as CAP_Params; } }
+	public CAP_Params Params { get { return m_params as CAP_Params; } }
 
 	#region Start
 
