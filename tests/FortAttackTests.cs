@@ -77,7 +77,7 @@ public class FortAttackTests
 	static int Hearts()
 	{
 		return Resources.FindObjectsOfTypeAll(typeof(PackedSprite)).Cast<PackedSprite>()
-			.Count(s => s.name.StartsWith("m_heartLifeTemplate(Clone)") && s.GetCurAnim() != null && s.GetCurAnim().name == "Full");
+			.Count(s => s.name.StartsWith("Heart(Clone)") && s.GetCurAnim() != null && s.GetCurAnim().name == "Full");
 	}
 
 	// A round: the attacker shoots down every defender; the win is recorded for the North in the
@@ -92,7 +92,7 @@ public class FortAttackTests
 		Assert.True(ShootEnemies(300f));
 		Assert.All(Enemies(), e => Assert.True(e.IsDead()));
 		Assert.Equal(FortResult.FR_Att_Complete, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
-		Assert.Equal("0 / " + nEnemies, TestGame.Find<SpriteText>(t => t.name == "EnemyCount").Text);
+		Assert.Equal("0 / " + nEnemies, TestGame.Find<SpriteText>(t => t.name == "EnemyCountLabel").Text);
 
 		UnityHost.Run(3.5f);
 		GameSingleton.Instance.infoPopup.m_PopupButton.HostPress();
@@ -128,17 +128,17 @@ public class FortAttackTests
 		int nPlace = enemies.GroupBy(e => e.GetNumHidingPlace()).First(p => p.Count() == 2).Key;
 		CAP_Enemy second = enemies.First(e => e.GetNumHidingPlace() == nPlace && e.m_nRankInPlace == 1);
 		ShootFront(nPlace);
-		UnityHost.Run(1.1f);
+		UnityHost.Run(0.6f);
 		Assert.Equal(0, second.m_nRankInPlace);
 		checkRanks();
-		UnityHost.Run(1.5f);
+		UnityHost.Run(1.2f);
 		Assert.Equal(string.Empty, second.GetAnimationName());
 		UnityHost.Run(1f);
 		Assert.Equal("Idle", second.GetAnimationName());
 
 		CAP_Enemy next = enemies.First(e => e.m_nRankInPlace == 1 && enemies.Count(b => b.GetNumHidingPlace() == e.GetNumHidingPlace() && b.m_nRankInPlace >= 0) == 3);
 		ShootFront(nPlace);
-		UnityHost.Run(1.1f);
+		UnityHost.Run(0.6f);
 		Assert.Equal(0, next.m_nRankInPlace);
 		Assert.True(next.IsVisible());
 		checkRanks();
