@@ -16,6 +16,7 @@ public class FortAttackTests
 		GameContext context = GameSingleton.Instance.gameContext;
 		context.m_FromScene = SceneFrom.From_Map;
 		context.m_FortInfo.AttackerSide = ARMY_SIDE.AS_North;
+		context.m_FortInfo.Fr = (FortResult)(-1);
 		UnityHost.LoadScene("FortAttack");
 		UnityHost.Run(0.5f);
 		GameSingleton.Instance.helpPopup.m_PopButton.HostPress();
@@ -170,5 +171,26 @@ public class FortAttackTests
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Equal(1, GameSingleton.Instance.GetMapInfo().playerInfoArray[(int)ARMY_SIDE.AS_South].nFortWin);
 		Assert.Equal(0, GameSingleton.Instance.saveData.m_AchievementInfo.nCapturedFortCount);
+	}
+
+	// Debug mode (the inspector's flag) plays the custom params kept in PlayerPrefs (3 enemies
+	// here); on the tuning screen, RESET then APPLY CUSTOM saves the original values as the custom ones.
+	[Fact]
+	public void DebugModePlaysAndSavesTheCustomParams()
+	{
+		TestGame.Start();
+		PlayerPrefs.SetInt("CAP_CUSTOM_A_0-EnemyCount", 3);
+		UnityHost.LoadScene("FortAttack");
+		TestGame.Find<CAP_Engine>(e => true).m_bIsInDebug = true;
+		UnityHost.Frame();
+		Assert.Equal(3, Enemies().Count);
+
+		foreach (string sButton in new[] { "DIFFICULTES ( Player Easy / Enemy Easy )", "PARAMETRES", "RESET", "APPLY CUSTOM" })
+		{
+			UnityHost.ClickGui(sButton);
+			UnityHost.Frame();
+		}
+		Assert.Equal(10, PlayerPrefs.GetInt("CAP_CUSTOM_A_0-EnemyCount", 0));
+		Assert.Equal(2f, PlayerPrefs.GetFloat("CAP_CUSTOM_A_0-EnemyTimeToSpawn", 0f));
 	}
 }
