@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -13,15 +12,13 @@ public class CAP_Engine : Engine
 	public delegate void PlayerShootDelegate(Vector2 v2ShootPos);
 	#endregion
 
-	// 12 and 13 are an enemy showing and hiding (CAP_Enemy).
+	// Indices in m_audioArray; 12 and 13 are an enemy showing and hiding (CAP_Enemy).
 	public enum GAME_SOUNDS
 	{
-		GS_START = 0,
 		GS_HEARTLIFE_LOST = 1,
 		GS_WIN = 2,
 		GS_LOSE = 3,
 		GS_E_SHOOT = 4,
-		GS_P_HIDE = 8,
 		GS_P_RELOAD = 9,
 		GS_P_SHOOT = 10,
 		GS_E_HIT = 11,
