@@ -151,6 +151,7 @@ public static class Program
 	{
 		Console.WriteLine("scene " + Application.loadedLevelName);
 		Dictionary<string, int> counts = new Dictionary<string, int>();
+		Camera cam = Camera.main;
 		foreach (GameObject go in UnityHost.AllGameObjects())
 		{
 			if (!go.active)
@@ -168,6 +169,12 @@ public static class Program
 			foreach (UIButton btn in go.GetComponents<UIButton>())
 			{
 				sInfo += " state=" + btn.controlState + (btn.controlIsEnabled ? "" : " disabled");
+			}
+			if (go.GetComponent<SpriteRoot>() != null && cam != null)
+			{
+				// Where a click reaches it: the orthographic camera shows a pixel a unit, centred.
+				Vector3 vPos = go.transform.position - cam.transform.position;
+				sInfo += " @" + Mathf.RoundToInt(vPos.x + Screen.width / 2) + "," + Mathf.RoundToInt(vPos.y + Screen.height / 2);
 			}
 			Console.WriteLine("  " + go.name + sInfo);
 		}
