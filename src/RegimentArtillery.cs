@@ -2,9 +2,8 @@ using UnityEngine;
 
 // The artillery: cannons that halt to fire volleys of cannon balls (they hit every army where they
 // land), reload in fFireRate seconds and have a stock of volleys shown on the HUD of a player's side.
-public class RegimentArtillery : Regiment
+public class RegimentArtillery : RegimentInfantry
 {
-	public const int FIRE_SOUND = 0;
 	public const int AMMUNITION = 12;
 	public const float CANNONBALL_DAMAGE = 2.0f;
 	// The aim misses by up to this much more per unit of the target's speed.
@@ -15,29 +14,25 @@ public class RegimentArtillery : Regiment
 	private Vector2 m_vTarget;
 	private bool m_bIsFiring = false;
 
-	public RegimentArtillery()
+	public RegimentArtillery() : base(UNIT_TYPE.UType_Artillry, FORMATION_ARRAY, 0)
 	{
-		m_UType = UNIT_TYPE.UType_Artillry;
-		m_UnitInfo = GameSingleton.Instance.gameConfig.UnitInfoArray[(int)m_UType].Clone();
-		m_RegFormation = FORMATION_ARRAY[0];
 		m_nAmmunition = AMMUNITION;
+	}
+
+	protected override PackedSprite GetUnitPrefab(BattleAssetHolder Holder)
+	{
+		return m_Army.GetArmySide() == ARMY_SIDE.AS_North ? Holder.NorthArtPrefab : Holder.SouthArtPrefab;
 	}
 
 	public override void Initialize(int nUnitCount, int nYPos, Battle battle)
 	{
 		base.Initialize(nUnitCount, nYPos, battle);
 		BattleAssetHolder Holder = BattleSingleton.Instance.AssetHolder;
-		PackedSprite Prefab = m_Army.GetArmySide() == ARMY_SIDE.AS_North ? Holder.NorthArtPrefab : Holder.SouthArtPrefab;
-		m_UnitArray = new Units[nUnitCount];
 		for (int i = 0; i < nUnitCount; i++)
 		{
-			m_UnitArray[i] = new Units(Prefab, m_Root, m_Army.GetBattleSide(), battle, m_UType);
-			m_UnitArray[i].m_bCanMoveWhenFire = false;
 			m_UnitArray[i].m_fForceUnitLegBottom = Holder.fArtilleryForceLeg;
 			m_UnitArray[i].m_fTestAntiRebond = Holder.fArtilleryAntiRebond;
 		}
-		m_vPosition = new Vector3(m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left ? GetUnitXLeft() : GetUnitXRight(), GetYPos(nYPos), 0);
-		Reorganize(true);
 	}
 
 	public override bool Update(BattleField map)
@@ -88,35 +83,11 @@ public class RegimentArtillery : Regiment
 				ShotContainer.Instance.AddShot(BattleSingleton.Instance.CreateShot(Infos));
 			}
 		}
-		PlaySound(FIRE_SOUND);
+		PlaySound(m_nFireSound);
 	}
 
 	public override void EndFire()
 	{
 		m_bIsFiring = false;
-	}
-
-	public override RegFormation GetFormation()
-	{
-		return m_RegFormation;
-	}
-
-	public override void Reorganize(bool bInit)
-	{
-		ReorganizeByFormation(GetFormation(), bInit);
-	}
-
-	public override void Reorganize(int nFormationId)
-	{
-		if (nFormationId != m_nFormationId)
-		{
-			m_nFormationId = nFormationId;
-			ReorganizeByFormation(FORMATION_ARRAY[nFormationId], false);
-		}
-	}
-
-	public override float GetUnitSpeed()
-	{
-		return m_UnitInfo.fUnitSpeed;
 	}
 }

@@ -3,28 +3,41 @@ using UnityEngine;
 // The infantry: riflemen who halt to fire volleys straight ahead.
 public class RegimentInfantry : Regiment
 {
-	public const int FIRE_SOUND = 5;
-
 	// 0: battle order, 1: a file to cross a bridge.
 	private static readonly RegFormation[] FORMATION_ARRAY = { new RegFormation(3, 4, 30, 36), new RegFormation(12, 1, 24, 0) };
 
-	public RegimentInfantry()
+	private readonly RegFormation[] m_FormationArray;
+	protected readonly int m_nFireSound;
+
+	public RegimentInfantry() : this(UNIT_TYPE.UType_Infantry, FORMATION_ARRAY, 5)
 	{
-		m_UType = UNIT_TYPE.UType_Infantry;
+	}
+
+	// The regiments that fire straight ahead: their kind, formations and volley sound.
+	protected RegimentInfantry(UNIT_TYPE Type, RegFormation[] FormationArray, int nFireSound)
+	{
+		m_UType = Type;
 		m_UnitInfo = GameSingleton.Instance.gameConfig.UnitInfoArray[(int)m_UType].Clone();
-		m_RegFormation = FORMATION_ARRAY[0];
+		m_FormationArray = FormationArray;
+		m_nFireSound = nFireSound;
+		m_RegFormation = FormationArray[0];
+	}
+
+	protected virtual PackedSprite GetUnitPrefab(BattleAssetHolder Holder)
+	{
+		return m_Army.GetArmySide() == ARMY_SIDE.AS_North ? Holder.NorthInfPrefab : Holder.SouthInfPrefab;
 	}
 
 	public override void Initialize(int nUnitCount, int nYPos, Battle battle)
 	{
 		base.Initialize(nUnitCount, nYPos, battle);
-		BattleAssetHolder Holder = BattleSingleton.Instance.AssetHolder;
-		PackedSprite Prefab = m_Army.GetArmySide() == ARMY_SIDE.AS_North ? Holder.NorthInfPrefab : Holder.SouthInfPrefab;
+		PackedSprite Prefab = GetUnitPrefab(BattleSingleton.Instance.AssetHolder);
 		m_UnitArray = new Units[nUnitCount];
 		for (int i = 0; i < nUnitCount; i++)
 		{
 			m_UnitArray[i] = new Units(Prefab, m_Root, m_Army.GetBattleSide(), battle, m_UType);
-			m_UnitArray[i].m_bCanMoveWhenFire = false;
+			// Riflemen and cannons halt to fire; riders fire on the move.
+			m_UnitArray[i].m_bCanMoveWhenFire = m_UType == UNIT_TYPE.UType_Cavalry;
 		}
 		m_vPosition = new Vector3(m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left ? GetUnitXLeft() : GetUnitXRight(), GetYPos(nYPos), 0);
 		Reorganize(true);
@@ -50,7 +63,7 @@ public class RegimentInfantry : Regiment
 				ShotContainer.Instance.AddShot(BattleSingleton.Instance.CreateShot(Infos));
 			}
 		}
-		PlaySound(FIRE_SOUND);
+		PlaySound(m_nFireSound);
 	}
 
 	public override RegFormation GetFormation()
@@ -68,7 +81,7 @@ public class RegimentInfantry : Regiment
 		if (nFormationId != m_nFormationId)
 		{
 			m_nFormationId = nFormationId;
-			ReorganizeByFormation(FORMATION_ARRAY[nFormationId], false);
+			ReorganizeByFormation(m_FormationArray[nFormationId], false);
 		}
 	}
 
