@@ -133,6 +133,16 @@ public static class SceneTable
 		return c;
 	}
 
+	// The pause menu of the battle and the mini-games, whose buttons are copies of a labelled prefab.
+	static MenuPopup MenuPopupPrefab()
+	{
+		MenuPopup menu = Prefab<MenuPopup>("MenuPopupPrefab");
+		UIActionBtn menuButton = menu.MenuButtonPrefab = Prefab<UIActionBtn>("MenuButtonPrefab");
+		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
+		menuButton.gameObject.AddComponent<TranslationScript>();
+		return menu;
+	}
+
 	// The campaign board prefab: regions and army sprites go under BackGroundMap.
 	static UnityEngine.Object BuildMapBoard(string sPath)
 	{
@@ -287,14 +297,7 @@ public static class SceneTable
 		new GameObject("TouchPad");
 		battle.m_TactPad = new GameObject("TactPad");
 		Child<UIActionBtn>(battle.m_TactPad.transform, "Tact_RetreatButton");
-		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
-		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
-		menuButton.gameObject.AddComponent<TranslationScript>();
-		UnityHost.MarkPrefab(menuButton.gameObject);
-		menu.MenuButtonPrefab = menuButton;
-		UnityHost.MarkPrefab(menu.gameObject);
-		battle.MenuPopupPrefab = menu;
+		battle.MenuPopupPrefab = MenuPopupPrefab();
 		NetworkBattleInterface net = new GameObject("None").AddComponent<NetworkBattleInterface>();
 		net.m_Battle = battle;
 		battle.m_NetInterface = None(net);
@@ -395,14 +398,7 @@ public static class SceneTable
 		att.gameObject.AddComponent<NetworkView>();
 		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
 		att.m_NetInterface.m_Att = att;
-		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
-		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
-		menuButton.gameObject.AddComponent<TranslationScript>();
-		UnityHost.MarkPrefab(menuButton.gameObject);
-		menu.MenuButtonPrefab = menuButton;
-		UnityHost.MarkPrefab(menu.gameObject);
-		att.MenuPopupPrefab = menu;
+		att.MenuPopupPrefab = MenuPopupPrefab();
 		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");
 		att.m_bendDownBtn = Child<UIButton>(att, "BendDownBtn");
 	}
@@ -461,13 +457,6 @@ public static class SceneTable
 			net.m_Cap = cap;
 			cap.m_NetInterface = None(net);
 		}
-		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
-		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
-		menuButton.gameObject.AddComponent<TranslationScript>();
-		UnityHost.MarkPrefab(menuButton.gameObject);
-		menu.MenuButtonPrefab = menuButton;
-		UnityHost.MarkPrefab(menu.gameObject);
-		cap.MenuPopupPrefab = menu;
+		cap.MenuPopupPrefab = MenuPopupPrefab();
 	}
 }
