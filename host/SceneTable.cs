@@ -25,6 +25,8 @@ public static class SceneTable
 		UnityHost.RegisterResource("Textures/", sPath => new Texture2D(64, 64) { name = sPath });
 		UnityHost.RegisterScene("TrainAttack", BuildTrainAttack);
 		UnityHost.RegisterResource("ATT/", AttResource);
+		UnityHost.RegisterScene("FortAttack", BuildFortAttack);
+		UnityHost.RegisterResource("CAP/", CapResource);
 		foreach (string sName in EmptyScenes)
 		{
 			UnityHost.RegisterScene(sName, () => Camera());
@@ -129,6 +131,16 @@ public static class SceneTable
 		T c = new GameObject(sName).AddComponent<T>();
 		UnityHost.MarkPrefab(c.gameObject);
 		return c;
+	}
+
+	// The pause menu of the battle and the mini-games, whose buttons are copies of a labelled prefab.
+	static MenuPopup MenuPopupPrefab()
+	{
+		MenuPopup menu = Prefab<MenuPopup>("MenuPopupPrefab");
+		UIActionBtn menuButton = menu.MenuButtonPrefab = Prefab<UIActionBtn>("MenuButtonPrefab");
+		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
+		menuButton.gameObject.AddComponent<TranslationScript>();
+		return menu;
 	}
 
 	// The campaign board prefab: regions and army sprites go under BackGroundMap.
@@ -291,14 +303,7 @@ public static class SceneTable
 		new GameObject("TouchPad");
 		battle.m_TactPad = new GameObject("TactPad");
 		Child<UIActionBtn>(battle.m_TactPad.transform, "Tact_RetreatButton");
-		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
-		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
-		menuButton.gameObject.AddComponent<TranslationScript>();
-		UnityHost.MarkPrefab(menuButton.gameObject);
-		menu.MenuButtonPrefab = menuButton;
-		UnityHost.MarkPrefab(menu.gameObject);
-		battle.MenuPopupPrefab = menu;
+		battle.MenuPopupPrefab = MenuPopupPrefab();
 		NetworkBattleInterface net = new GameObject("None").AddComponent<NetworkBattleInterface>();
 		net.m_Battle = battle;
 		battle.m_NetInterface = None(net);
@@ -399,14 +404,7 @@ public static class SceneTable
 		att.gameObject.AddComponent<NetworkView>();
 		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
 		att.m_NetInterface.m_Att = att;
-		MenuPopup menu = new GameObject("MenuPopupPrefab").AddComponent<MenuPopup>();
-		UIActionBtn menuButton = new GameObject("MenuButtonPrefab").AddComponent<UIActionBtn>();
-		menuButton.spriteText = menuButton.gameObject.AddComponent<SpriteText>();
-		menuButton.gameObject.AddComponent<TranslationScript>();
-		UnityHost.MarkPrefab(menuButton.gameObject);
-		menu.MenuButtonPrefab = menuButton;
-		UnityHost.MarkPrefab(menu.gameObject);
-		att.MenuPopupPrefab = menu;
+		att.MenuPopupPrefab = MenuPopupPrefab();
 		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");
 		att.m_bendDownBtn = Child<UIButton>(att, "BendDownBtn");
 	}
@@ -417,5 +415,54 @@ public static class SceneTable
 		new GameObject("FacebookCamera").AddComponent<Camera>().gameObject.AddComponent<FacebookScreen>();
 		new GameObject("RenderPlane").AddComponent<Sprite>();
 		new GameObject("Wall");
+	}
+
+	// The attackers and the fort's defenders that CAP_Engine loads by path; a defender carries the
+	// warning shown before it comes out online.
+	static UnityEngine.Object CapResource(string sPath)
+	{
+		GameObject soldier = Prefab(sPath.Substring(4), 0f, 0f);
+		if (sPath.StartsWith("CAP/Attacker"))
+		{
+			soldier.transform.localPosition = new Vector3(0f, -280f, 0f);
+			Clips(soldier, "Idle:8:-1", "Shoot:6", "Reload:6", "Hide:4", "Hit:8", "Win:8", "Lose:8");
+			return soldier;
+		}
+		Clips(soldier, "Idle:8", "Watch:8", "Show:6", "Attack:6", "Hide:6", "Hit:6");
+		Child<PackedSprite>(soldier.transform, "CAP_Warning");
+		return soldier;
+	}
+
+	// The fort: seven hiding places along its wall, every other one further back.
+	static void BuildFortAttack()
+	{
+		CAP_Engine cap = Root<CAP_Engine>("FortAttack");
+		cap.m_MainCamera = UnityEngine.Camera.main;
+		cap.m_PlayerPath = new[] { "CAP/Attacker_North", "CAP/Attacker_South" };
+		cap.m_enemyPath = new[] { "CAP/Defender_North0", "CAP/Defender_North1", "CAP/Defender_South0", "CAP/Defender_South1" };
+		cap.m_hidingPlaceArray = new CAP_HidingPlace[7];
+		for (int i = 0; i < cap.m_hidingPlaceArray.Length; ++i)
+		{
+			cap.m_hidingPlaceArray[i] = Child<CAP_HidingPlace>(cap, "HidingPlace" + i);
+			cap.m_hidingPlaceArray[i].transform.localPosition = new Vector3(-360f + i * 120f, (i % 2 == 0) ? -120f : 40f, 0f);
+		}
+		cap.m_heartLifeTemplate = PrefabSprite("Heart", 0f, 0f, "Full", "Empty").gameObject;
+		cap.m_bulletTemplate = PrefabSprite("Bullet", 470f, -370f, "Full", "Empty", "Left").gameObject;
+		GameObject counter = PrefabSprite("EnemyCount", 440f, 340f, "North", "South").gameObject;
+		Child<SpriteText>(counter.transform, "EnemyCountLabel");
+		cap.m_enemyCountTemplate = counter;
+		cap.m_shootSprites = Child<PackedSprite>(cap, "ShootFx");
+		cap.m_PauseBtn = Button<UIActionBtn>(cap, cap, "PauseBtn", "OnPause");
+		cap.m_hideBtn = Child<UIButton>(cap, "HideBtn");
+		// Online, Awake puts the interface on the root, whose view carries its calls; offline there
+		// is none.
+		cap.gameObject.AddComponent<NetworkView>();
+		if (cap.m_NetInterface == null)
+		{
+			NetworkCapInterface net = new GameObject("None").AddComponent<NetworkCapInterface>();
+			net.m_Cap = cap;
+			cap.m_NetInterface = None(net);
+		}
+		cap.MenuPopupPrefab = MenuPopupPrefab();
 	}
 }
