@@ -139,6 +139,11 @@ public class CAP_Engine : Engine
 
 	public void InitCap()
 	{
+		// Online the client may say more than once that it is ready: the host sets up once.
+		if (m_bNetInitialized)
+		{
+			return;
+		}
 		m_bNetInitialized = true;
 
 		string sEnemies = DrawEnemys();
