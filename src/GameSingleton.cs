@@ -418,7 +418,7 @@ public class GameSingleton : MonoBehaviour
 	// Presses needed to close the popup online: 1, or 2 when both players must press.
 	public int GetPressToMaskPopup()
 	{
-		return ((m_nPopupMask & 2) != 0) ? 2 : 1;
+		return ((m_nPopupMask & 4) != 0) ? 2 : 1;
 	}
 
 	public void CheckOnePressOnInfoPopup(bool bConfirm)

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
@@ -97,34 +98,79 @@ public class OnlineTests
 		return nPort;
 	}
 
-	// The host: an online slot, New, online mode, the free scenario and its wait; then the joiner:
-	// the online slots, Join, the game found.
-	static void HostAndJoin(Peer Host, Peer Joiner)
+	// The host: an online slot, New, online mode, the free scenario and its wait.
+	static void HostNewGame(Peer Host, Peer Other)
 	{
 		Host.Do("run 0.5", "press m_OnlineBtn", "press m_newBtn", "press m_MultiLocalBtn", "run 1", "press ScenarioBtn#2", "run 11", "press TempoPopupContinue");
-		Host.RunUntil("Loading level Map with prefix 1", Joiner);
-		Joiner.Do("run 0.5", "press m_OnlineBtn", "press m_OnlineJoinBtn");
-		Joiner.RunUntil("m_JoinBtn", Host);
-		Joiner.Do("press m_JoinBtn");
-		Joiner.RunUntil("Loading level Map with prefix 1", Host);
+		Host.RunUntil("Loading level Map with prefix 1", Other);
 	}
 
-	// The host waits on its map; the joiner finds the game, connects, replays the buffered load and
-	// reaches the map. When the joiner leaves, the host is told, and its OK goes back to the title
-	// with the online slot emptied.
+	// The joiner: the online slots, Join, the game found.
+	static void FindGame(Peer Joiner, Peer Host)
+	{
+		Joiner.Do("run 0.5", "press m_OnlineBtn", "press m_OnlineJoinBtn");
+		Joiner.RunUntil("m_JoinBtn", Host);
+	}
+
+	static List<string> Lines(List<string> Printed, string sPart)
+	{
+		return Printed.FindAll(l => l.Contains(sPart));
+	}
+
+	// The host waits on its map; the joiner finds the game, connects, loads the map from the
+	// buffered load and sees the host's board: its armies where the host has them, the date and
+	// the North's turn. The host quits from its menu: its online slot is emptied, and the joiner,
+	// told the connection is lost, goes back to the title.
 	[Fact]
-	public void JoinerReachesTheHostsMapAndLeavingReturnsTheHostToTitle()
+	public void JoinerSeesTheHostsMapAndTheHostLeavingSendsItToTitle()
 	{
 		int nPort = FreePort();
 		using Peer Host = new Peer(nPort);
 		using Peer Joiner = new Peer(nPort);
-		HostAndJoin(Host, Joiner);
-		Joiner.RunUntil("scene Map", Host);
+		HostNewGame(Host, Joiner);
+		FindGame(Joiner, Host);
+		Joiner.Do("press m_JoinBtn");
+		Joiner.RunUntil("A Northern train leaves the station.", Host);
+		Assert.Contains("Map : 12 regions, 6 armies, AS_North to play", Host.Log);
+		List<string> HostView = Host.Do("show"), JoinerView = Joiner.Do("show");
+		Assert.Equal(6, Lines(JoinerView, "  ArmyPrefab(Clone)").Count);
+		Assert.Equal(Lines(HostView, "  ArmyPrefab(Clone)"), Lines(JoinerView, "  ArmyPrefab(Clone)"));
+		Assert.Equal(Lines(HostView, "m_StMonth").Concat(Lines(HostView, "m_StYear")), Lines(JoinerView, "m_StMonth").Concat(Lines(JoinerView, "m_StYear")));
 
+		Host.Do("press m_MenuButton", "run 0.2", "press MenuButtonPrefab(Clone)#4");
+		Host.RunUntil("scene Title", Joiner);
+		Assert.Contains(Host.Do("press m_OnlineBtn", "show"), l => l.Contains("m_statusLabel text=\"Empty\""));
+		Joiner.RunUntil("The connection to the other player is lost.");
+		Joiner.Do("press InfoPopupOk");
+		Joiner.RunUntil("scene Title");
+	}
+
+	// A game gone before the joiner connects: the connection fails, and its OK looks for games again;
+	// the next host's game is found and joined. When the joiner leaves, the host goes back to Title.
+	[Fact]
+	public void AFailedJoinSearchesAgainAndTheJoinerLeavingSendsTheHostToTitle()
+	{
+		int nPort = FreePort();
+		using Peer Joiner = new Peer(nPort);
+		using (Peer Gone = new Peer(nPort))
+		{
+			HostNewGame(Gone, Joiner);
+			FindGame(Joiner, Gone);
+			Gone.Quit();
+		}
+		Joiner.Do("press m_JoinBtn");
+		Joiner.RunUntil("The connection failed.");
+		Joiner.Do("press InfoPopupOk");
+		Assert.DoesNotContain(Joiner.Do("run 0.2", "show"), l => l.Contains("m_JoinBtn"));
+
+		using Peer Host = new Peer(nPort);
+		HostNewGame(Host, Joiner);
+		Joiner.RunUntil("m_JoinBtn", Host);
+		Joiner.Do("press m_JoinBtn");
+		Joiner.RunUntil("scene Map", Host);
 		Joiner.Quit();
 		Host.RunUntil("The connection to the other player is lost.");
 		Host.Do("press InfoPopupOk");
 		Host.RunUntil("scene Title");
-		Assert.Contains(Host.Do("press m_OnlineBtn", "show"), l => l.Contains("m_statusLabel text=\"Empty\""));
 	}
 }
