@@ -73,7 +73,7 @@ public class UDPServer : MonoBehaviour
 		{
 			return;
 		}
-		while (m_Udp != null && m_Udp.Available > 0)
+		while (m_Udp.Available > 0)
 		{
 			IPEndPoint From = null;
 			string sMsg;
