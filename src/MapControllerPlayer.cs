@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A human side: a tap on one of its armies that has not played highlights the regions it can
-/// reach, a tap on one of those moves it there. The online client's side takes its taps from the
-/// client listener (OnMapClick) instead of the local mouse.
+/// reach (on both screens online), a tap on one of those moves it there. The online client's side
+/// takes its taps from the client listener (OnMapClick) instead of the local mouse.
 /// </summary>
 public class MapControllerPlayer : MapController
 {
@@ -53,7 +53,9 @@ public class MapControllerPlayer : MapController
 			m_nSelectedArmy	= nOnMap;
 			m_HLArray		= m_Map.GetReachableCountries( nOnMap );
 			m_Map.SetHLList( m_HLArray );
+			m_Map.m_NetInterface.SetHLCountry( m_HLArray );
 			m_Map.ShowArmyInfo( true, MapSpec.GetPopupPos( m_Side ), info.ArmyArray[ nOnMap ] );
+			m_Map.m_NetInterface.ShowArmyInfo( true, MapSpec.GetPopupPos( m_Side ), info.ArmyArray[ nOnMap ] );
 		}
 		else
 		{
@@ -66,7 +68,9 @@ public class MapControllerPlayer : MapController
 		m_nSelectedArmy		= -1;
 		m_HLArray			= new int[ 0 ];
 		m_Map.SetHLList( m_HLArray );
+		m_Map.m_NetInterface.SetHLCountry( m_HLArray );
 		m_Map.ShowArmyInfo( false, MapSpec.GetPopupPos( m_Side ), null );
+		m_Map.m_NetInterface.ShowArmyInfo( false, MapSpec.GetPopupPos( m_Side ), null );
 	}
 
 	/// <summary>

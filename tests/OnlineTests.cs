@@ -117,12 +117,27 @@ public class OnlineTests
 		return Printed.FindAll(l => l.Contains(sPart));
 	}
 
+	// The actor runs its commands and the other peer as long, again and again, until the watched
+	// peer has printed sText.
+	static void Until(Peer Actor, Peer Other, Peer Watched, string sText, params string[] Commands)
+	{
+		Stopwatch Clock = Stopwatch.StartNew();
+		while (!Watched.Log.Exists(l => l.Contains(sText)))
+		{
+			Assert.True(Clock.Elapsed < TimeSpan.FromSeconds(30), "never printed '" + sText + "':\n" + string.Join("\n", Watched.Log));
+			Other.Send("run 0.2");
+			Actor.Do(Commands);
+			Other.Wait();
+		}
+	}
+
 	// The host waits on its map; the joiner finds the game, connects, loads the map from the
 	// buffered load and sees the host's board: its armies where the host has them, the date and
-	// the North's turn. The host quits from its menu: its online slot is emptied, and the joiner,
-	// told the connection is lost, goes back to the title.
+	// the North's turn. Both close the help; the host ends its turn; in the South's turn the
+	// joiner's taps move its army, on both boards. The host quits from its menu: its online slot
+	// is emptied, and the joiner, told the connection is lost, goes back to the title.
 	[Fact]
-	public void JoinerSeesTheHostsMapAndTheHostLeavingSendsItToTitle()
+	public void TheJoinerMirrorsTheHostsMapAndPlaysItsSide()
 	{
 		int nPort = FreePort();
 		using Peer Host = new Peer(nPort);
@@ -136,6 +151,15 @@ public class OnlineTests
 		Assert.Equal(6, Lines(JoinerView, "  ArmyPrefab(Clone)").Count);
 		Assert.Equal(Lines(HostView, "  ArmyPrefab(Clone)"), Lines(JoinerView, "  ArmyPrefab(Clone)"));
 		Assert.Equal(Lines(HostView, "m_StMonth").Concat(Lines(HostView, "m_StYear")), Lines(JoinerView, "m_StMonth").Concat(Lines(JoinerView, "m_StYear")));
+
+		Host.Do("press HelpPopupOk");
+		Joiner.Do("press HelpPopupOk");
+		Until(Host, Joiner, Host, "Map : turn of AS_South", "press m_SkipButton", "run 0.2");
+		Until(Joiner, Host, Host, "Map : AS_South army 4 goes from 5 to 9", "click 412 384", "run 0.1", "click 412 184", "run 0.1");
+		Host.Send("run 2");
+		Joiner.Do("run 2");
+		Host.Wait();
+		Assert.Equal(Lines(Host.Do("show"), "  ArmyPrefab(Clone)"), Lines(Joiner.Do("show"), "  ArmyPrefab(Clone)"));
 
 		Host.Do("press m_MenuButton", "run 0.2", "press MenuButtonPrefab(Clone)#4");
 		Host.RunUntil("scene Title", Joiner);
