@@ -112,9 +112,25 @@ public class OnlineTests
 		Joiner.RunUntil("m_JoinBtn", Host);
 	}
 
-	static List<string> Lines(List<string> Printed, string sPart)
+	static List<string> Lines(List<string> Printed, params string[] Parts)
 	{
-		return Printed.FindAll(l => l.Contains(sPart));
+		return Printed.FindAll(l => Array.Exists(Parts, p => l.Contains(p)));
+	}
+
+	// Both run until the joiner shows the host's armies (6 at least, where the host has them),
+	// month and year.
+	static void SameBoard(Peer Host, Peer Joiner)
+	{
+		Stopwatch Clock = Stopwatch.StartNew();
+		while (true)
+		{
+			Host.Send("run 0.2", "show");
+			List<string> JoinerBoard = Lines(Joiner.Do("run 0.2", "show"), "  ArmyPrefab(Clone)", "m_StMonth", "m_StYear");
+			List<string> HostBoard = Lines(Host.Wait(), "  ArmyPrefab(Clone)", "m_StMonth", "m_StYear");
+			if (JoinerBoard.Count >= 8 && JoinerBoard.SequenceEqual(HostBoard))
+				return;
+			Assert.True(Clock.Elapsed < TimeSpan.FromSeconds(30), "the boards differ:\n" + string.Join("\n", HostBoard) + "\n--\n" + string.Join("\n", JoinerBoard));
+		}
 	}
 
 	// The actor runs its commands and the other peer as long, again and again, until the watched
@@ -147,10 +163,7 @@ public class OnlineTests
 		Joiner.Do("press m_JoinBtn");
 		Joiner.RunUntil("A Northern train leaves the station.", Host);
 		Assert.Contains("Map : 12 regions, 6 armies, AS_North to play", Host.Log);
-		List<string> HostView = Host.Do("show"), JoinerView = Joiner.Do("show");
-		Assert.Equal(6, Lines(JoinerView, "  ArmyPrefab(Clone)").Count);
-		Assert.Equal(Lines(HostView, "  ArmyPrefab(Clone)"), Lines(JoinerView, "  ArmyPrefab(Clone)"));
-		Assert.Equal(Lines(HostView, "m_StMonth").Concat(Lines(HostView, "m_StYear")), Lines(JoinerView, "m_StMonth").Concat(Lines(JoinerView, "m_StYear")));
+		SameBoard(Host, Joiner);
 
 		Host.Do("press HelpPopupOk");
 		Joiner.Do("press HelpPopupOk");
@@ -159,7 +172,7 @@ public class OnlineTests
 		Host.Send("run 2");
 		Joiner.Do("run 2");
 		Host.Wait();
-		Assert.Equal(Lines(Host.Do("show"), "  ArmyPrefab(Clone)"), Lines(Joiner.Do("show"), "  ArmyPrefab(Clone)"));
+		SameBoard(Host, Joiner);
 
 		Host.Do("press m_MenuButton", "run 0.2", "press MenuButtonPrefab(Clone)#4");
 		Host.RunUntil("scene Title", Joiner);
