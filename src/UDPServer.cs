@@ -85,9 +85,10 @@ public class UDPServer : MonoBehaviour
 			{
 				continue;
 			}
-			if (IsServer() && sMsg == QUERY)
+			MapInfo Info = GameSingleton.Instance.GetMapInfo();
+			// A new game is offered once its board is laid out.
+			if (IsServer() && sMsg == QUERY && Info.sMapPrefab != string.Empty)
 			{
-				MapInfo Info = GameSingleton.Instance.GetMapInfo();
 				byte[] Answer = Encoding.UTF8.GetBytes(string.Join(";", Info.GetEncodedString(), (int)Info.NorthCtrl, (int)Info.SouthCtrl, (int)Info.NorthDifficulty, (int)Info.SouthDifficulty, Info.sMapPrefab, Info.sMapFile, Info.sEventFile));
 				m_Udp.Send(Answer, Answer.Length, From);
 			}
