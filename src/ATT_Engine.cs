@@ -238,11 +238,6 @@ public class ATT_Engine : Engine
 
     public void InitAtt()
     {
-        // Online the client may say more than once that it is ready: the host sets up once.
-        if (m_bNetInitialized)
-        {
-            return;
-        }
         m_bNetInitialized = true;
 
         string sWagons = InitWagons();
@@ -480,6 +475,10 @@ public class ATT_Engine : Engine
     // Initialize
     override protected void Init()
     {
+        // The per-wagon cap is forced to 6 here. UpdateCountToInstantiate replaces it with the
+        // tuned value whenever tuning is saved.
+        m_nEnemyByWagonMax = 6;
+
         if (m_PlayerPath != null)
         {
             int nPlayerIndex = (m_bIsAttackerInNorthArmy) ? 0 : 1;

@@ -127,14 +127,9 @@ public class ATT_Wagon : MonoBehaviour
 		int nLength = (int)tabTxt.Length;
 		m_nWindowIdxArray = new int[nLength];
 
-		for (int i = 0; i < m_nWindowCount; i++)
-		{
-			m_windowArray[i].m_bIsFree = false;
-		}
  		for (int i = 0; i < nLength; i++)
  		{
  			m_nWindowIdxArray[i] = int.Parse(tabTxt[i]);
-			m_windowArray[m_nWindowIdxArray[i]].m_bIsFree = true;
  		}
 
  		sTxt = string.Empty;

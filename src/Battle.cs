@@ -683,8 +683,10 @@ public class Battle : MonoBehaviour
         }
         else
         {
-	        //! BallSet is updated by its own Update, once a frame
+	        //! Update BallSet
 	        ShotContainer pShotContainer = ShotContainer.Instance;
+	        
+	        pShotContainer.Update();
 
             //! Resolve recursive effects
             int nBFrameDrop = 0;

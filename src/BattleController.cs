@@ -177,7 +177,7 @@ public partial class BattleController
         {
             if (bMoveToLPos)
             {
-                // Archers try to hold their fire range from the box, stopping near two thirds of
+                // Infantry tries to hold its fire range from the box, stopping near two thirds of
                 // its width on the far side.
                 if ((fRegWithOffsetX > rTgt.x && (Bs == BATTLE_SIDE.BS_Left)) ||
                     (fRegWithOffsetX - Reg.m_UnitInfo.fFireRange > rTgt.x - rTgt.width *2/3 && Bs == BATTLE_SIDE.BS_Right))

@@ -49,9 +49,8 @@ public class BattleField
 		int nMapId = curContext.BattleMapId;
 		// Each map id owns up to ten layout variants, so the file id is map*10 plus a random
 		// variant. Example: map 3 with 4 variants gives 30..33. Random.Range with ints excludes
-		// the upper bound, and a zero variant count makes it return 0. Online both peers must load
-		// the same file (props and bridges are sent by index): the variant follows the map id.
-		nMapId = (nMapId * 10) + (GameSingleton.Instance.m_bIsOnlineGame ? nMapId % Mathf.Max(1, ah.nBattleFieldById[nMapId]) : Random.Range(0, ah.nBattleFieldById[nMapId]));
+		// the upper bound, and a zero variant count makes it return 0.
+		nMapId = (nMapId * 10) + Random.Range(0, ah.nBattleFieldById[nMapId]);
 		// Two-digit zero padding, so map 0 variant 2 loads "Battle_02".
 		string sId = string.Format("{0:00}", nMapId);
 		

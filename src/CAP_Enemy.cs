@@ -52,9 +52,8 @@ public class CAP_Enemy : Enemy
         if(m_place != null)
         {
             // Frees this enemy's slot in the old place so the count stays equal to the enemies
-            // standing there; those behind it move up one rank.
+            // standing there.
             m_place.m_nEnemyCount--;
-            CAP_Engine.Instance.ReRankHidingPlace(m_nNumHidingPlace, m_nRankInPlace);
         }
 
         m_place					= place;

@@ -133,8 +133,8 @@ public class CAP_EnemyAIController : CAP_EnemyActionsArray
             EnemyActionInfo info = m_enemyActionInfoArray[nNumEnemyActionInfo];
             bool bContinue = false;
 
-            // Draws again until no other slot holds this enemy, while there are enough active
-            // enemies for every slot to hold its own.
+            // Draws again until no other slot holds this enemy; it never ends if there are fewer
+            // free active enemies than slots.
             do
             {
                 bContinue = false;
@@ -148,7 +148,7 @@ public class CAP_EnemyAIController : CAP_EnemyActionsArray
 				    }
 			    }
             
-            } while(bContinue && m_nActiveEnemyCount >= m_enemyActionInfoCount);
+            } while(bContinue);
         }
     }
 

@@ -139,11 +139,6 @@ public class CAP_Engine : Engine
 
 	public void InitCap()
 	{
-		// Online the client may say more than once that it is ready: the host sets up once.
-		if (m_bNetInitialized)
-		{
-			return;
-		}
 		m_bNetInitialized = true;
 
 		string sEnemies = DrawEnemys();
@@ -470,7 +465,11 @@ public class CAP_Engine : Engine
 			m_NetInterface.ChangeEnemyPlace(nEnId, nPlaceFound);
 		}
 
+		// Those behind it in the place it leaves move up one rank.
+		int nOldPlace = enemy.GetNumHidingPlace();
+		int nOldRank = enemy.m_nRankInPlace;
 		enemy.ChangePlace(place, nPlaceFound);
+		ReRankHidingPlace(nOldPlace, nOldRank);
 
 		if (enemy.m_nRankInPlace == 0)
 		{

@@ -715,7 +715,7 @@ public class NetworkMapInterface : MonoBehaviour
 	private void AddBlinkButtonRPC(string sName)
 	{
 		if(m_mapSpec != null)
-			m_mapSpec.AddBlinkButton(GameObject.Find(sName).GetComponent<UIButton>());
+			m_mapSpec.AddBlinkButton(m_mapSpec.m_SkipButton);
 	}
 
 	public void RemoveBlinkButton(string sName)
@@ -729,7 +729,7 @@ public class NetworkMapInterface : MonoBehaviour
 	private void RemoveBlinkButtonRPC(string sName)
 	{
 		if(m_mapSpec != null)
-			m_mapSpec.RemoveBlinkButton(GameObject.Find(sName).GetComponent<UIButton>());
+			m_mapSpec.RemoveBlinkButton(m_mapSpec.m_SkipButton);
 	}
 
 
