@@ -3,15 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
-using System.Threading;
 using UnityEngine;
 
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 		SceneTable.Register();
 		UnityHost.LoadScene(args.Length > 0 ? args[0] : "Logo");
 		string sLine;
@@ -22,6 +19,8 @@ public static class Program
 				break;
 			}
 		}
+		// As Unity does when the player closes.
+		PlayerPrefs.Save();
 		return 0;
 	}
 
@@ -100,20 +99,22 @@ public static class Program
 	public static bool Press(string sName)
 	{
 		GameObject go = FindObject(sName);
-		if (go != null)
+		AutoSpriteControlBase control = go != null ? go.GetComponent<AutoSpriteControlBase>() : null;
+		if (control == null)
 		{
-			foreach (Component c in go.GetComponents<Component>())
-			{
-				MethodInfo press = c.GetType().GetMethod("HostPress");
-				if (press != null)
-				{
-					press.Invoke(c, null);
-					return true;
-				}
-			}
+			Console.WriteLine("? no control on " + sName);
+			return false;
 		}
-		Console.WriteLine("? no control on " + sName);
-		return false;
+		try
+		{
+			control.HostPress();
+		}
+		catch (Exception e)
+		{
+			// As Unity does, a script's exception is logged and the game goes on.
+			Debug.LogError(e.ToString());
+		}
+		return true;
 	}
 
 	static void Call(string sArg)

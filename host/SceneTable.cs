@@ -69,12 +69,6 @@ public static class SceneTable
 		return btn;
 	}
 
-	// A panel that starts hidden.
-	static UIPanel Panel(Component parent, string sName)
-	{
-		return Child<UIPanel>(parent, sName);
-	}
-
 	static void BuildLogo()
 	{
 		Root<LogoScript>("Logo");
@@ -90,7 +84,7 @@ public static class SceneTable
 		title.m_successBtn = Button<UIActionBtn>(title, title, "m_successBtn", "OnSuccessButton");
 		title.m_optionsBtn = Button<UIActionBtn>(title, title, "m_optionsBtn", "OnOptionsButton");
 		title.m_quitBtn = Button<UIActionBtn>(title, title, "m_quitBtn", "OnQuitButton");
-		UIPanel popup = title.m_popupPanel = Panel(title, "m_popupPanel");
+		UIPanel popup = title.m_popupPanel = Child<UIPanel>(title, "m_popupPanel");
 		title.m_profile1Btn = Button(popup, title, "m_profile1Btn", "OnProfile1Button");
 		title.m_profile2Btn = Button(popup, title, "m_profile2Btn", "OnProfile2Button");
 		title.m_profile3Btn = Button(popup, title, "m_profile3Btn", "OnProfile3Button");
@@ -99,10 +93,10 @@ public static class SceneTable
 		title.m_cancelBtn = Button(popup, title, "m_cancelBtn", "OnPopupCrossButton");
 		title.m_statusLabel = Child<SpriteText>(popup, "m_statusLabel");
 		title.m_savedateLabel = Child<SpriteText>(popup, "m_savedateLabel");
-		UIPanel confirm = title.m_confirmPanel = Panel(title, "m_confirmPanel");
+		UIPanel confirm = title.m_confirmPanel = Child<UIPanel>(title, "m_confirmPanel");
 		Button(confirm, title, "ConfirmValidate", "OnConfirmValidateButton");
 		Button(confirm, title, "ConfirmCancel", "OnConfirmCancelButton");
-		UIPanel multi = title.m_MultiPanel = Panel(title, "m_MultiPanel");
+		UIPanel multi = title.m_MultiPanel = Child<UIPanel>(title, "m_MultiPanel");
 		title.m_MultiHotseatBtn = Child<UIButton>(multi, "m_MultiHotseatBtn");
 		title.m_MultiLocalBtn = Child<UIButton>(multi, "m_MultiLocalBtn");
 		title.m_MulticancelBtn = Child<UIButton>(multi, "m_MulticancelBtn");
@@ -256,9 +250,10 @@ public static class SceneTable
 	}
 
 	// An inspector reference left empty (None): a destroyed object, which scene loading does not fill
-	// and the code sees as null.
-	static T None<T>(T c) where T : Component
+	// and the code sees as null. The network interfaces are so: the code adds them itself online.
+	static T None<T>() where T : Component
 	{
+		T c = new GameObject("None").AddComponent<T>();
 		UnityEngine.Object.DestroyImmediate(c.gameObject);
 		return c;
 	}
@@ -304,12 +299,8 @@ public static class SceneTable
 		battle.m_TactPad = new GameObject("TactPad");
 		Child<UIActionBtn>(battle.m_TactPad.transform, "Tact_RetreatButton");
 		battle.MenuPopupPrefab = MenuPopupPrefab();
-		NetworkBattleInterface net = new GameObject("None").AddComponent<NetworkBattleInterface>();
-		net.m_Battle = battle;
-		battle.m_NetInterface = None(net);
-		BattleClientListener listener = new GameObject("None").AddComponent<BattleClientListener>();
-		listener.m_RetreatButton = None(new GameObject("None").AddComponent<UIActionBtn>());
-		battle.m_BattleClientListener = None(listener);
+		battle.m_NetInterface = None<NetworkBattleInterface>();
+		battle.m_BattleClientListener = None<BattleClientListener>();
 		battle.BattleListenerPrefab = new GameObject("BattleListenerPrefab").AddComponent<BattleClientListener>();
 		battle.BattleListenerPrefab.gameObject.AddComponent<NetworkView>();
 		UnityHost.MarkPrefab(battle.BattleListenerPrefab.gameObject);
@@ -399,11 +390,9 @@ public static class SceneTable
 		{
 			att.m_animateBkgArray[i].m_v2OffsetBySecond = new Vector2(speeds[i], 0f);
 		}
-		// Online, Awake puts the interface on the root, whose view carries its calls; offline the
-		// field only needs to point at the engine.
+		// Online, Awake puts the interface on the root, whose view carries its calls.
 		att.gameObject.AddComponent<NetworkView>();
-		att.m_NetInterface = Child<NetworkAttInterface>(att, "m_NetInterface");
-		att.m_NetInterface.m_Att = att;
+		att.m_NetInterface = None<NetworkAttInterface>();
 		att.MenuPopupPrefab = MenuPopupPrefab();
 		att.m_jumpBtn = Child<UIButton>(att, "JumpBtn");
 		att.m_bendDownBtn = Child<UIButton>(att, "BendDownBtn");
@@ -454,15 +443,9 @@ public static class SceneTable
 		cap.m_shootSprites = Child<PackedSprite>(cap, "ShootFx");
 		cap.m_PauseBtn = Button<UIActionBtn>(cap, cap, "PauseBtn", "OnPause");
 		cap.m_hideBtn = Child<UIButton>(cap, "HideBtn");
-		// Online, Awake puts the interface on the root, whose view carries its calls; offline there
-		// is none.
+		// Online, Awake puts the interface on the root, whose view carries its calls.
 		cap.gameObject.AddComponent<NetworkView>();
-		if (cap.m_NetInterface == null)
-		{
-			NetworkCapInterface net = new GameObject("None").AddComponent<NetworkCapInterface>();
-			net.m_Cap = cap;
-			cap.m_NetInterface = None(net);
-		}
+		cap.m_NetInterface = None<NetworkCapInterface>();
 		cap.MenuPopupPrefab = MenuPopupPrefab();
 	}
 }

@@ -39,7 +39,7 @@ public class UDPServer : MonoBehaviour
 		CloseUdp();
 		if (Network.InitializeServer(1, GetPort(), false) == NetworkConnectionError.NoError)
 		{
-			m_Udp = new UdpClient(new IPEndPoint(IPAddress.Any, GetPort()));
+			m_Udp = new UdpClient(new IPEndPoint(IPAddress.Parse(GetAddress()), GetPort()));
 		}
 	}
 

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
@@ -22,9 +21,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, value, options); }
 
 		public Renderer renderer { get { return m_GameObject.renderer; } }
-		public Collider collider { get { return m_GameObject.collider; } }
-		public Camera camera { get { return m_GameObject.camera; } }
-		public AudioSource audio { get { return m_GameObject.audio; } }
 		public NetworkView networkView { get { return m_GameObject.networkView; } }
 	}
 

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public Transform transform { get { return m_Transform; } }
 		internal bool InPrefab { get { return m_bPrefab || (m_Transform != null && m_Transform.parent != null && m_Transform.parent.gameObject.InPrefab); } }
 		public GameObject gameObject { get { return this; } }
-		public string tag = "Untagged";
 
 		public bool active
 		{
@@ -163,9 +162,6 @@ namespace UnityEngine
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public NetworkView networkView { get { return GetComponent<NetworkView>(); } }
 	}
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static float GetAxisRaw(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
 
-		internal static void SetMousePosition(float x, float y) { s_PendingMousePos = new Vector3(x, y, 0f); }
 		internal static void Click(float x, float y) { s_Clicks.Enqueue(new Vector2(x, y)); }
 		internal static void PressKey(KeyCode key) { s_PendingKeys.Add(key); }
 		internal static void SetAxis(string name, float value) { s_Axes[name] = value; }

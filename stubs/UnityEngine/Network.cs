@@ -57,10 +57,10 @@ namespace UnityEngine
 		}
 		internal static bool IsConnected { get { return isServer || isClient; } }
 
-		// Listens on every interface of this machine at listenPort; one client at a time is accepted.
+		// Listens on this machine (127.0.0.1) at listenPort; one client at a time is accepted.
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
-			TcpListener listener = new TcpListener(IPAddress.Any, listenPort);
+			TcpListener listener = new TcpListener(IPAddress.Loopback, listenPort);
 			try { listener.Start(); }
 			catch (SocketException)
 			{
@@ -411,7 +411,8 @@ namespace UnityEngine
 			s_PeerType = NetworkPeerType.Disconnected;
 			s_Buffer.Clear();
 			s_Held.Clear();
-			s_Inbox.Clear();
+			while (s_Inbox.TryDequeue(out NetEvent e))
+				e.m_Client?.Dispose();
 			s_nLevelPrefix = 0;
 		}
 

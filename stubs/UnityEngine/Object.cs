@@ -31,10 +31,8 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) PlayerLoop.QueueDestroy(obj, Time.time + t); }
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
+		public static void Destroy(Object obj) { if (!IsNull(obj)) PlayerLoop.QueueDestroy(obj, Time.time); }
+		public static void DestroyObject(Object obj) { Destroy(obj); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) PlayerLoop.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object obj)

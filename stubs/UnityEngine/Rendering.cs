@@ -77,7 +77,7 @@ namespace UnityEngine
 			get
 			{
 				foreach (Camera c in Object.FindObjectsOfType(typeof(Camera)))
-					if (c.enabled && (c.name == "Main Camera" || c.tag == "MainCamera"))
+					if (c.enabled && c.name == "Main Camera")
 						return c;
 				return null;
 			}

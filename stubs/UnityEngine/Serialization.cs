@@ -83,7 +83,6 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map, List<Component> added)
 		{
 			GameObject go = new GameObject(src.name);
-			go.tag = src.tag;
 			go.m_bActive = src.m_bActive;
 			map[src] = go;
 			map[src.transform] = go.transform;
@@ -146,7 +145,7 @@ namespace UnityEngine
 		// bScene: a scene build (references become placeholders); else only value-like fields.
 		internal static void Fill(Component c, bool bScene, int level)
 		{
-			if (c.m_bFilled || Serialized.IsEngineType(c.GetType()))
+			if (c.m_bFilled || c.m_bDestroyed || Serialized.IsEngineType(c.GetType()))
 				return;
 			c.m_bFilled = true;
 			FillObject(c, c, bScene, level, 0);

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static List<string> LoadedScenes { get; } = new List<string>();
 		public static List<string> GuiDrawn { get { return GUI.s_Drawn; } }
-		public static int Seed { set { Random.SetSeed(value); } }
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -19,6 +18,7 @@ namespace UnityEngine
 		}
 		public static void RegisterResource(string pathPrefix, Func<string, Object> factory)
 		{
+			Resources.s_Factories.RemoveAll(f => f.prefix == pathPrefix);
 			Resources.s_Factories.Add((pathPrefix, factory));
 		}
 
@@ -39,9 +39,7 @@ namespace UnityEngine
 			go.m_bPrefab = true;
 			go.active = false;
 		}
-		public static void FillFields(Component c) { Filler.Fill(c, true, 0); }
 
-		public static void SetMousePosition(float x, float y) { Input.SetMousePosition(x, y); }
 		public static void Click(float x, float y) { Input.Click(x, y); }
 		public static void PressKey(KeyCode key) { Input.PressKey(key); }
 		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
