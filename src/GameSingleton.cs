@@ -202,7 +202,11 @@ public class GameSingleton : MonoBehaviour
 			GetMapInfo().SouthCtrl = ControllerMode.Ctrl_Online;
 		}
 		SetOnlineGame(false);
-		m_UDPServer.Host();
+		if (!m_UDPServer.Host())
+		{
+			CleanOnlineDisconnect();
+			ShowInfoText(true, OnClosePopup, "str_ConnectionFail", 1);
+		}
 	}
 
 	// The online match of the selected slot: the host plays the side that is not Ctrl_Online.

@@ -14,7 +14,6 @@ public class MapBoard : MonoBehaviour
 	public struct RailStep
 	{
 		public int		nId;
-		public float	fSpline;		// 0 at the first station, 1 at the last
 	}
 
 	public class RailWay
@@ -85,10 +84,6 @@ public class MapBoard : MonoBehaviour
 		}
 		RailWay rw			= new RailWay();
 		rw.CountryArray		= steps.ToArray();
-		for( int i=0; i<rw.CountryArray.Length; ++i )
-		{
-			rw.CountryArray[ i ].fSpline = (float)i / ( rw.CountryArray.Length - 1 );
-		}
 		return rw;
 	}
 

@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>
 /// One save slot's campaign: the date (months since April 1861), whose turn it is, each side's
 /// controller and difficulty, the armies, the regions held, the treasures, the bonuses bought, the
-/// per-side counters, and the options of the game. Saved field by field; fields added after the
-/// first saves are optional and repaired by SaveLoad.Load.
+/// per-side counters, and the options of the game. Saved field by field; the fields that old saves
+/// lack are optional and repaired by SaveLoad.Load.
 /// </summary>
 [Serializable]
 public class MapInfo
@@ -33,12 +33,12 @@ public class MapInfo
 	[OptionalField] public TreasureInfo[] TreasureInfoArray;
 	// The campaign's board and events, its first date, each side's gold, and the singular map
 	// events already seen (bit = event index).
-	[OptionalField] public string sMapFile = string.Empty;
-	[OptionalField] public string sMapPrefab = string.Empty;
-	[OptionalField] public string sEventFile = string.Empty;
-	[OptionalField] public int nStartDate;
-	[OptionalField] public int[] MoneyArray = new int[2];
-	[OptionalField] public int nEventDoneMask;
+	public string sMapFile = string.Empty;
+	public string sMapPrefab = string.Empty;
+	public string sEventFile = string.Empty;
+	public int nStartDate;
+	public int[] MoneyArray = new int[2];
+	public int nEventDoneMask;
 	private MultiMode m_MultiMode = MultiMode.Solo;
 
 	public MapInfo()

@@ -84,11 +84,12 @@ public class MapSpec : MonoBehaviour
 	private MapEvent[]			m_MapEventArray			= new MapEvent[ 0 ];
 	private int					m_nActualEvent			= -1;
 	private int					m_nEventMapId			= -1;
+	// Outlaws plundered the event's region: it falls out of its owner's hands after the notice.
+	private bool				m_bEventPlunder			= false;
 	private bool				m_bMapAttackAvoid;
 	private bool				m_bEventWin;
 	private MoveInfo			m_MoveInfo;
 	private List<UIButton>		m_BlinkList				= new List<UIButton>();
-	private MapClientListener	m_ClientListener;
 
 	//------------------------------------------------------------------
 	//	Sounds
@@ -350,7 +351,6 @@ public class MapSpec : MonoBehaviour
 
 	public void SetClientListener( MapClientListener Lst )
 	{
-		m_ClientListener		= Lst;
 		Lst.m_MapSpec			= this;
 	}
 
@@ -389,7 +389,8 @@ public class MapSpec : MonoBehaviour
 			}
 			return;
 		}
-		if( m_State == MapState.MS_Play && !m_bIsPaused )
+		// Taps on the open shop are the shop's, not the board's.
+		if( m_State == MapState.MS_Play && !m_bIsPaused && !m_ShopPopup.gameObject.active )
 		{
 			ARMY_SIDE As		= GetTurnSide();
 			if( !IsControllerIA( (int)As ) && IsAllArmyPlayed( As ) && !m_BlinkList.Contains( m_SkipButton ) )
@@ -529,6 +530,12 @@ public class MapSpec : MonoBehaviour
 			}
 			yield return StartCoroutine( TrainGain() );
 		}
+		yield return StartCoroutine( EventsAndMoves( As ) );
+	}
+
+	// The rest of a turn's start: one map event, maybe a storm, then the moves.
+	private IEnumerator EventsAndMoves( ARMY_SIDE As )
+	{
 		yield return StartCoroutine( EventRoutine() );
 		if( IsStormStop( As ) )
 		{
@@ -1367,8 +1374,7 @@ public class MapSpec : MonoBehaviour
 		UseFightBonus( GetTurnSide(), false );
 		UseFightBonus( GetOtherSide( GetTurnSide() ), true );
 		yield return StartCoroutine( TrainGain() );
-		yield return StartCoroutine( EventRoutine() );
-		yield return StartCoroutine( MoveRoutine( true ) );
+		yield return StartCoroutine( EventsAndMoves( GetTurnSide() ) );
 	}
 
 	// A mini-game uses up the extra life of a human side taking part, and the train attacker's faster
@@ -1444,6 +1450,12 @@ public class MapSpec : MonoBehaviour
 			StopMapEvent();
 			m_NetInterface.StopMapEvent();
 			yield return StartCoroutine( Transition( bAttack ? TransitionType.Trans_IndianResult : TransitionType.Trans_RenfortSuccess, m_bEventWin ) );
+			if( m_bEventPlunder )
+			{
+				m_bEventPlunder	= false;
+				SetCountrySide( nMapId, ARMY_SIDE.AS_Neutral );
+				RefreshArmies();
+			}
 			m_nActualEvent		= -1;
 			m_bMapAttackAvoid	= false;
 			yield break;
@@ -1509,7 +1521,7 @@ public class MapSpec : MonoBehaviour
 		}
 		else if( !GetCountry( m_nEventMapId ).m_Infos.m_bIsRailStation )
 		{
-			SetCountrySide( m_nEventMapId, ARMY_SIDE.AS_Neutral );
+			m_bEventPlunder		= true;
 			m_bEventWin			= true;
 		}
 		RefreshArmies();
@@ -1611,12 +1623,12 @@ public class MapSpec : MonoBehaviour
 		GameSingleton.Instance.ShowInfoText( true, GameSingleton.OnClosePopup, "str_shop_" + ItemType, 1 );
 	}
 
-	// The host tells the online client its gold and what it may buy.
+	// The host tells the online client, in its turn, its gold and what it may buy.
 	public void AskServerAboutMyMoney()
 	{
 		for( int i=0; i<2; ++i )
 		{
-			if( IsControllerClient( i ) )
+			if( IsControllerClient( i ) && i == (int)GetTurnSide() && m_State == MapState.MS_Play )
 			{
 				int nMask		= ShopPopup.GetStockMask( (ARMY_SIDE)i );
 				m_ShopPopup.ShowHide( true, false, false, nMask, (ARMY_SIDE)i );
@@ -1692,7 +1704,7 @@ public class MapSpec : MonoBehaviour
 		{
 			m_NetInterface.AskServerAboutMyMoney();
 		}
-		else if( m_State == MapState.MS_Play && !IsControllerIA( (int)GetTurnSide() ) )
+		else if( m_State == MapState.MS_Play && !IsControllerIA( (int)GetTurnSide() ) && !IsControllerClient( (int)GetTurnSide() ) )
 		{
 			m_ShopPopup.ShowHide( true, true, true, -1, GetTurnSide() );
 		}

@@ -1,4 +1,4 @@
-// The map's cut-scenes (MapScenePlayer.PlayScene); sent as an int to the other player.
+// The map's cut-scenes (ScenePlayer.PlayScene); sent as an int to the other player.
 
 public enum Sce_Type
 {

@@ -34,13 +34,16 @@ public class UDPServer : MonoBehaviour
 		return Network.isServer;
 	}
 
-	public void Host()
+	// False when the game port cannot be opened.
+	public bool Host()
 	{
 		CloseUdp();
-		if (Network.InitializeServer(1, GetPort(), false) == NetworkConnectionError.NoError)
+		if (Network.InitializeServer(1, GetPort(), false) != NetworkConnectionError.NoError)
 		{
-			m_Udp = new UdpClient(new IPEndPoint(IPAddress.Parse(GetAddress()), GetPort()));
+			return false;
 		}
+		m_Udp = new UdpClient(new IPEndPoint(IPAddress.Parse(GetAddress()), GetPort()));
+		return true;
 	}
 
 	// Starts looking for games; m_GameList fills as they answer.
