@@ -49,7 +49,7 @@ public class BattleTests
 	[Fact]
 	public void TwoAIArmiesFightToTheEndAndTheSurvivorsGoBackToTheMap()
 	{
-		MapInfo Map = StartMapBattle(ControllerMode.Ctrl_IA, 0, Army(ARMY_SIDE.AS_North, 6, 3, 2), Army(ARMY_SIDE.AS_South, 4, 2, 1));
+		MapInfo Map = StartMapBattle(ControllerMode.Ctrl_IA, 0, Army(ARMY_SIDE.AS_North, 4, 2, 1), Army(ARMY_SIDE.AS_South, 6, 3, 2));
 		UnityHost.Run(3f);
 		Assert.NotEmpty(Units("NorthInfPrefab"));
 		Assert.NotEmpty(Units("SouthCavPrefab"));
@@ -58,7 +58,7 @@ public class BattleTests
 		GameContext Ctx = GameSingleton.Instance.gameContext;
 		int nNorth = Map.ArmyArray[0].nInf + Map.ArmyArray[0].nCav + Map.ArmyArray[0].nArt;
 		int nSouth = Map.ArmyArray[1].nInf + Map.ArmyArray[1].nCav + Map.ArmyArray[1].nArt;
-		Assert.True(nNorth < 11 || nSouth < 7);
+		Assert.True(nNorth < 7 || nSouth < 11);
 		switch (Ctx.m_BattleInfo.Br)
 		{
 			case BattleResult.BR_Def_Defeat: Assert.Equal(0, nSouth); break;
@@ -66,6 +66,10 @@ public class BattleTests
 			default: Assert.True(nNorth > 0 && nSouth > 0); break;
 		}
 		Assert.Contains(UnityHost.AllGameObjects(), go => go.name == "BattleCrater(Clone)");
+		// With the attacker played by the AI, the player's side is the defender: its win counts toward
+		// the battles-won achievement.
+		bool bDefenderWon = Ctx.m_BattleInfo.Br == BattleResult.BR_Att_Defeat || Ctx.m_BattleInfo.Br == BattleResult.BR_Att_Retreat;
+		Assert.Equal(bDefenderWon ? 1 : 0, GameSingleton.Instance.saveData.m_AchievementInfo.nBattleWon);
 
 		GameSingleton.Instance.infoPopup.m_PopupButton.HostPress();
 		UnityHost.Run(1f);
