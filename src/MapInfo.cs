@@ -127,11 +127,7 @@ public class MapInfo
 	public void MergeArmy(ref int nArmyId, int nOther)
 	{
 		ArmyArray[nArmyId].MergeArmy(ArmyArray[nOther]);
-		for (int i = nOther; i < ArmyArray.Length - 1; i++)
-		{
-			ArmyArray[i] = ArmyArray[i + 1];
-		}
-		Array.Resize(ref ArmyArray, ArmyArray.Length - 1);
+		RemoveArmy(nOther);
 		if (nArmyId > nOther)
 		{
 			nArmyId--;

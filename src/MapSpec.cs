@@ -236,11 +236,7 @@ public class MapSpec : MonoBehaviour
 	{
 		MapInfo info			= GameSingleton.Instance.GetMapInfo();
 		GameObject go			= Instantiate( Resources.Load( info.sMapPrefab ) ) as GameObject;
-		GameObject cam			= GameObject.Find( "Main Camera" );
-		if( cam != null )
-		{
-			Tools.SetParentCamera( go, cam );
-		}
+		SetParentCamera( go );
 		m_MapBoard				= go.GetComponent<MapBoard>();
 		m_MapBoard.Init( info.sMapFile );
 		m_PinchManager			= new MapPinchManager( m_MapBoard.BackGroundMap, 1 );
@@ -566,16 +562,13 @@ public class MapSpec : MonoBehaviour
 	// An enemy army stands next to one of the side's stations.
 	private bool IsTrainInReach( ARMY_SIDE As )
 	{
-		MapInfo info			= GameSingleton.Instance.GetMapInfo();
 		foreach( Country ctry in m_MapBoard.m_CountryList )
 		{
 			if( ctry.m_Infos.m_bIsRailStation && ctry.m_Infos.m_ArmySide == As )
 			{
 				foreach( int nId in ctry.m_Infos.m_nNeighbourgArray )
 				{
-					int nArmy	= -1;
-					ARMY_SIDE AsArmy = info.GetArmyOnMapId( nId, ref nArmy );
-					if( AsArmy != As && AsArmy != ARMY_SIDE.AS_Neutral )
+					if( IsEnemyArmyOn( nId, As ) )
 					{
 						return true;
 					}
