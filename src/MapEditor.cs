@@ -171,6 +171,17 @@ public class MapEditor : MonoBehaviour {
 				}
 			}
 			break;
+		case EditMode.EditRwStationStart:
+		case EditMode.EditRwStationEnd:
+		case EditMode.EditRwPassage:
+			// Clicks in the 200x400 route menu box are left to its buttons.
+			if (Input.GetMouseButtonDown(0) && (Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height - 400)) {
+				Country country = m_map.GetCountryByPos(vInputPos);
+				if (country != null) {
+					EditRwStep(country.m_Infos.m_nId);
+				}
+			}
+			break;
 		}
 		
 		if (Input.GetKeyDown(KeyCode.W) && m_map != null && sMapSaveName != string.Empty) {
@@ -309,6 +320,33 @@ public class MapEditor : MonoBehaviour {
 		}
 	}
 	
+	/// <summary>
+	/// Makes the region the start or the end of rail route m_nEditRw, or adds it to the regions the
+	/// route passes through (before the end), or takes it out of them if it is already one.
+	/// </summary>
+	private void EditRwStep(int nId) {
+		MapBoard.RailWay railWay = m_map.GetRailWays()[m_nEditRw];
+		List<MapBoard.RailStep> steps = new List<MapBoard.RailStep>(railWay.CountryArray);
+		MapBoard.RailStep step = new MapBoard.RailStep();
+		step.nId = nId;
+		
+		SelectRw(false);
+		if (m_EditMode == EditMode.EditRwStationStart) {
+			steps[0] = step;
+		} else if (m_EditMode == EditMode.EditRwStationEnd) {
+			steps[steps.Count - 1] = step;
+		} else {
+			int nStep = steps.FindIndex(1, steps.Count - 2, s => s.nId == nId);
+			if (nStep > 0) {
+				steps.RemoveAt(nStep);
+			} else {
+				steps.Insert(steps.Count - 1, step);
+			}
+		}
+		railWay.CountryArray = steps.ToArray();
+		SelectRw(true);
+	}
+	
 	void OnGUI() {
 		switch (m_EditMode) {
 		case EditMode.SelectCountry:
@@ -369,6 +407,9 @@ public class MapEditor : MonoBehaviour {
 			break;
 		
 		case EditMode.EditRw:
+		case EditMode.EditRwStationStart:
+		case EditMode.EditRwStationEnd:
+		case EditMode.EditRwPassage:
 			GUI.Box(new Rect(0,0,200,400),string.Empty);
 			if (GUI.Button(new Rect(10,10,180,40),"Fini")) {
 				SelectRw(false);
