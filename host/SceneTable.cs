@@ -16,9 +16,10 @@ public static class SceneTable
 		UnityHost.RegisterScene("Settings", BuildSettings);
 		UnityHost.RegisterScene("Map", BuildMap);
 		UnityHost.RegisterScene("MapEditor", BuildMapEditor);
-		UnityHost.RegisterScene("Credits", () => Root<CreditsScript>("Credits"));
+		UnityHost.RegisterScene("Credits", BuildCredits);
 		UnityHost.RegisterScene("FacebookCamera", BuildFacebookCamera);
 		UnityHost.RegisterResource("MapBoard", BuildMapBoard);
+		UnityHost.RegisterResource("Splash", sPath => new Texture2D(1024, 768));
 		UnityHost.RegisterResource("Country/", sPath => new Texture2D(180, 180));
 		UnityHost.RegisterResource("EventSprites/", sPath => Prefab<PackedSprite>(sPath).gameObject);
 		UnityHost.RegisterScene("Battle", BuildBattle);
@@ -103,6 +104,17 @@ public static class SceneTable
 		popup.gameObject.SetActiveRecursively(false);
 		confirm.gameObject.SetActiveRecursively(false);
 		multi.gameObject.SetActiveRecursively(false);
+		// The splash over the title, shown when the settings ask for it (bIsSplash), then the video.
+		new GameObject("Splash").AddComponent<Sprite>().gameObject.AddComponent<SplashScript>();
+	}
+
+	// The credits roll, started by StartScrolling; the host says when it has ended.
+	static void BuildCredits()
+	{
+		CreditsScript credits = Root<CreditsScript>("Credits");
+		credits.creditsText = Child<SpriteText>(credits, "creditsText");
+		credits.creditsText.characterSize = 24f;
+		credits.SetEndDelegate(() => Debug.Log("Credits: the roll has ended"));
 	}
 
 	static void BuildSettings()

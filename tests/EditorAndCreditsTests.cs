@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class EditorAndCreditsTests
+{
+	static void Gui(string sLabel)
+	{
+		UnityHost.ClickGui(sLabel);
+		UnityHost.Run(0.1f);
+	}
+
+	// A region moved one step right and a railway given a new start station are saved as a board
+	// that the map reads back.
+	[Fact]
+	public void EditorSavesABoardThatTheMapReadsBackWithTheEdits()
+	{
+		TestGame.Start();
+		UnityHost.LoadScene("MapEditor");
+		UnityHost.Run(0.1f);
+		string sSaved = Path.Combine(AppContext.BaseDirectory, "Resources", "Maps", "EditorTest.xml");
+		TestGame.Find<MapEditor>(e => true).sMapSaveName = sSaved;
+		UnityHost.Click(612f, 384f);
+		UnityHost.Run(0.1f);
+		Gui("Position");
+		UnityHost.PressKey(KeyCode.RightArrow);
+		UnityHost.Run(0.1f);
+		Gui("Fini");
+		UnityHost.Click(1000f, 50f);
+		UnityHost.Run(0.1f);
+		Gui("Trains");
+		Gui("Rail 1");
+		Gui("Gare Depart");
+		UnityHost.Click(812f, 384f);
+		UnityHost.Run(0.1f);
+		UnityHost.PressKey(KeyCode.W);
+		UnityHost.Run(0.1f);
+
+		MapBoard board = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("MapBoard"))).GetComponent<MapBoard>();
+		board.Init("Maps/EditorTest");
+		File.Delete(sSaved);
+		Assert.Equal(101f, board.GetCountry(6).m_Infos.m_vPosition.x);
+		Assert.Equal(new[] { 7, 2, 1 }, Array.ConvertAll(board.GetRailWays()[0].CountryArray, step => step.nId));
+		Assert.Equal(12, board.m_CountryList.Count);
+	}
+
+	// The roll starts below the screen, rises 60 px a second with its coloured lines, and calls its
+	// delegate once the last line has gone.
+	[Fact]
+	public void CreditsRollToTheirEndAndCallTheDelegate()
+	{
+		TestGame.Start();
+		UnityHost.LoadScene("Credits");
+		UnityHost.Run(0.1f);
+		CreditsScript credits = TestGame.Find<CreditsScript>(c => true);
+		bool bEnded = false;
+		credits.SetEndDelegate(() => bEnded = true);
+		credits.StartScrolling();
+		UnityHost.Run(5f);
+		Assert.InRange(credits.creditsText.transform.position.y, -102f, -98f);
+		Assert.Contains(new Color(1, 0.4f, 0.1f) + "Campaign map and battles" + Color.white, credits.creditsText.Text);
+		Assert.False(bEnded);
+		UnityHost.Run(20f);
+		Assert.True(bEnded);
+	}
+}
