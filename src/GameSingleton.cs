@@ -159,6 +159,11 @@ public class GameSingleton : MonoBehaviour
 	public void ManageResolution(bool bApplyScreenMode)
 	{
 		Tools.RescaleCamera(Screen.width, Screen.height);
+		// The web version draws each scene's cameras into its camera screen.
+		if (Application.isWebPlayer)
+		{
+			FacebookScreen.CheckResolution();
+		}
 		if (bApplyScreenMode)
 		{
 			Screen.fullScreen = saveData.m_OptionsInfo.bFullScreen;

@@ -8,6 +8,7 @@ namespace UnityEngine
 		internal static string s_sLoadedLevelName = "";
 		public static string loadedLevelName { get { return s_sLoadedLevelName; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static bool isWebPlayer { get { return false; } }
 
 		// Takes effect at the end of the current frame; a newer request replaces an older one.
 		public static void LoadLevel(string name) { PlayerLoop.s_sPendingLoad = name; PlayerLoop.s_bPendingAdditive = false; }
