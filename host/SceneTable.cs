@@ -92,6 +92,7 @@ public static class SceneTable
 		title.m_continueBtn = Button(popup, title, "m_continueBtn", "OnPopupYesButton");
 		title.m_newBtn = Button(popup, title, "m_newBtn", "OnPopupNewButton");
 		title.m_cancelBtn = Button(popup, title, "m_cancelBtn", "OnPopupCrossButton");
+		title.m_OnlineJoinBtn = Child<UIActionBtn>(popup, "m_OnlineJoinBtn");
 		title.m_statusLabel = Child<SpriteText>(popup, "m_statusLabel");
 		title.m_savedateLabel = Child<SpriteText>(popup, "m_savedateLabel");
 		UIPanel confirm = title.m_confirmPanel = Child<UIPanel>(title, "m_confirmPanel");
@@ -101,9 +102,15 @@ public static class SceneTable
 		title.m_MultiHotseatBtn = Child<UIButton>(multi, "m_MultiHotseatBtn");
 		title.m_MultiLocalBtn = Child<UIButton>(multi, "m_MultiLocalBtn");
 		title.m_MulticancelBtn = Child<UIButton>(multi, "m_MulticancelBtn");
-		popup.gameObject.SetActiveRecursively(false);
-		confirm.gameObject.SetActiveRecursively(false);
-		multi.gameObject.SetActiveRecursively(false);
+		popup.Dismiss();
+		confirm.Dismiss();
+		multi.Dismiss();
+		// The support group: its rate button opens the popup that holds the rating's buttons.
+		TallariaGroup support = title.m_TallariaGroup = Child<TallariaGroup>(title, "m_TallariaGroup");
+		support.SneakPopup = new GameObject("SneakPopup");
+		support.SneakPopup.transform.parent = support.transform;
+		support.SneakCloseBtn = Child<UIActionBtn>(support.SneakPopup.transform, "SneakCloseBtn");
+		support.SneakRateBtn = Child<UIActionBtn>(support.SneakPopup.transform, "SneakRateBtn");
 		// The splash over the title, shown when the settings ask for it (bIsSplash), then the video.
 		new GameObject("Splash").AddComponent<Sprite>().gameObject.AddComponent<SplashScript>();
 	}

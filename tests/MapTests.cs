@@ -154,6 +154,7 @@ public class MapTests
 		UnityHost.Run(0.1f);
 		TestGame.Title.m_playBtn.HostPress();
 		TestGame.Title.m_profile1Btn.HostPress();
+		Assert.True(TestGame.Title.m_continueBtn.gameObject.active);
 		TestGame.Title.m_continueBtn.HostPress();
 		UnityHost.Run(10.5f);
 		TestGame.Find<FreePopupTempo>(p => true).ContinueBtn.HostPress();

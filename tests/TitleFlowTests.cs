@@ -3,7 +3,8 @@ using Xunit;
 
 public class TitleFlowTests
 {
-	// Title: a slot, New; the scenario picker; the free version's wait; then the Map scene.
+	// Title: a slot (empty: New and no Continue; solo: no Join), New; the scenario picker; the free
+	// version's wait; then the Map scene.
 	[Fact]
 	public void NewGameOnASlotGoesThroughTheScenarioPickerToTheMap()
 	{
@@ -12,6 +13,9 @@ public class TitleFlowTests
 		UnityHost.Run(0.1f);
 		TestGame.Title.m_playBtn.HostPress();
 		TestGame.Title.m_profile2Btn.HostPress();
+		Assert.True(TestGame.Title.m_newBtn.gameObject.active);
+		Assert.False(TestGame.Title.m_continueBtn.gameObject.active);
+		Assert.False(TestGame.Title.m_OnlineJoinBtn.gameObject.active);
 		TestGame.Title.m_newBtn.HostPress();
 		UnityHost.Run(0.5f);
 		Assert.Equal("Settings", Application.loadedLevelName);

@@ -11,6 +11,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_bActive = true;
+		internal bool m_bHidden; // hidden with a dismissed plugin panel, whatever its own flag says
 		internal bool m_bPersistent;
 		internal bool m_bPrefab;
 		Transform m_Transform;
@@ -29,7 +30,7 @@ namespace UnityEngine
 
 		public bool active
 		{
-			get { return m_bActive; }
+			get { return m_bActive && Shown; }
 			set
 			{
 				if (m_bActive == value || m_bDestroyed)
@@ -38,6 +39,22 @@ namespace UnityEngine
 				foreach (Component c in m_Components.ToArray())
 					PlayerLoop.Refresh(c);
 			}
+		}
+
+		internal bool Shown { get { return !m_bHidden && (m_Transform == null || m_Transform.parent == null || m_Transform.parent.gameObject.Shown); } }
+
+		// Hides or shows this object and its children, leaving their own flags as they are.
+		internal void SetHidden(bool bHidden)
+		{
+			m_bHidden = bHidden;
+			RefreshAll(this);
+		}
+		static void RefreshAll(GameObject go)
+		{
+			foreach (Component c in go.m_Components.ToArray())
+				PlayerLoop.Refresh(c);
+			foreach (Transform t in go.transform.Children())
+				RefreshAll(t.gameObject);
 		}
 
 		public void SetActiveRecursively(bool state)
@@ -52,7 +69,7 @@ namespace UnityEngine
 			string[] path = name.Trim('/').Split('/');
 			foreach (GameObject go in PlayerLoop.s_GameObjects)
 			{
-				if (!go.m_bActive || go.m_bDestroyed || go.InPrefab || go.name != path[path.Length - 1])
+				if (!go.active || go.m_bDestroyed || go.InPrefab || go.name != path[path.Length - 1])
 					continue;
 				Transform t = go.transform;
 				int i = path.Length - 2;
@@ -83,7 +100,7 @@ namespace UnityEngine
 
 		public Component GetComponentInChildren(Type type)
 		{
-			if (!m_bActive)
+			if (!active)
 				return null;
 			Component c = GetComponent(type);
 			if (c != null)
@@ -104,7 +121,7 @@ namespace UnityEngine
 		}
 		internal void CollectInChildren(Type type, bool includeInactive, Action<Component> add)
 		{
-			if (!includeInactive && !m_bActive)
+			if (!includeInactive && !active)
 				return;
 			foreach (Component c in m_Components)
 				if (!c.m_bDestroyed && type.IsInstanceOfType(c))
@@ -153,7 +170,7 @@ namespace UnityEngine
 		}
 		static IEnumerable<GameObject> Descendants(GameObject go)
 		{
-			if (!go.m_bActive)
+			if (!go.active)
 				yield break;
 			yield return go;
 			foreach (Transform t in go.transform.Children())

@@ -42,7 +42,7 @@ namespace UnityEngine
 			if (c.m_bDestroyed || c.m_bHeld)
 				return;
 			GameObject go = c.m_GameObject;
-			bool bActive = go.m_bActive && !go.InPrefab;
+			bool bActive = go.active && !go.InPrefab;
 			if (!c.m_bAwoken)
 			{
 				if (!bActive)
@@ -170,7 +170,7 @@ namespace UnityEngine
 			List<Object> list = new List<Object>();
 			foreach (GameObject go in s_GameObjects)
 			{
-				if (!bAll && (!go.m_bActive || go.InPrefab))
+				if (!bAll && (!go.active || go.InPrefab))
 					continue;
 				if (type.IsInstanceOfType(go))
 					list.Add(go);
