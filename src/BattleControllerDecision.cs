@@ -24,6 +24,10 @@ public partial class BattleController
 
 	protected IABattleTimer m_IATimer;
 	protected int m_nDifficulty;
+	// Where each regiment stood at the last move decision, and the enemy troops (bits by UNIT_TYPE)
+	// found out of its reach from there.
+	protected Vector2[] m_vDecisionPosArray = new Vector2[(int)UNIT_TYPE.UType_Count];
+	protected int[] m_nOutOfReachMaskArray = new int[(int)UNIT_TYPE.UType_Count];
 
 	public BattleController(int nDifficulty)
 	{
@@ -42,14 +46,11 @@ public partial class BattleController
 	}
 
 	// The nearest fire point to firePt whose line of fire (fRange long) crosses the zone; false when
-	// firePt's line (fXMin..fXMax) crosses it already. Bit 0 of iAlignment lets the point stand on the
-	// zone's left half, bit 1 on its right half; the unit (fRegYAbs below or above it) stays on the field.
+	// firePt is such a point already. Bit 0 of iAlignment lets the point stand on the zone's left half,
+	// bit 1 on its right half; the unit (fRegYAbs below or above it) stays on the field.
 	protected bool ComputeNearestPositionToRect(Rect zone, Vector2 firePt, float fXMax, float fXMin, int iAlignment, float fRegOffsetFire, float fRegYAbs, float fRange, out Vector2 nearest)
 	{
 		nearest = firePt;
-		if (firePt.y >= zone.yMin && firePt.y <= zone.yMax && fXMin <= zone.xMax && fXMax >= zone.xMin)
-			return false;
-
 		nearest.y = Mathf.Clamp(firePt.y, zone.yMin + zone.height / 4, zone.yMax - zone.height / 4);
 		nearest.y = Mathf.Clamp(nearest.y, Regiment.GetUnitMinY() + fRegYAbs, Regiment.GetUnitMaxY() - fRegYAbs);
 
@@ -61,7 +62,7 @@ public partial class BattleController
 		if ((iAlignment & 2) == 0)
 			fMax = Mathf.Min(fMax, zone.center.x);
 		nearest.x = Mathf.Clamp(firePt.x, fMin, fMax);
-		return true;
+		return nearest != firePt;
 	}
 
 	protected void UpdateIA(Army pArmy, Army pOpponent, BattleField map)
@@ -75,6 +76,9 @@ public partial class BattleController
 			return;
 		}
 
+		// The army retreats too when none of its regiments has an enemy troop within reach.
+		bool bDecided = false;
+		bool bCanFight = false;
 		for (int i = 0; i < m_RegStratInfos.Length; ++i)
 		{
 			RegStrategieInfo info = m_RegStratInfos[i];
@@ -83,12 +87,17 @@ public partial class BattleController
 			if (info.m_bIsActive)
 			{
 				if (bMoveTime)
-					DecideAction(info, pOpponent, fTime);
+				{
+					bDecided = true;
+					bCanFight |= DecideAction(info, pArmy, pOpponent, fTime);
+				}
 				if (bShootTime)
 					DecideSubAction(info, Reg, pOpponent, fTime);
 				UpdateForTypeWithoutMoveRoot(pArmy, pOpponent, info.m_ThisTroup, map);
 			}
 		}
+		if (bDecided && !bCanFight && m_bAllowRetreat)
+			pArmy.Retreat();
 	}
 
 	private bool IsTimeToUpdate(IABattleTimer.IABattleTimerType Type, float fTime)
@@ -108,24 +117,43 @@ public partial class BattleController
 	}
 
 	// Attack the first troop of the regiment's list the enemy still has; a dodge runs to its end first.
-	private void DecideAction(RegStrategieInfo info, Army pOpponent, float fTime)
+	// A troop that the regiment attacked from where it still stands, and that is still out of its line
+	// of fire, is out of its reach until the regiment moves: the next troop is attacked instead. False
+	// when every troop left is out of reach.
+	private bool DecideAction(RegStrategieInfo info, Army pArmy, Army pOpponent, float fTime)
 	{
+		int nType = (int)info.m_ThisTroup;
+		Regiment Reg = pArmy.GetRegiment(info.m_ThisTroup);
+		Vector2 vPos = Reg.ComputeRegCenter();
+		bool bStill = (vPos - m_vDecisionPosArray[nType]).sqrMagnitude < 1.0f;
+		m_vDecisionPosArray[nType] = vPos;
+		if (!bStill)
+			m_nOutOfReachMaskArray[nType] = 0;
 		if (info.m_LastSubAction == SubAction.SAct_Dodge && info.m_StratMove != RegStrategieMove.RSMove_None)
-			return;
-		info.m_LastSubAction = SubAction.SAct_None;
+			return true;
 
+		Vector2 vTgt = Vector2.zero;
+		if (bStill && info.m_LastAction == TroupAction.TAct_Attack && info.m_LastSubAction == SubAction.SAct_None &&
+			!IsInLineOfFire(Reg, pOpponent.GetRegiment(info.m_TargetTroup), pArmy.GetBattleSide(), ref vTgt))
+			m_nOutOfReachMaskArray[nType] |= 1 << (int)info.m_TargetTroup;
+		info.m_LastSubAction = SubAction.SAct_None;
 		UNIT_TYPE Target = UNIT_TYPE.UType_Count;
-		foreach (UNIT_TYPE uType in TARGET_ARRAY[(int)info.m_ThisTroup])
+		bool bOutOfReach = false;
+		foreach (UNIT_TYPE uType in TARGET_ARRAY[nType])
 		{
-			if (!pOpponent.IsDeadTroup(uType))
+			if (pOpponent.IsDeadTroup(uType))
+				continue;
+			if ((m_nOutOfReachMaskArray[nType] & (1 << (int)uType)) == 0)
 			{
 				Target = uType;
 				break;
 			}
+			bOutOfReach = true;
 		}
 		if (Target == UNIT_TYPE.UType_Count)
 		{
 			info.m_LastAction = TroupAction.TAct_Wait;
+			return !bOutOfReach;
 		}
 		else if (Target != info.m_TargetTroup || info.m_StratMove == RegStrategieMove.RSMove_None)
 		{
@@ -135,6 +163,7 @@ public partial class BattleController
 			info.m_LastAction = TroupAction.TAct_Attack;
 			info.m_fLastTimeDecision = fTime;
 		}
+		return true;
 	}
 
 	// Infantry in the line of the enemy guns steps aside, the more often the harder the AI.

@@ -51,9 +51,13 @@ public class BattleControllerTouch : BattleController
 		{
 			OnTouch(pArmy, pOpponent, vTouch);
 		}
+		// Only the player's orders are carried out: an idle regiment stays where it is.
 		for (int i = 0; i < m_RegStratInfos.Length; ++i)
 		{
-			UpdateForTypeWithoutMoveRoot(pArmy, pOpponent, m_RegStratInfos[i].m_ThisTroup, map);
+			if (m_RegStratInfos[i].m_StratMove != RegStrategieMove.RSMove_None)
+			{
+				UpdateForTypeWithoutMoveRoot(pArmy, pOpponent, m_RegStratInfos[i].m_ThisTroup, map);
+			}
 		}
 	}
 

@@ -82,6 +82,15 @@ public class BattleTests
 		return Unit.transform.localPosition + Unit.transform.parent.localPosition;
 	}
 
+	// A tap on the first unit of that prefab selects its regiment, a tap at fX, fY (screen) orders it there.
+	static void Order(string sPrefab, float fX, float fY)
+	{
+		Vector2 vUnit = FieldPos(Units(sPrefab)[0]);
+		UnityHost.Click(vUnit.x + 512f, vUnit.y + 384f);
+		UnityHost.Run(0.1f);
+		UnityHost.Click(fX, fY);
+	}
+
 	static void Shoot(ARMY_SIDE Side, bool bCannon, Vector2 vFrom, Vector2 vTo)
 	{
 		ShotInfo Infos = new ShotInfo { armySide = Side, bIsCannonBall = bCannon, fDamage = bCannon ? 2f : 1f, vStart = vFrom, vEnd = vTo, fDuration = 0.1f };
@@ -128,10 +137,7 @@ public class BattleTests
 	{
 		MapInfo Map = StartMapBattle(ControllerMode.Ctrl_P1, 0, Army(ARMY_SIDE.AS_North, 6, 3, 0), Army(ARMY_SIDE.AS_South, 3, 0, 0));
 		UnityHost.Run(0.5f);
-		Vector2 vInf = FieldPos(Units("NorthInfPrefab")[0]);
-		UnityHost.Click(vInf.x + 512f, vInf.y + 384f);
-		UnityHost.Run(0.1f);
-		UnityHost.Click(512f - 100f, 384f - 200f);
+		Order("NorthInfPrefab", 512f - 100f, 384f - 200f);
 		UnityHost.Run(0.1f);
 		GameObject Marker = UnityHost.AllGameObjects().First(go => go.name == "UType_Infantry_N");
 		Assert.True(Marker.active);
@@ -164,10 +170,7 @@ public class BattleTests
 		Shoot(ARMY_SIDE.AS_Neutral, true, new Vector2(0f, 300f), new Vector2(0f, 120f));
 		Assert.Equal(BattlefieldEnums.BRIDGE_State.BRI_DAMAGED, Wood.GetState());
 
-		Vector2 vInf = FieldPos(Units("NorthInfPrefab")[0]);
-		UnityHost.Click(vInf.x + 512f, vInf.y + 384f);
-		UnityHost.Run(0.1f);
-		UnityHost.Click(512f, 384f + 120f);
+		Order("NorthInfPrefab", 512f, 384f + 120f);
 		UnityHost.Run(30f);
 		GameObject[] OverWater = Units("NorthInfPrefab").Where(go => Mathf.Abs(FieldPos(go).x) < 20f).ToArray();
 		Assert.NotEmpty(OverWater);
@@ -177,5 +180,19 @@ public class BattleTests
 		Assert.Equal(BattlefieldEnums.BRIDGE_State.BRI_BROKEN, Wood.GetState());
 		Assert.All(OverWater, go => Assert.True(go == null));
 		Assert.Equal(BattlefieldEnums.BRIDGE_State.BRI_NORMAL, TestGame.Find<Bridge>(b => !b.m_bIsBreakable).GetState());
+	}
+
+	// The player's cavalry rides to the top right corner, past where the AI's infantry may stand to
+	// fire at it, and stays there: the AI finds no enemy within reach and retreats.
+	[Fact]
+	public void AnAIWithNoEnemyInReachRetreats()
+	{
+		MapInfo Map = StartMapBattle(ControllerMode.Ctrl_P1, 0, Army(ARMY_SIDE.AS_North, 0, 1, 0), Army(ARMY_SIDE.AS_South, 2, 0, 0));
+		UnityHost.Run(0.5f);
+		Order("NorthCavPrefab", 1020f, 684f);
+		Assert.True(RunToEndPopup(120f));
+		Assert.Equal(BattleResult.BR_Def_Retreat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
+		Assert.Equal(1, Map.ArmyArray[0].nCav);
+		Assert.Equal(1020f - 512f, FieldPos(Units("NorthCavPrefab")[0]).x, 1);
 	}
 }
