@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -57,10 +56,10 @@ namespace UnityEngine
 		}
 		internal static bool IsConnected { get { return isServer || isClient; } }
 
-		// Listens on this machine (127.0.0.1) at listenPort; one client at a time is accepted.
+		// Listens on every address of this machine at listenPort, as Unity does; one client at a time is accepted.
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, listenPort);
+			TcpListener listener = TcpListener.Create(listenPort);
 			try { listener.Start(); }
 			catch (SocketException)
 			{
