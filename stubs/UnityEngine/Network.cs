@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: static Network, Unity's legacy networking between two processes over TCP
 // (one server, one client). Reads arrive on background threads and are applied at the start of a frame
-// (Poll); while a server is up or a connection is open or being made, a frame lasts at least 1/30 s of
+// (Poll); while a server is up or a connection is open or being made, or the game asked the peer type in
+// the frame before (as it does each frame while it looks for games), a frame lasts at least 1/30 s of
 // wall-clock time. Views made by Network.Instantiate show their maker's Transform on the other peer.
 // Without a connection it acts as a lone peer.
 using System;
@@ -40,21 +41,21 @@ namespace UnityEngine
 		static TcpListener s_Listener;
 		static NetworkLink s_Peer;
 		static int s_nSession, s_nPlayer, s_nNextPlayer = 1, s_nNextAlloc;
-		static bool s_bClosing;
+		static bool s_bClosing, s_bAsked;
 		static Queue<NetworkViewID> s_Given;
 		internal static List<NetworkViewID> s_Spawned; // set while Network.Instantiate clones
 		internal static int s_nLevelPrefix;
 
 		public static bool isMessageQueueRunning = true;
-		public static NetworkPeerType peerType { get { return s_PeerType; } }
-		public static bool isServer { get { return s_PeerType == NetworkPeerType.Server; } }
-		public static bool isClient { get { return s_PeerType == NetworkPeerType.Client; } }
+		public static NetworkPeerType peerType { get { s_bAsked = true; return s_PeerType; } }
+		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
+		public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
 		public static NetworkPlayer player { get { return new NetworkPlayer(s_nPlayer); } }
 		public static NetworkPlayer[] connections
 		{
 			get { return s_Peer != null && IsConnected ? new[] { new NetworkPlayer(s_Peer.m_nPlayer) } : new NetworkPlayer[0]; }
 		}
-		internal static bool IsConnected { get { return isServer || isClient; } }
+		internal static bool IsConnected { get { return s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client; } }
 
 		// Listens on every address of this machine at listenPort, as Unity does; one client at a time is accepted.
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
@@ -234,13 +235,14 @@ namespace UnityEngine
 		// Start of a frame: pacing, then what arrived, in order; the peer's messages wait while the queue is stopped.
 		internal static void Poll()
 		{
-			if (s_PeerType != NetworkPeerType.Disconnected)
+			if (s_PeerType != NetworkPeerType.Disconnected || s_bAsked)
 			{
 				TimeSpan left = s_LastFrame + TimeSpan.FromSeconds(1.0 / 30.0) - s_Clock.Elapsed;
 				if (left > TimeSpan.Zero)
 					Thread.Sleep(left);
 			}
 			s_LastFrame = s_Clock.Elapsed;
+			s_bAsked = false;
 			if (IsConnected)
 				SendStates();
 			while (s_Inbox.TryPeek(out NetEvent e) && (isMessageQueueRunning || e.m_Kind != Ev.Data) && s_Inbox.TryDequeue(out e))
