@@ -599,7 +599,7 @@ public class GameSingleton : MonoBehaviour
 		{
 			Pop.m_STArray[i] = NewChild<SpriteText>(sName + "Text" + i, Pop.transform);
 		}
-		Pop.m_PopButton = NewButton(sName + "Ok", Pop.transform, "str_btn_tuto");
+		Pop.m_PopButton = NewButton(sName + "Ok", Pop.transform, "str_btn_ok");
 		Pop.m_QuitPopButton = NewButton(sName + "Quit", Pop.transform, "str_btn_quit");
 		Pop.m_CheckBoxGroup = new GameObject(sName + "CheckBox");
 		Pop.m_CheckBoxGroup.transform.parent = Pop.transform;

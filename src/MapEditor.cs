@@ -321,8 +321,9 @@ public class MapEditor : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Makes the region the start or the end of rail route m_nEditRw, or adds it to the regions the
-	/// route passes through (before the end), or takes it out of them if it is already one.
+	/// Makes the region the start or the end of rail route m_nEditRw, or adds it, when it is neither
+	/// end, to the regions the route passes through (before the end), or takes it out of them if it is
+	/// already one.
 	/// </summary>
 	private void EditRwStep(int nId) {
 		MapBoard.RailWay railWay = m_map.GetRailWays()[m_nEditRw];
@@ -335,7 +336,7 @@ public class MapEditor : MonoBehaviour {
 			steps[0] = step;
 		} else if (m_EditMode == EditMode.EditRwStationEnd) {
 			steps[steps.Count - 1] = step;
-		} else {
+		} else if (nId != steps[0].nId && nId != steps[steps.Count - 1].nId) {
 			int nStep = steps.FindIndex(1, steps.Count - 2, s => s.nId == nId);
 			if (nStep > 0) {
 				steps.RemoveAt(nStep);

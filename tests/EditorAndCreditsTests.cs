@@ -11,8 +11,8 @@ public class EditorAndCreditsTests
 		UnityHost.Run(0.1f);
 	}
 
-	// A region moved one step right and a railway given a new start station are saved as a board
-	// that the map reads back.
+	// A region moved one step right and a railway given a new start station (that it does not also
+	// pass through) are saved as a board that the map reads back.
 	[Fact]
 	public void EditorSavesABoardThatTheMapReadsBackWithTheEdits()
 	{
@@ -32,6 +32,9 @@ public class EditorAndCreditsTests
 		Gui("Trains");
 		Gui("Rail 1");
 		Gui("Gare Depart");
+		UnityHost.Click(812f, 384f);
+		UnityHost.Run(0.1f);
+		Gui("Traverse");
 		UnityHost.Click(812f, 384f);
 		UnityHost.Run(0.1f);
 		UnityHost.PressKey(KeyCode.W);
@@ -63,5 +66,37 @@ public class EditorAndCreditsTests
 		Assert.False(bEnded);
 		UnityHost.Run(20f);
 		Assert.True(bEnded);
+	}
+
+	// With the setting on, the splash covers the title for 5 s, then asks for the video and hides.
+	[Fact]
+	public void SplashCoversTheTitleThenHandsOnToTheVideo()
+	{
+		TestGame.Start();
+		GameSingleton.Instance.m_GameSetting.bIsSplash = true;
+		var logs = TestGame.Logs();
+		UnityHost.LoadScene("Title");
+		UnityHost.Run(4.5f);
+		GameObject splash = TestGame.Find<SplashScript>(s => true).gameObject;
+		Assert.True(splash.active);
+		Assert.DoesNotContain("[Video] no video available", logs);
+		UnityHost.Run(1f);
+		Assert.Contains("[Video] no video available", logs);
+		Assert.False(splash.active);
+	}
+
+	// The web player's camera screen renders into a 760x570 texture on the render plane and hides
+	// the wall.
+	[Fact]
+	public void WebCameraScreenRendersIntoThePlaneAndHidesTheWall()
+	{
+		TestGame.Start();
+		UnityHost.LoadScene("FacebookCamera");
+		UnityHost.Run(0.1f);
+		Texture texture = GameObject.Find("RenderPlane").renderer.material.mainTexture;
+		Assert.IsType<RenderTexture>(texture);
+		Assert.Equal(760, texture.width);
+		Assert.Equal(570, texture.height);
+		Assert.Null(GameObject.Find("Wall"));
 	}
 }

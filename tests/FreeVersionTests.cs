@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -44,26 +43,5 @@ public class FreeVersionTests
 		TestGame.Find<ScenarioItem>(i => (int)i.ScenarioBtn.data == 0).ScenarioBtn.HostPress();
 		UnityHost.Run(0.5f);
 		Assert.Equal("Map", Application.loadedLevelName);
-	}
-
-	// An achievement counter reaching a threshold reports that threshold's label, and the count is
-	// kept in the save.
-	[Fact]
-	public void ReachedAchievementThresholdReportsItsLabel()
-	{
-		TestGame.Start();
-		List<string> logs = new List<string>();
-		UnityHost.LogHandler = logs.Add;
-		try
-		{
-			GameSingleton.Instance.AddAchievement(GameCenterAchievement.GC_CapturedFortCount, 1);
-		}
-		finally
-		{
-			UnityHost.LogHandler = System.Console.WriteLine;
-		}
-		Assert.Contains(logs, l => l.Contains("ach_forts_1"));
-		Assert.DoesNotContain(logs, l => l.Contains("ach_forts_10"));
-		Assert.Equal(1, SaveLoad.Load().m_AchievementInfo.nCapturedFortCount);
 	}
 }

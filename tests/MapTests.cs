@@ -135,7 +135,8 @@ public class MapTests
 		Assert.Equal(SceneFrom.From_Map, gc.m_FromScene);
 	}
 
-	// Quit from the pause menu saves the campaign; the next run's Continue brings the same map back.
+	// Quit from the pause menu saves the campaign; the next run's title shows the slot's date and its
+	// Continue brings the same map back.
 	[Fact]
 	public void QuitSavesTheCampaignAndContinueRestoresIt()
 	{
@@ -155,6 +156,7 @@ public class MapTests
 		TestGame.Title.m_playBtn.HostPress();
 		TestGame.Title.m_profile1Btn.HostPress();
 		Assert.True(TestGame.Title.m_continueBtn.gameObject.active);
+		Assert.Equal(GameSingleton.Instance.GetMapInfo().sSaveDate, TestGame.Title.m_savedateLabel.Text);
 		TestGame.Title.m_continueBtn.HostPress();
 		UnityHost.Run(10.5f);
 		TestGame.Find<FreePopupTempo>(p => true).ContinueBtn.HostPress();

@@ -1,5 +1,6 @@
 // What the tests need of the host: a data folder of their own and the host's scene table.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -15,7 +16,16 @@ static class TestGame
 		Directory.CreateDirectory(sDir);
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", sDir);
 		UnityHost.Reset();
+		UnityHost.LogHandler = Console.WriteLine;
 		SceneTable.Register();
+	}
+
+	// The game's log lines from now on, until the next Start.
+	public static List<string> Logs()
+	{
+		List<string> logs = new List<string>();
+		UnityHost.LogHandler = logs.Add;
+		return logs;
 	}
 
 	public static MNU_Title Title { get { return Find<MNU_Title>(t => true); } }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -38,5 +39,27 @@ public class TitleFlowTests
 		Assert.Equal(1, context.m_nStartDate);
 		Assert.Equal("Scenario/Sce02", context.m_StartScenarioInfo.sScenarioFile);
 		Assert.Equal(MultiMode.Solo, GameSingleton.Instance.GetMapInfo().GetMultiMode());
+	}
+
+	// The support group: the rating's buttons reach the SDK only while the rate button has opened
+	// their popup; the tell button sends the mail.
+	[Fact]
+	public void SupportButtonsRateOnlyFromTheirPopupAndTellByMail()
+	{
+		TestGame.Start();
+		UnityHost.LoadScene("Title");
+		UnityHost.Run(0.1f);
+		TallariaGroup support = TestGame.Title.m_TallariaGroup;
+		List<string> logs = TestGame.Logs();
+		support.SneakRateBtn.HostPress();
+		Assert.Empty(logs);
+		support.rateBtn.HostPress();
+		Assert.True(support.SneakPopup.active);
+		support.SneakRateBtn.HostPress();
+		Assert.Contains(logs, l => l.StartsWith("[SDK] app store page"));
+		support.SneakCloseBtn.HostPress();
+		Assert.False(support.SneakRateBtn.gameObject.active);
+		support.tellBtn.HostPress();
+		Assert.Contains("[SDK] e-mail not available: " + LangManager.GetInstance().GetString("str_anu_mailSubjet"), logs);
 	}
 }

@@ -29,7 +29,7 @@ public class UIManager : MonoBehaviour
 	public void AddCamera(Camera cam, int mask, float depth, int index)
 	{
 		var list = new System.Collections.Generic.List<EZCameraSettings>(uiCameras);
-		list.Insert(Mathf.Clamp(index, 0, list.Count), new EZCameraSettings { camera = cam, mask = mask, rayDepth = depth });
+		list.Insert(Mathf.Clamp(index, 0, list.Count), new EZCameraSettings { camera = cam, mask = mask });
 		uiCameras = list.ToArray();
 	}
 }
@@ -39,5 +39,4 @@ public class EZCameraSettings
 {
 	public Camera camera;
 	public int mask;
-	public float rayDepth;
 }

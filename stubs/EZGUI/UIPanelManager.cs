@@ -31,7 +31,7 @@ public class UIPanelManager : MonoBehaviour
 				BringIn(p, dir);
 				return;
 			}
-		Debug.LogWarning("UIPanelManager: no panel " + panelName);
+		Debug.Log("UIPanelManager: no panel " + panelName);
 	}
 
 	// Dismisses the panel shown (or, before any, the shown panels under the manager), then brings

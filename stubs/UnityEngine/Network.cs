@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: static Network, Unity's legacy networking between two processes over TCP
 // (one server, one client). Reads arrive on background threads and are applied at the start of a frame
-// (Poll); while a server is up or a connection is open or being made, or the game asked the peer type in
-// the frame before (as it does each frame while it looks for games), a frame lasts at least 1/30 s of
+// (Poll); while a server is up or a connection is open or being made, or the game asked whether it is the
+// server in the frame before (as it does each frame while it looks for games), a frame lasts at least 1/30 s of
 // wall-clock time. Views made by Network.Instantiate show their maker's Transform on the other peer.
 // Without a connection it acts as a lone peer.
 using System;
@@ -47,14 +47,9 @@ namespace UnityEngine
 		internal static int s_nLevelPrefix;
 
 		public static bool isMessageQueueRunning = true;
-		public static NetworkPeerType peerType { get { s_bAsked = true; return s_PeerType; } }
-		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
-		public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
+		public static bool isServer { get { s_bAsked = true; return s_PeerType == NetworkPeerType.Server; } }
+		static bool isClient { get { return s_PeerType == NetworkPeerType.Client; } }
 		public static NetworkPlayer player { get { return new NetworkPlayer(s_nPlayer); } }
-		public static NetworkPlayer[] connections
-		{
-			get { return s_Peer != null && IsConnected ? new[] { new NetworkPlayer(s_Peer.m_nPlayer) } : new NetworkPlayer[0]; }
-		}
 		internal static bool IsConnected { get { return s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client; } }
 
 		// Listens on every address of this machine at listenPort, as Unity does; one client at a time is accepted.
