@@ -1,5 +1,6 @@
 // The example that does Unity's part: it registers the scene table, starts the game at a scene
-// (default Logo) and runs the frame loop on typed commands read from standard input, one a line.
+// (default Logo; a second argument "debug" ticks the mini-games' debug flag) and runs the frame
+// loop on typed commands read from standard input, one a line.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		SceneTable.Register();
+		SceneTable.s_bEngineDebug = args.Length > 1 && args[1] == "debug";
 		UnityHost.LoadScene(args.Length > 0 ? args[0] : "Logo");
 		string sLine;
 		while (!UnityHost.QuitRequested && (sLine = Console.ReadLine()) != null)
@@ -58,6 +60,10 @@ public static class Program
 			break;
 		case "gui":
 			UnityHost.ClickGui(sArg);
+			break;
+		case "slide":
+			string[] nv = sArg.Split(' ');
+			UnityHost.SlideGui(int.Parse(nv[0]), float.Parse(nv[1], CultureInfo.InvariantCulture));
 			break;
 		case "show":
 			Show();

@@ -7,6 +7,8 @@ using UnityEngine;
 public static class SceneTable
 {
 	public static readonly string[] EmptyScenes = { "Options", "Success", "Ending" };
+	// The inspector's debug flag (m_bIsInDebug) of the train and fort attacks' engines.
+	public static bool s_bEngineDebug;
 
 	public static void Register()
 	{
@@ -383,6 +385,7 @@ public static class SceneTable
 	static void BuildTrainAttack()
 	{
 		ATT_Engine att = Root<ATT_Engine>("TrainAttack");
+		att.m_bIsInDebug = s_bEngineDebug;
 		att.m_MainCamera = UnityEngine.Camera.main;
 		att.m_PlayerPath = new[] { "ATT/Rider_North", "ATT/Rider_South" };
 		att.m_enemyPath = new[] { "ATT/Enemy_North", "ATT/Enemy_South" };
@@ -445,6 +448,7 @@ public static class SceneTable
 	static void BuildFortAttack()
 	{
 		CAP_Engine cap = Root<CAP_Engine>("FortAttack");
+		cap.m_bIsInDebug = s_bEngineDebug;
 		cap.m_MainCamera = UnityEngine.Camera.main;
 		cap.m_PlayerPath = new[] { "CAP/Attacker_North", "CAP/Attacker_South" };
 		cap.m_enemyPath = new[] { "CAP/Defender_North0", "CAP/Defender_North1", "CAP/Defender_South0", "CAP/Defender_South1" };

@@ -173,15 +173,15 @@ public class FortAttackTests
 		Assert.Equal(0, GameSingleton.Instance.saveData.m_AchievementInfo.nCapturedFortCount);
 	}
 
-	// Debug mode (the inspector's flag) plays the custom params kept in PlayerPrefs (3 enemies
-	// here); on the tuning screen, RESET then APPLY CUSTOM saves the original values as the custom ones.
+	// Debug mode (the inspector's flag, the host's "debug" argument) plays the custom params kept in
+	// PlayerPrefs (3 enemies here); on the tuning screen, RESET then APPLY CUSTOM saves the original
+	// values as the custom ones.
 	[Fact]
 	public void DebugModePlaysAndSavesTheCustomParams()
 	{
 		TestGame.Start();
 		PlayerPrefs.SetInt("CAP_CUSTOM_A_0-EnemyCount", 3);
-		UnityHost.LoadScene("FortAttack");
-		TestGame.Find<CAP_Engine>(e => true).m_bIsInDebug = true;
+		TestGame.LoadDebug("FortAttack");
 		UnityHost.Frame();
 		Assert.Equal(3, Enemies().Count);
 

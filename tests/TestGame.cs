@@ -16,6 +16,15 @@ static class TestGame
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", sDir);
 		UnityHost.Reset();
 		SceneTable.Register();
+		SceneTable.s_bEngineDebug = false;
+	}
+
+	// A mini-game's scene with its engine's debug flag ticked, as the host's "debug" argument does:
+	// the flag stays for the scene's reloads until the next Start.
+	public static void LoadDebug(string sScene)
+	{
+		SceneTable.s_bEngineDebug = true;
+		UnityHost.LoadScene(sScene);
 	}
 
 	public static MNU_Title Title { get { return Find<MNU_Title>(t => true); } }

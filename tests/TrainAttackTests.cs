@@ -207,16 +207,15 @@ public class TrainAttackTests
 		Assert.Equal("Win", rider.GetAnimationName());
 	}
 
-	// Debug mode (the inspector's flag) plays the custom params kept in PlayerPrefs: 3 wagons here,
-	// the locomotive and two. Its pause screen's QUIT leaves for the map; on the tuning screen, RESET
-	// then APPLY CUSTOM saves the original values as the custom ones.
+	// Debug mode (the inspector's flag, the host's "debug" argument) plays the custom params kept in
+	// PlayerPrefs: 3 wagons here, the locomotive and two. Its pause screen's QUIT leaves for the map;
+	// on the tuning screen, RESET then APPLY CUSTOM saves the original values as the custom ones.
 	[Fact]
 	public void DebugModePlaysAndSavesTheCustomParams()
 	{
 		TestGame.Start();
 		PlayerPrefs.SetInt("ATT_CUSTOM_A_0-WagonCount", 3);
-		UnityHost.LoadScene("TrainAttack");
-		TestGame.Find<ATT_Engine>(e => true).m_bIsInDebug = true;
+		TestGame.LoadDebug("TrainAttack");
 		UnityHost.Frame();
 		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(ATT_Wagon)).Length);
 		UnityHost.ClickGui("COMMENCER");
@@ -228,8 +227,7 @@ public class TrainAttackTests
 		UnityHost.Run(0.5f);
 		Assert.Equal("Map", Application.loadedLevelName);
 
-		UnityHost.LoadScene("TrainAttack");
-		TestGame.Find<ATT_Engine>(e => true).m_bIsInDebug = true;
+		TestGame.LoadDebug("TrainAttack");
 		UnityHost.Frame();
 		foreach (string sButton in new[] { "DIFFICULTES ( Player Easy / Enemy Easy )", "PARAMETRES", "RESET", "APPLY CUSTOM" })
 		{

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: immediate-mode GUI; draws are recorded for the host, clicks come from the host.
+// Stand-in for the Unity engine: immediate-mode GUI; draws are recorded for the host, clicks and
+// slider moves come from the host.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -25,6 +26,10 @@ namespace UnityEngine
 		internal static readonly List<string> s_Drawn = new List<string>();
 		internal static string s_sPendingClick;
 		static string s_sClick;
+		// Sliders moved by the host: by their number in the frame's draw order (from 1), their new value.
+		internal static readonly Dictionary<int, float> s_PendingSlides = new Dictionary<int, float>();
+		static Dictionary<int, float> s_Slides = new Dictionary<int, float>();
+		static int s_nSliderCount;
 
 		public static GUISkin skin = new GUISkin();
 
@@ -33,6 +38,9 @@ namespace UnityEngine
 			s_Drawn.Clear();
 			s_sClick = s_sPendingClick;
 			s_sPendingClick = null;
+			s_Slides = new Dictionary<int, float>(s_PendingSlides);
+			s_PendingSlides.Clear();
+			s_nSliderCount = 0;
 		}
 		static void Draw(string kind, string text) { if (!string.IsNullOrEmpty(text)) s_Drawn.Add(kind + ": " + text); }
 		static bool Clicked(string text)
@@ -50,7 +58,10 @@ namespace UnityEngine
 		public static void Label(Rect position, Texture image) { }
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
-			Draw("Slider", value.ToString(CultureInfo.InvariantCulture));
+			float fMoved;
+			if (s_Slides.TryGetValue(++s_nSliderCount, out fMoved))
+				value = Mathf.Clamp(fMoved, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
+			Draw("Slider " + s_nSliderCount, value.ToString(CultureInfo.InvariantCulture));
 			return value;
 		}
 		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)

@@ -44,6 +44,7 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.PressKey(key); }
 		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
 		public static void ClickGui(string label) { GUI.s_sPendingClick = label; }
+		public static void SlideGui(int number, float value) { GUI.s_PendingSlides[number] = value; }
 
 		public static void Reset()
 		{
@@ -53,6 +54,7 @@ namespace UnityEngine
 			Input.Reset();
 			GUI.s_Drawn.Clear();
 			GUI.s_sPendingClick = null;
+			GUI.s_PendingSlides.Clear();
 			QuitRequested = false;
 			LoadedScenes.Clear();
 			PlayerPrefs.Reset();
