@@ -475,10 +475,6 @@ public class ATT_Engine : Engine
     // Initialize
     override protected void Init()
     {
-        // The per-wagon cap is forced to 6 here. UpdateCountToInstantiate replaces it with the
-        // tuned value whenever tuning is saved.
-        m_nEnemyByWagonMax = 6;
-
         if (m_PlayerPath != null)
         {
             int nPlayerIndex = (m_bIsAttackerInNorthArmy) ? 0 : 1;

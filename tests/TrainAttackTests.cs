@@ -236,4 +236,23 @@ public class TrainAttackTests
 		}
 		Assert.Equal(4, PlayerPrefs.GetInt("ATT_CUSTOM_A_0-WagonCount", 0));
 	}
+
+	// On the tuning screen, as typed to the host: Wagon Count 3 (slider 13) and Enemy By Wagon Max 2
+	// (slider 8), applied; the round has the locomotive and two wagons, each offering two places.
+	[Fact]
+	public void TunedEnemyByWagonMaxCapsEachWagonsPlaces()
+	{
+		TestGame.Start();
+		TestGame.LoadDebug("TrainAttack");
+		foreach (string sLine in new[] { "run 0.1", "gui DIFFICULTES ( Player Easy / Enemy Easy )", "run 0.1", "gui PARAMETRES",
+			"run 0.1", "slide 13 3", "run 0.1", "slide 8 2", "run 0.1", "gui APPLY CUSTOM", "run 0.1" })
+			Program.Execute(sLine);
+		ATT_Engine att = ATT_Engine.Instance;
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(ATT_Wagon)).Length);
+		for (int i = 0; i < att.GetWagonCount(); i++)
+		{
+			Assert.NotNull(att.GetWagon(i).GetWindow(1));
+			Assert.Null(att.GetWagon(i).GetWindow(2));
+		}
+	}
 }
