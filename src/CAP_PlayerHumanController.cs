@@ -29,10 +29,10 @@ public class CAP_PlayerHumanController : CAP_PlayerActions
 
 		CAP_Engine cap = CAP_Engine.Instance;
 		bool bHide = (m_hideBtn != null && m_hideBtn.controlState == UIButton.CONTROL_STATE.ACTIVE) || Input.GetAxisRaw("Vertical") < 0;
-		if (bHide != m_bIsHideAsked)
+		// A hide refused (hit, reload) is asked again while it is held.
+		if (bHide != m_bIsHideAsked && (Order(bHide ? CapPlayerAction.Hide : CapPlayerAction.Idle) || !bHide))
 		{
 			m_bIsHideAsked = bHide;
-			Order(bHide ? CapPlayerAction.Hide : CapPlayerAction.Idle);
 		}
 
 		// The top of the screen holds the hearts and the pause button.
@@ -50,16 +50,15 @@ public class CAP_PlayerHumanController : CAP_PlayerActions
 		}
 	}
 
-	private void Order(CapPlayerAction action)
+	// False when the action refuses the order here; a client's order is sent.
+	private bool Order(CapPlayerAction action)
 	{
 		CAP_Engine cap = CAP_Engine.Instance;
 		if (cap.m_NetBehavior == NetworkBehavior.Client)
 		{
 			cap.m_NetInterface.SetNetworkPlayerAction((int)action);
+			return true;
 		}
-		else
-		{
-			Action(action);
-		}
+		return Action(action);
 	}
 }
