@@ -51,11 +51,12 @@ public static class SceneTable
 		return new GameObject(sName).AddComponent<T>();
 	}
 
-	// A component on a new child object.
+	// A component on a new child object, at its parent's place.
 	static T Child<T>(Component parent, string sName) where T : Component
 	{
 		GameObject go = new GameObject(sName);
 		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
 		return go.AddComponent<T>();
 	}
 
