@@ -18,6 +18,15 @@ static class TestGame
 		UnityHost.Reset();
 		UnityHost.LogHandler = Console.WriteLine;
 		SceneTable.Register();
+		SceneTable.s_bEngineDebug = false;
+	}
+
+	// A mini-game's scene with its engine's debug flag ticked, as the host's "debug" argument does:
+	// the flag stays for the scene's reloads until the next Start.
+	public static void LoadDebug(string sScene)
+	{
+		SceneTable.s_bEngineDebug = true;
+		UnityHost.LoadScene(sScene);
 	}
 
 	// The game's log lines from now on, until the next Start.

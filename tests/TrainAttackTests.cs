@@ -207,16 +207,15 @@ public class TrainAttackTests
 		Assert.Equal("Win", rider.GetAnimationName());
 	}
 
-	// Debug mode (the inspector's flag) plays the custom params kept in PlayerPrefs: 3 wagons here,
-	// the locomotive and two. Its pause screen's QUIT leaves for the map; on the tuning screen, RESET
-	// then APPLY CUSTOM saves the original values as the custom ones.
+	// Debug mode (the inspector's flag, the host's "debug" argument) plays the custom params kept in
+	// PlayerPrefs: 3 wagons here, the locomotive and two. Its pause screen's QUIT leaves for the map;
+	// on the tuning screen, RESET then APPLY CUSTOM saves the original values as the custom ones.
 	[Fact]
 	public void DebugModePlaysAndSavesTheCustomParams()
 	{
 		TestGame.Start();
 		PlayerPrefs.SetInt("ATT_CUSTOM_A_0-WagonCount", 3);
-		UnityHost.LoadScene("TrainAttack");
-		TestGame.Find<ATT_Engine>(e => true).m_bIsInDebug = true;
+		TestGame.LoadDebug("TrainAttack");
 		UnityHost.Frame();
 		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(ATT_Wagon)).Length);
 		UnityHost.ClickGui("COMMENCER");
@@ -228,8 +227,7 @@ public class TrainAttackTests
 		UnityHost.Run(0.5f);
 		Assert.Equal("Map", Application.loadedLevelName);
 
-		UnityHost.LoadScene("TrainAttack");
-		TestGame.Find<ATT_Engine>(e => true).m_bIsInDebug = true;
+		TestGame.LoadDebug("TrainAttack");
 		UnityHost.Frame();
 		foreach (string sButton in new[] { "DIFFICULTES ( Player Easy / Enemy Easy )", "PARAMETRES", "RESET", "APPLY CUSTOM" })
 		{
@@ -237,5 +235,24 @@ public class TrainAttackTests
 			UnityHost.Frame();
 		}
 		Assert.Equal(4, PlayerPrefs.GetInt("ATT_CUSTOM_A_0-WagonCount", 0));
+	}
+
+	// On the tuning screen, as typed to the host: Wagon Count 3 (slider 13) and Enemy By Wagon Max 2
+	// (slider 8), applied; the round has the locomotive and two wagons, each offering two places.
+	[Fact]
+	public void TunedEnemyByWagonMaxCapsEachWagonsPlaces()
+	{
+		TestGame.Start();
+		TestGame.LoadDebug("TrainAttack");
+		foreach (string sLine in new[] { "run 0.1", "gui DIFFICULTES ( Player Easy / Enemy Easy )", "run 0.1", "gui PARAMETRES",
+			"run 0.1", "slide 13 3", "run 0.1", "slide 8 2", "run 0.1", "gui APPLY CUSTOM", "run 0.1" })
+			Program.Execute(sLine);
+		ATT_Engine att = ATT_Engine.Instance;
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(ATT_Wagon)).Length);
+		for (int i = 0; i < att.GetWagonCount(); i++)
+		{
+			Assert.NotNull(att.GetWagon(i).GetWindow(1));
+			Assert.Null(att.GetWagon(i).GetWindow(2));
+		}
 	}
 }
