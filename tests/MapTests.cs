@@ -9,6 +9,8 @@ using Xunit;
 public class MapTests
 {
 	const int AUTOMATIC = 1 << (int)MapEventInfo.Me_Automatic;
+	const int WEATHER = 1 << (int)MapEventInfo.Me_Weather;
+	const int RENFORT = 1 << (int)MapEventInfo.Me_Renfort;
 
 	// A new campaign as the scenario picker starts it, options as given, help already seen.
 	static MapInfo NewCampaign(int nEnvironmentMask)
@@ -45,6 +47,21 @@ public class MapTests
 		UnityHost.Run(FreeManager.MAX_MOVE_TIME);
 		TestGame.Find<FreePopupTempo>(p => true).ContinueBtn.HostPress();
 		UnityHost.Run(5f);
+	}
+
+	// Frame by frame until the test holds, at most twenty minutes of game time.
+	static void RunUntil(System.Func<bool> test)
+	{
+		for (int i = 0; i < 36000 && !test(); i++)
+			UnityHost.Frame();
+	}
+
+	// The North ends its turn; the game runs until the North may move again.
+	static void EndNorthTurn()
+	{
+		UIButton skip = Program.FindObject("m_SkipButton").GetComponent<UIButton>();
+		skip.HostPress();
+		RunUntil(() => skip.controlIsEnabled);
 	}
 
 	static string Month()
@@ -168,6 +185,52 @@ public class MapTests
 		Assert.Equal(ARMY_SIDE.AS_North, info.nSideTurn);
 		Assert.Equal(6, info.MoneyArray[0]);
 		Assert.True(Program.FindObject("Kentucky").active);
+	}
+
+	// The North buys the umbrella (3 of its 4 gold) and ends its turns: the first storm that strikes
+	// it uses the umbrella up and it moves that month; the next one takes a month's moves.
+	[Fact]
+	public void AStormStopsASideUnlessItHoldsTheUmbrellaFromTheShop()
+	{
+		MapInfo info = NewCampaign(AUTOMATIC | WEATHER);
+		Program.Press("m_ShopButton");
+		Program.Press("SI_Umbrella");
+		Program.Press("m_CloseBtn");
+		Assert.Equal(1, info.MoneyArray[0]);
+		Assert.Equal(1, GameSingleton.Instance.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella));
+
+		// Months go by (10% storms) until the umbrella (the North's bonus slot 0) is gone.
+		int nDate;
+		do { nDate = info.nDate; EndNorthTurn(); } while (info.BonusArray[0] == 1 && info.nDate < 12);
+		Assert.Equal(0, info.BonusArray[0]);
+		Assert.Equal(nDate + 1, info.nDate);
+		// Unsheltered, the North is at its moves again only a month later than its turn.
+		do { nDate = info.nDate; EndNorthTurn(); } while (info.nDate == nDate + 1 && info.nDate < 12);
+		Assert.Equal(nDate + 2, info.nDate);
+	}
+
+	// The one-off reinforcement (15% a turn, Events/Events01) gives the army of its region half a
+	// battle's 6 infantry, once: it does not come back in the next months.
+	[Fact]
+	public void AOneOffReinforcementAddsItsUnitsOnce()
+	{
+		MapInfo info = NewCampaign(AUTOMATIC | RENFORT);
+		MapSpec map = TestGame.Find<MapSpec>(m => true);
+		UIButton skip = Program.FindObject("m_SkipButton").GetComponent<UIButton>();
+		// The North ends its turns as they come, until an event is under way or month 12 comes.
+		System.Func<bool> eventOn = () => { if (skip.controlIsEnabled) skip.HostPress(); return map.GetActualEvent() != -1 || info.nDate >= 12; };
+		RunUntil(eventOn);
+		Assert.Equal((int)MapEventType.Evt_Renfort, map.GetActualEvent());
+		int nArmy = -1;
+		info.GetArmyOnMapId(map.GetEventMapId(), ref nArmy);
+		ArmyInfo army = info.ArmyArray[nArmy];
+		int nInf = army.nInf;
+		RunUntil(() => map.GetActualEvent() == -1);
+		Assert.Equal(nInf + 3, army.nInf);
+
+		RunUntil(eventOn);
+		Assert.Equal(12, info.nDate);
+		Assert.Equal(-1, map.GetActualEvent());
 	}
 
 	// A cut-down of 2 artillery (strength 6) to 4 breaks one gun into infantry and keeps going.
