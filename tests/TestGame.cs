@@ -9,7 +9,8 @@ using Xunit;
 
 static class TestGame
 {
-	// A fresh engine whose save and PlayerPrefs live in a new temporary folder.
+	// A fresh engine whose save and PlayerPrefs live in a new temporary folder, at the screen's own scale
+	// (a scene before may have left the web camera screen's).
 	public static void Start()
 	{
 		string sDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -19,6 +20,7 @@ static class TestGame
 		UnityHost.LogHandler = Console.WriteLine;
 		SceneTable.Register();
 		SceneTable.s_bEngineDebug = false;
+		Tools.RescaleCamera(Screen.width, Screen.height);
 	}
 
 	// A mini-game's scene with its engine's debug flag ticked, as the host's "debug" argument does:
