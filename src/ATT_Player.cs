@@ -60,10 +60,12 @@ public class ATT_Player : Player
 	}
 
 	/// <summary>
-	/// Running again gives back the full speed that a hit took.
+	/// Running again gives back the full speed that a hit took, on the rider's path (a shot in a
+	/// jump ends the jump's arc where it was).
 	/// </summary>
 	public bool Run(bool bFromReload)
 	{
+		AddOffsetY(0);
 		PlayAnim("Run");
 
 		if (m_onRunCbk != null)
@@ -165,6 +167,7 @@ public class ATT_Player : Player
 
 	public void Reload()
 	{
+		AddOffsetY(0);
 		PlayAnim("Reload");
 	}
 

@@ -76,7 +76,8 @@ public class TrainAttackTests
 
 	// A human rider with two life bonuses from the shop (4 hearts at normal + 2). A rock met on the
 	// ground costs a heart and halves his speed, so the train pulls away; the jump button clears a
-	// rock, holding the Vertical axis down ducks a tree, and a crack not jumped ends the chase.
+	// rock (and he lands on his path though he shoots in the air), holding the Vertical axis down
+	// ducks a tree, and a crack not jumped ends the chase.
 	[Fact]
 	public void ObstaclesCostHeartsUnlessJumpedOrDuckedAndACrackEndsTheChase()
 	{
@@ -105,6 +106,14 @@ public class TrainAttackTests
 		Assert.True(Program.Press("JumpBtn"));
 		UnityHost.Run(0.6f);
 		Assert.Equal(5, rider.GetHeartLifeCount());
+
+		float fGroundY = rider.GetY();
+		Assert.True(Program.Press("JumpBtn"));
+		UnityHost.Run(0.3f);
+		Assert.True(rider.GetY() > fGroundY);
+		UnityHost.Click(300f, 600f);
+		UnityHost.Run(1f);
+		Assert.Equal(fGroundY, rider.GetY());
 
 		att.LaunchObstacle(0, (int)ATT_Obstacle.OBSTACLE_TYPE.OT_TREE_1, rider.GetCollisionX() + 200f);
 		UnityHost.SetAxis("Vertical", -1f);
