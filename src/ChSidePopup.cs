@@ -66,7 +66,7 @@ public class ChSidePopup : MonoBehaviour
 		{
 			if( m_PopupAnim.GetState() == POPUP_ANIM_STATE.POPST_CLOSE )
 			{
-				m_ChPs.PlayAnim( m_NextAnimId );
+				m_ChPs.PlayAnim( nId );
 				gameObject.transform.localPosition = m_PopupAnim.SetState( POPUP_ANIM_STATE.POPST_OPENING );
 			}
 			else

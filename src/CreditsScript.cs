@@ -77,7 +77,7 @@ public class CreditsScript : MonoBehaviour
             char first = sTxt[0];
             // A leading U+FEFF byte order mark is dropped so it does not appear in the first
             // credits line.
-            if (first.GetHashCode() == 0xFEFF)
+            if (first == '\uFEFF')
             {
                 sTxt = sTxt.Substring(1);
             }

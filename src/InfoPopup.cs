@@ -201,6 +201,7 @@ public class InfoPopup : MonoBehaviour
 				if(m_PanelSkin != null)
 				{
 					Vector3     vPanelSize      = m_PanelSkin.GetSize();
+					vPanelSize.x                = fXSize;
 					vPanelSize.y                = fYSize;
 					m_PanelSkin.SetSize(vPanelSize);
 					m_PanelSkin.Skin();

@@ -436,6 +436,7 @@ public class MNU_Title : MNU_Common
             {
                 m_MultiPanel.BringIn();
             }
+            GameSingleton.Instance.OnBackPressed = OnMultiCancel;
         }
         else
         {

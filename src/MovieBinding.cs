@@ -14,8 +14,8 @@ public class MovieBinding : MonoBehaviour
 	//***************************************************
 	public static void PlayMovie(string name, int nBottomMargin) 
 	{
-		// Only the macOS editor is skipped. Every other platform calls the native iOS symbols.
-		if (Application.platform != RuntimePlatform.OSXEditor)
+		// Only the iPhone player has the native movie symbols; elsewhere no movie plays.
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
 	  	{
 			iosPlayMovie(name, 1.0f, nBottomMargin);
 		}
@@ -24,7 +24,7 @@ public class MovieBinding : MonoBehaviour
 	//***************************************************
 	public static bool IsMoviePlaying() 
 	{
-		if (Application.platform != RuntimePlatform.OSXEditor)
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
 	  	{
 			return iosIsMoviePlaying();
 		}
@@ -35,7 +35,7 @@ public class MovieBinding : MonoBehaviour
 	//***************************************************
 	public static bool DestroyMovie() 
 	{
-		if (Application.platform != RuntimePlatform.OSXEditor)
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
 	  	{
 			iosDestroyMovie();
 		}

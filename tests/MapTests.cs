@@ -12,14 +12,15 @@ public class MapTests
 	const int WEATHER = 1 << (int)MapEventInfo.Me_Weather;
 	const int RENFORT = 1 << (int)MapEventInfo.Me_Renfort;
 
-	// A new campaign as the scenario picker starts it, options as given, help already seen.
-	static MapInfo NewCampaign(int nEnvironmentMask)
+	// A new campaign as the scenario picker starts it, options as given, help already seen unless
+	// its mask says otherwise.
+	static MapInfo NewCampaign(int nEnvironmentMask, int nShowHelpMask = 0)
 	{
 		TestGame.Start();
 		GameSingleton gs = GameSingleton.Instance;
 		gs.SetNewGame();
 		MapInfo info = gs.GetMapInfo();
-		info.nShowHelpMask = 0;
+		info.nShowHelpMask = nShowHelpMask;
 		info.nEnvironmentMask = nEnvironmentMask;
 		gs.gameContext.m_StartScenarioInfo = new ScenarioInfo { sMapFile = "Maps/Map01", sMapPrefab = "MapBoard", sScenarioFile = "Scenario/Sce01" };
 		UnityHost.LoadScene("Map");
@@ -150,6 +151,17 @@ public class MapTests
 		Assert.Equal(5, info.ArmyArray[nArmy].nInf);
 		Assert.Equal(5, info.ArmyArray.Length);
 		Assert.Equal(SceneFrom.From_Map, gc.m_FromScene);
+	}
+
+	// The map's help, turned off from its check box and on again, is on for the next campaigns.
+	[Fact]
+	public void HelpTurnedOffAndOnAgainStaysOn()
+	{
+		MapInfo info = NewCampaign(0, 1 << (int)SceneFrom.From_Map);
+		Program.Press("HelpPopupToggle");
+		Assert.False(info.IsHelpShow(SceneFrom.From_Map));
+		Program.Press("HelpPopupToggle");
+		Assert.True(info.IsHelpShow(SceneFrom.From_Map));
 	}
 
 	// Quit from the pause menu saves the campaign; the next run's title shows the slot's date and its
