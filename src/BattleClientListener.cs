@@ -110,9 +110,9 @@ public class BattleClientListener : MonoBehaviour
                 // A press sends true on its first frame and false on every held frame after it, so
                 // the receiver can tell a new click from a drag.
                 if (Input.GetMouseButtonDown(0))
-                    networkView.RPC("ClickRPC", RPCMode.OthersBuffered, vWorld, true);				
+                    networkView.RPC("ClickRPC", RPCMode.Others, vWorld, true);				
                 else if (Input.GetMouseButton(0))
-                    networkView.RPC("ClickRPC", RPCMode.OthersBuffered, vWorld, false);
+                    networkView.RPC("ClickRPC", RPCMode.Others, vWorld, false);
             }
         }
     }

@@ -392,7 +392,7 @@ public partial class BattleController
 						v2Nearest.x -= fRegOffsetFire;
 						v2Nearest.y -= fBestRegOffset;
 							
-						float fQ = (v2Nearest - v2Reg).sqrMagnitude;
+						float fQ = (v2Nearest - new Vector2(fUnitPosX, Un1.GetPosY())).sqrMagnitude;
 						if (fQ < fMinDist )
 						{
 							bNearestFind = true;

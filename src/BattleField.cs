@@ -794,7 +794,7 @@ public class BattleField
 					case 1: nResEdge &= 0x08; break;
 					case 2: nResEdge &= 0x04; break;
 					// If a neighbour overlaps the whole span, fPos chooses which side it blocks.
-					case 3: if ( fPos>r.y ) nResEdge &= 0x08; else nResEdge &= 0x04; break;
+					case 3: if ( fPos>r.y ) nResEdge &= 0x04; else nResEdge &= 0x08; break;
 					}
 					break;
 				case EDGE_HOR:

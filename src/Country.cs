@@ -181,7 +181,7 @@ public class Country
 				sOut			+= "\n";
 			}
 		}
-		Debug.Log( " ## " + m_Texture.name + "\n" + sOut );
+		Debug.Log( " ## " + ( ( m_Texture != null ) ? m_Texture.name : string.Empty ) + "\n" + sOut );
 	}
 	
 	//------------------------------------------------------------------

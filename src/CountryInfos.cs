@@ -10,7 +10,7 @@ public class CountryInfos
 {
 	public string				m_sName;							// Country Name
 	public int					m_nId;								// Country Id
-	public int[]				m_nNeighbourgArray;					// Country neighbourg Id Array
+	public int[]				m_nNeighbourgArray	= new int[0];	// Country neighbourg Id Array
 	public float				m_fRailWayTime;						// Time to travel through the Railway
 	public float				m_fPlainPercent;					// Plain Texture percentage
 	public float				m_fCanyonPercent;					// Canyon Texture percentage
@@ -31,7 +31,7 @@ public class CountryInfos
 		// nId and fRailWayTime are required: int.Parse and float.Parse throw when the attribute is
 		// absent, while the three terrain shares fall back to 0.
 		m_nId = int.Parse(xr.GetAttribute("nId"));
-		m_fRailWayTime = float.Parse(xr.GetAttribute("fRailWayTime"));
+		m_fRailWayTime = float.Parse(xr.GetAttribute("fRailWayTime"), System.Globalization.CultureInfo.InvariantCulture);
 		m_fPlainPercent = Tools.GetXmlFloatAttribute(xr,"fPlainPercent",0.0f);
 		m_fCanyonPercent = Tools.GetXmlFloatAttribute(xr,"fCanyonPercent",0.0f);
 		m_fRiverPercent = Tools.GetXmlFloatAttribute(xr,"fRiverPercent",0.0f);
@@ -88,12 +88,12 @@ public class CountryInfos
 		xw.WriteAttributeString("sName",m_sName);
 		xw.WriteAttributeString("sTexName",m_sTexName);
 		xw.WriteAttributeString("nId",m_nId.ToString());
-		// Floats are written with ToString() and read back with float.Parse, both using the
-		// current culture, so the file only round-trips under the same culture.
-		xw.WriteAttributeString("fRailWayTime",m_fRailWayTime.ToString());
-		xw.WriteAttributeString("fPlainPercent",m_fPlainPercent.ToString());
-		xw.WriteAttributeString("fCanyonPercent",m_fCanyonPercent.ToString());
-		xw.WriteAttributeString("fRiverPercent",m_fRiverPercent.ToString());
+		// Floats are written and read back in the invariant culture, so the file reads the same
+		// under any locale.
+		xw.WriteAttributeString("fRailWayTime",m_fRailWayTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		xw.WriteAttributeString("fPlainPercent",m_fPlainPercent.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		xw.WriteAttributeString("fCanyonPercent",m_fCanyonPercent.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		xw.WriteAttributeString("fRiverPercent",m_fRiverPercent.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		xw.WriteWhitespace("\n\t\t");
 		xw.WriteStartElement("M_VPOSITION");
@@ -118,8 +118,6 @@ public class CountryInfos
 		
 		xw.WriteWhitespace("\n\t\t");
 		xw.WriteStartElement("NEIGHBOURG_ARRAY");
-		// Assumes m_nNeighbourgArray is not null; it is only allocated when NEIGHBOURG_ARRAY was
-		// read.
 		for(int i = 0; i < m_nNeighbourgArray.Length ; i++)
 		{
 			xw.WriteWhitespace("\n\t\t\t");

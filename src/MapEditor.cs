@@ -113,7 +113,7 @@ public class MapEditor : MonoBehaviour {
 			if (Input.GetMouseButtonDown(0)) {
 				// Clicks in the 200x200 menu box at the top-left corner are ignored so pressing a
 				// menu button does not also reselect a region.
-				if (Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height- 200) {
+				if (m_map != null && (Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height- 200)) {
 					SelectCountry(false);
 					m_SelectedCountry = m_map.GetCountryByPos(vInputPos);
 					SelectCountry(true);
@@ -122,7 +122,8 @@ public class MapEditor : MonoBehaviour {
 			break;
 		case EditMode.EditNeighbourg:
 			{
-				if (Input.GetMouseButtonDown(0)) {
+				// Clicks in the menu box are left to its buttons, as when selecting.
+				if (Input.GetMouseButtonDown(0) && (Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height- 200)) {
 					Country country = m_map.GetCountryByPos(vInputPos);
 					if (country != null && m_SelectedCountry != null) {
 						CountryInfos infos = m_SelectedCountry.m_Infos;
@@ -166,8 +167,10 @@ public class MapEditor : MonoBehaviour {
 					Vector3 vPos = m_SelectedCountry.m_Infos.m_vPivot;
 					vPos.z = -1100.0f;
 					// The region id is used as the marker index, which relies on the marker array
-					// being filled in id order.
-					m_ArmyArray[m_SelectedCountry.m_Infos.m_nId].gameObject.transform.localPosition = vPos;
+					// being filled in id order; without an army prefab there are no markers.
+					if (m_ArmyArray != null) {
+						m_ArmyArray[m_SelectedCountry.m_Infos.m_nId].gameObject.transform.localPosition = vPos;
+					}
 				}
 			}
 			break;

@@ -39,7 +39,7 @@ public class MapEvent {
 		
 		nCtrCount = int.Parse(xr.GetAttribute("CtryCount"));
 		
-		fPercent		= float.Parse(xr.GetAttribute("Percent"));
+		fPercent		= float.Parse(xr.GetAttribute("Percent"), System.Globalization.CultureInfo.InvariantCulture);
 		nTurnModulo		= int.Parse(xr.GetAttribute("TurnModulo"));
 		m_bNeedArmyPresent	= Tools.ReadBool(xr.GetAttribute("ArmyPresent"),false);
 		m_bIsSingular		= Tools.ReadBool(xr.GetAttribute("IsSingular"),false);
@@ -77,7 +77,7 @@ public class MapEvent {
 						
 					}
 				
-					if (m_ParentGameObject != null) {
+					if (m_ParentGameObject != null && AnimSpriteArray[nI].m_Ps != null) {
 						Tools.SetParentCamera(AnimSpriteArray[nI].m_Ps.gameObject,m_ParentGameObject);
 						Vector3 vSpritePos = AnimSpriteArray[nI].m_Ps.gameObject.transform.localPosition;
 						// Removes the parent's depth so that, after it is attached to the parent,
@@ -208,7 +208,9 @@ public class MapEvent {
 	
 	public void DisableMapEvent() {
 		for (int nI=0;nI<AnimSpriteArray.Length;nI++) {
-			AnimSpriteArray[nI].m_Ps.gameObject.SetActiveRecursively(false);
+			if (AnimSpriteArray[nI].m_Ps != null) {
+				AnimSpriteArray[nI].m_Ps.gameObject.SetActiveRecursively(false);
+			}
 		}	
 	}
 	

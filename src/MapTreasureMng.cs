@@ -142,7 +142,9 @@ private TreasureMap[] m_TreasureMapArray;
 		if(m_TreasureMapArray != null){
 			for (int i = 0; i< m_TreasureMapArray.Length;++i){
 				if(m_TreasureMapArray[i].info.nMapId == nMapId){
-					Destroy(m_TreasureMapArray[i].Ps.gameObject);
+					if (m_TreasureMapArray[i].Ps != null) {
+						Destroy(m_TreasureMapArray[i].Ps.gameObject);
+					}
 					// Swap-with-last removal: order is not kept.
 					m_TreasureMapArray[i] = m_TreasureMapArray[m_TreasureMapArray.Length-1];
 					System.Array.Resize<TreasureMap>(ref m_TreasureMapArray,m_TreasureMapArray.Length-1);	

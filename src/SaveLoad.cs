@@ -29,7 +29,7 @@ public class SaveLoad {
         if( !File.Exists( filePath ) ) {
             CreateFolder();
         }
-        Stream saveFileStream = File.Open (filePath, FileMode.Create);
+        using Stream saveFileStream = File.Open (filePath, FileMode.Create);
         BinaryFormatter binaryFormatter = new BinaryFormatter (); 
         binaryFormatter.Binder = new VersionDeserializationBinder(); 
         binaryFormatter.Serialize (saveFileStream, data); 
@@ -47,7 +47,7 @@ public class SaveLoad {
     public static SaveData Load(string filePath) {
         SaveData save = new SaveData ();
         if (File.Exists (filePath)) {
-            Stream loadFileStrem = File.Open (filePath, FileMode.Open); 
+            using Stream loadFileStrem = File.Open (filePath, FileMode.Open); 
             BinaryFormatter binaryFormatter = new BinaryFormatter (); binaryFormatter.Binder = new VersionDeserializationBinder(); 
             save = (SaveData )binaryFormatter.Deserialize (loadFileStrem); 
             if(save.m_MapInfoArray.Length != 6){

@@ -27,8 +27,8 @@ public class TreasureInfo : ISerializable
 
 	public TreasureInfo (SerializationInfo info, StreamingContext ctxt)
 	{
-		// A missing key is swallowed. Unread fields stay 0, including nMapId, which is not set to
-		// -1 here.
+		// A missing key is swallowed: nValue stays 0 and nMapId -1, as when none is given.
+		nMapId = -1;
 		try
 		{
 			nValue = (int)info.GetValue ("nValue", typeof(int));

@@ -12,7 +12,8 @@ public class EditorAndCreditsTests
 	}
 
 	// A region moved one step right and a railway given a new start station (that it does not also
-	// pass through) are saved as a board that the map reads back.
+	// pass through) are saved as a board that the map reads back; a click on the menu box while
+	// editing neighbours leaves the region beneath it (Michigan) alone.
 	[Fact]
 	public void EditorSavesABoardThatTheMapReadsBackWithTheEdits()
 	{
@@ -25,6 +26,10 @@ public class EditorAndCreditsTests
 		UnityHost.Run(0.1f);
 		Gui("Position");
 		UnityHost.PressKey(KeyCode.RightArrow);
+		UnityHost.Run(0.1f);
+		Gui("Fini");
+		Gui("Voisins");
+		UnityHost.Click(190f, 600f);
 		UnityHost.Run(0.1f);
 		Gui("Fini");
 		UnityHost.Click(1000f, 50f);
@@ -44,6 +49,7 @@ public class EditorAndCreditsTests
 		board.Init("Maps/EditorTest");
 		File.Delete(sSaved);
 		Assert.Equal(101f, board.GetCountry(6).m_Infos.m_vPosition.x);
+		Assert.Equal(-1, board.GetCountry(6).m_Infos.IsNeighbourg(0));
 		Assert.Equal(new[] { 7, 2, 1 }, Array.ConvertAll(board.GetRailWays()[0].CountryArray, step => step.nId));
 		Assert.Equal(12, board.m_CountryList.Count);
 	}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -162,6 +163,27 @@ public class MapTests
 		Assert.False(info.IsHelpShow(SceneFrom.From_Map));
 		Program.Press("HelpPopupToggle");
 		Assert.True(info.IsHelpShow(SceneFrom.From_Map));
+	}
+
+	// Under a locale that writes decimals with a comma, the board and its events read as anywhere
+	// and the campaign starts.
+	[Fact]
+	public void TheCampaignStartsUnderACommaLocale()
+	{
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = "\u00A0";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			NewCampaign(0);
+			Assert.Equal("April", Month());
+			Assert.Equal(0.5f, TestGame.Find<MapSpec>(m => true).GetCountry(0).m_Infos.m_fRailWayTime);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		}
 	}
 
 	// Quit from the pause menu saves the campaign; the next run's title shows the slot's date and its
