@@ -1217,7 +1217,7 @@ public class ATT_Engine : Engine
                 m_hornAudioSrc.volume = fPlayerProgress * m_fMaxSfxVolume;
                 m_hornAudioSrc.Play();
 
-                m_hornLastPlayTime += m_hornLastPlayDelay;
+                m_hornLastPlayTime = Time.time;
                 m_hornLastPlayDelay = UnityEngine.Random.Range(5f, 10f);
             }
             

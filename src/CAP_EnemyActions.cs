@@ -158,8 +158,8 @@ public class CAP_EnemyActions : EnemyActions
             }
         }
 
-		// Runs for every enemy each frame, so the value left is the one set by the last enemy
-		// updated.
+		// Runs for every enemy each frame; the property keeps any true, so one enemy under the cursor
+		// is enough.
 		cap.ShowHitCursor	= Contains(Tools.GetMousePosition(), cap.IsDefender());
     }
 

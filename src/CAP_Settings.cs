@@ -371,8 +371,8 @@ public class CAP_Settings : Settings
 		cap.m_nBulletCount = 5;
 		cap.m_fBulletReloadTime = 0.05f;
         
-        // Upper bounds. Factory values for enemy count (16) and hiding places (7) already sit on
-        // these limits.
+        // Upper bounds. Factory values for enemy count (16), hiding places (7) and the player's
+        // shortest idle delay (4) already sit on these limits.
         cap = (CAP_Params)this.m_maxParams;
         cap.m_nEnemyCount = 16;
 		cap.m_fEnemyIdleDelayMin = 6f;
@@ -387,7 +387,7 @@ public class CAP_Settings : Settings
 		cap.m_fEnemyTimeToSpawn = 5f;
 		cap.m_fEnemyEndPercentDelay = 100f;
 		cap.m_nHeartLifeCount = 9;
-		cap.m_fPlayerIdleDelayMin = 2f;
+		cap.m_fPlayerIdleDelayMin = 4f;
 		cap.m_fPlayerIdleDelayMax = 8f;
 		cap.m_fPlayerHideEmptySpeed = 0.5f;
 		cap.m_fPlayerHideFullSpeed = 0.5f;

@@ -95,7 +95,8 @@ public class Engine : MonoBehaviour
 	public bool ShowHitCursor {
 		get { return m_bUseHitCursorOnGui; }
 		// Sticky OR: once set to true the hit cursor stays requested; assigning false never clears
-		// it. The flag is only reset by direct writes to the field.
+		// it. Each engine resets the field at the start of a playing frame, so the cursor shows when
+		// any enemy under the mouse asks for it.
 		set { m_bUseHitCursorOnGui = m_bUseHitCursorOnGui || value; }
 	}
 	
@@ -1463,9 +1464,8 @@ public class Engine : MonoBehaviour
 		//For both clients
 		if(m_MenuPopup != null)
 		{
-            // The popup is always shown here and bShow is ignored. bIsMyOrder only controls
-            // whether the buttons are usable.
-            m_MenuPopup.ShowHide(true);
+            // bIsMyOrder only controls whether the buttons are usable.
+            m_MenuPopup.ShowHide(bShow);
 			m_MenuPopup.SetButtonAvailable(bIsMyOrder);
 		}
 

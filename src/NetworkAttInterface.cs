@@ -325,9 +325,7 @@ public class NetworkAttInterface : MonoBehaviour {
 	{
 		if(GameSingleton.Instance.m_bIsOnlineGame == false)
 			return;
-		// Others without buffering, unlike the rest of the enemy calls. A peer that joins later is
-		// not replayed this removal.
-		networkView.RPC("EnemyDisappearRPC", RPCMode.Others, nId);
+		networkView.RPC("EnemyDisappearRPC", RPCMode.OthersBuffered, nId);
 	}
 	[RPC]
 	public void EnemyDisappearRPC(int nId)
