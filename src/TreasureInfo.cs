@@ -27,7 +27,8 @@ public class TreasureInfo : ISerializable
 
 	public TreasureInfo (SerializationInfo info, StreamingContext ctxt)
 	{
-		// A missing key is swallowed: nValue stays 0 and nMapId -1, as when none is given.
+		// A missing key is swallowed: an unread nValue stays 0 and an unread nMapId -1, as when
+		// none is given.
 		nMapId = -1;
 		try
 		{
