@@ -5,9 +5,9 @@ public class ATT_Engine : Engine
 {
     #region Delegate
     // Fonction appelée lors d'une touche détectée d'une branche ou d'un pierre
-    public delegate void TreeDelegate(int nHearLifeCount);
-    public delegate void StumbleDelegate(int nHearLifeCount);
-    public delegate void FallDelegate(int nHearLifeCount);
+    public delegate void TreeDelegate(int nHeartLifeCount);
+    public delegate void StumbleDelegate(int nHeartLifeCount);
+    public delegate void FallDelegate(int nHeartLifeCount);
     public delegate void RunDelegate();
     public delegate bool ObstacleDelegate(ATT_Obstacle.OBSTACLE_TYPE type);
     public delegate void PlayerShootDelegate(Vector2 v2ShootPos);
@@ -256,13 +256,13 @@ public class ATT_Engine : Engine
         switch(m_NetBehavior)
         {
             case NetworkBehavior.None:
-                InitWhentTrainIsReady();
+                InitWhenTrainIsReady();
                 break;
         }
 
     }
 
-    public void InitWhentTrainIsReady()
+    public void InitWhenTrainIsReady()
     {
         m_bNetTrainReady = true;
         
@@ -1615,7 +1615,7 @@ public class ATT_Engine : Engine
         for (int i = 0; i < m_nWagonCountToInstanciate; ++i)
         {
             m_wagonArray[i].SetPosX(fPosX);
-			m_wagonArray[i].SetDelatY(fDeltaY);
+			m_wagonArray[i].SetDeltaY(fDeltaY);
 		}
 
         for (int i = 0; i < m_nEnemyCountToInstanciate; ++i)
@@ -1706,24 +1706,24 @@ public class ATT_Engine : Engine
 
     }
 
-    private void UpdateHeartLifes(int nHearLifeCount, float fNewSpeed)
+    private void UpdateHeartLifes(int nHeartLifeCount, float fNewSpeed)
     {
-        UpdateHeartLifes(nHearLifeCount, fNewSpeed, true);
+        UpdateHeartLifes(nHeartLifeCount, fNewSpeed, true);
     }
 
-    public void UpdateHeartLifes(int nHearLifeCount, float fNewSpeed, bool bUpdateNetwork)
+    public void UpdateHeartLifes(int nHeartLifeCount, float fNewSpeed, bool bUpdateNetwork)
     {
         if (m_heartLifeArray != null)
         {
             for (int i = 0; i < m_nHeartLifeCountToInstanciate; ++i)
             {
-                m_heartLifeArray[i].PlayAnim((i < nHearLifeCount) ? "Full" : "Empty");
+                m_heartLifeArray[i].PlayAnim((i < nHeartLifeCount) ? "Full" : "Empty");
             }
         }
 
         // Reaching zero hearts loses the game. On a client this has no effect, because ChangeState
         // ignores it without force.
-        if (nHearLifeCount == 0)
+        if (nHeartLifeCount == 0)
         {
             ChangeState(GAME_STATE.GS_LOSE);
         }
@@ -1734,7 +1734,7 @@ public class ATT_Engine : Engine
         // echoing it back.
         if(bUpdateNetwork && m_NetBehavior != NetworkBehavior.None)
         {
-            m_NetInterface.SetPlayerLife(nHearLifeCount, fNewSpeed);
+            m_NetInterface.SetPlayerLife(nHeartLifeCount, fNewSpeed);
         }
 
         PlaySfx((int)GAME_SOUNDS.GS_HEARTLIFE_LOST);
@@ -1895,26 +1895,26 @@ public class ATT_Engine : Engine
         }
     }
 
-    private void OnStumbleDetected(int nHearLifeCount)
+    private void OnStumbleDetected(int nHeartLifeCount)
     {
         PlaySfx((int)GAME_SOUNDS.GS_P_HIT_ROCK);
         SetRunSoundVolume(0);
         // A rock or a branch halves the speed until OnRunDetected restores it.
-        UpdateHeartLifes(nHearLifeCount, 0.5f);
+        UpdateHeartLifes(nHeartLifeCount, 0.5f);
 
     }
 
-    private void OnTreeDetected(int nHearLifeCount)
+    private void OnTreeDetected(int nHeartLifeCount)
     {
         PlaySfx((int)GAME_SOUNDS.GS_P_HIT_TREE);
 
         SetRunSoundVolume(0);
 
-        UpdateHeartLifes(nHearLifeCount, 0.5f);
+        UpdateHeartLifes(nHeartLifeCount, 0.5f);
 
     }
 
-    private void OnFallDetected(int nHearLifeCount)
+    private void OnFallDetected(int nHeartLifeCount)
     {
         PlaySfx((int)GAME_SOUNDS.GS_P_HIT_FALL);
 

@@ -36,8 +36,8 @@ public class ATT_Wagon : MonoBehaviour
 			m_sprites.offset.x = fPosX - Tools.GetSuperCameraScreenWidth() * 0.5f;
 
 			//EXPLANATION: get all packedsprites in all children to adapt the offet, too
-			PackedSprite[] tabPriteChild = gameObject.GetComponentsInChildren<PackedSprite>();
-			foreach (PackedSprite pSprite in tabPriteChild)
+			PackedSprite[] tabSpriteChild = gameObject.GetComponentsInChildren<PackedSprite>();
+			foreach (PackedSprite pSprite in tabSpriteChild)
 			{
 				pSprite.offset.x = m_sprites.offset.x;
 			}
@@ -238,7 +238,7 @@ public class ATT_Wagon : MonoBehaviour
 	}
 
 	//***************************************************
-	public void SetDelatY(float fDeltaY)
+	public void SetDeltaY(float fDeltaY)
 	{
 		// The offset is absolute from m_fDefaultY, not added to the current Y, so repeated calls
 		// do not accumulate.

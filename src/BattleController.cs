@@ -15,7 +15,7 @@ public class RegStrategieInfo
     public float            m_fLastTimeDecision;
     public float            m_fLastTimeSub;
     public float            m_fLastArtShootTime;
-    public float            m_fTimeBeetwentwoShoot;
+    public float            m_fTimeBetweenTwoShoot;
     public float            m_fHitPrecision;
     public RegStrategieMove m_StratMove;
 }
@@ -481,7 +481,7 @@ public partial class BattleController
                 Reg.DisableTargetPosition();
                 // Artillery restarts its cooldown only on EndFire, so the interval counts from the
                 // end of a volley.
-                if (fTime - info.m_fLastArtShootTime > info.m_fTimeBeetwentwoShoot)
+                if (fTime - info.m_fLastArtShootTime > info.m_fTimeBetweenTwoShoot)
                 {
                     if (uType == UNIT_TYPE.UType_Artillry)
                     {

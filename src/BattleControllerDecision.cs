@@ -41,7 +41,7 @@ public partial class BattleController
 			m_RegStratInfos[i].m_TargetTroup = UNIT_TYPE.UType_Count;
 			m_RegStratInfos[i].m_LastTargetTroup = UNIT_TYPE.UType_Count;
 			m_RegStratInfos[i].m_fHitPrecision = HIT_PRECISION_ARRAY[m_nDifficulty];
-			m_RegStratInfos[i].m_fTimeBeetwentwoShoot = SHOOT_REST_ARRAY[m_nDifficulty];
+			m_RegStratInfos[i].m_fTimeBetweenTwoShoot = SHOOT_REST_ARRAY[m_nDifficulty];
 		}
 	}
 

@@ -192,11 +192,11 @@ public class MapEditor : MonoBehaviour {
 		}
 		
 		if (Input.GetKeyDown(KeyCode.A)) {
-			ToogleArmy();
+			ToggleArmy();
 		}
 		
 		if (Input.GetKeyDown(KeyCode.F)) {
-			ToogleFlags();
+			ToggleFlags();
 		}
 		
 		
@@ -242,7 +242,7 @@ public class MapEditor : MonoBehaviour {
 		return bUpdated;
 	}
 	
-	private void ToogleArmy () {
+	private void ToggleArmy () {
 		if (m_ArmyArray != null  && m_ArmyArray.Length > 0) {
 			// The first marker's state decides the new state for all markers, so markers that
 			// differ are brought back in line.
@@ -259,7 +259,7 @@ public class MapEditor : MonoBehaviour {
 		}
 	}
 	
-	private void ToogleFlags () {
+	private void ToggleFlags () {
 		if (m_map != null) {
 			foreach (Country kCountry in m_map.m_CountryList) {
 				kCountry.m_PsFlag.gameObject.SetActiveRecursively(!kCountry.m_PsFlag.gameObject.active);

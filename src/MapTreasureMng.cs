@@ -158,7 +158,7 @@ private TreasureMap[] m_TreasureMapArray;
 	/// <summary>
 	/// Region ids of all current chests; an empty array when none were ever created.
 	/// </summary>
-	public int [] GetTreasuresCoutry(){
+	public int [] GetTreasuresCountry(){
 			
 		if(m_TreasureMapArray != null){
 			int[] nIds = new int [m_TreasureMapArray.Length];

@@ -31,13 +31,13 @@ public class MenuPopup : MonoBehaviour
 		
         GameSingleton gSingle  = GameSingleton.Instance;
         // Debug buttons are shown by default when no game setting has been loaded.
-        bool bIsDebUg = true;
+        bool bIsDebug = true;
         if (gSingle.m_GameSetting != null)
         {
-            bIsDebUg = gSingle.m_GameSetting.bIsDebugMenu;
+            bIsDebug = gSingle.m_GameSetting.bIsDebugMenu;
         }
 
-        if (bIsDebUg)
+        if (bIsDebug)
         {
             AddButton("str_dbgmenu_battle", new EZValueChangedDelegate(OnBattle));
             AddButton("str_dbgmenu_fort", new EZValueChangedDelegate(OnFort));

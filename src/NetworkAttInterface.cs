@@ -39,7 +39,7 @@ public class NetworkAttInterface : MonoBehaviour {
 	{
 		if(GameSingleton.Instance.m_bIsOnlineGame == false)
 			return;
-		// AllBuffered, so the sender's own engine also runs InitWhentTrainIsReady, not only the
+		// AllBuffered, so the sender's own engine also runs InitWhenTrainIsReady, not only the
 		// peer's.
 		networkView.RPC("SendServeurTrainIsOkRPC", RPCMode.AllBuffered);
 	}
@@ -48,7 +48,7 @@ public class NetworkAttInterface : MonoBehaviour {
 	public void SendServeurTrainIsOkRPC()
 	{
 		if(m_Att != null)
-			m_Att.InitWhentTrainIsReady();
+			m_Att.InitWhenTrainIsReady();
 	}
 
 
@@ -89,7 +89,7 @@ public class NetworkAttInterface : MonoBehaviour {
 			m_Att.InitStuff();
 
 			// The receiving peer confirms the train is built. Because that confirmation is
-			// AllBuffered, both sides run InitWhentTrainIsReady after this point.
+			// AllBuffered, both sides run InitWhenTrainIsReady after this point.
 			SendServeurTrainIsOk();
 		}
 	}

@@ -157,16 +157,16 @@ public class NetworkBattleInterface : MonoBehaviour
         }
     }
 
-    public void SetHudCannonAmmunition(BATTLE_SIDE Bs, int nAmnu)
+    public void SetHudCannonAmmunition(BATTLE_SIDE Bs, int nAmmu)
     {
         if(!GameSingleton.Instance.m_bIsOnlineGame)
             return;
 
-        networkView.RPC("SetHudCannonAmmunitionRPC", RPCMode.OthersBuffered, (int)Bs, nAmnu);
+        networkView.RPC("SetHudCannonAmmunitionRPC", RPCMode.OthersBuffered, (int)Bs, nAmmu);
     }
 
     [RPC]
-    public void SetHudCannonAmmunitionRPC(int Bs, int nAmnu)
+    public void SetHudCannonAmmunitionRPC(int Bs, int nAmmu)
     {
         if(m_Battle != null)
         {
@@ -177,7 +177,7 @@ public class NetworkBattleInterface : MonoBehaviour
                 Hud = m_Battle.m_HudRightSide;
 
             if(Hud != null)
-                Hud.SetHudCannonAmmunition(nAmnu);
+                Hud.SetHudCannonAmmunition(nAmmu);
         }
     }
 

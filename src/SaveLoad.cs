@@ -47,9 +47,9 @@ public class SaveLoad {
     public static SaveData Load(string filePath) {
         SaveData save = new SaveData ();
         if (File.Exists (filePath)) {
-            using Stream loadFileStrem = File.Open (filePath, FileMode.Open); 
+            using Stream loadFileStream = File.Open (filePath, FileMode.Open); 
             BinaryFormatter binaryFormatter = new BinaryFormatter (); binaryFormatter.Binder = new VersionDeserializationBinder(); 
-            save = (SaveData )binaryFormatter.Deserialize (loadFileStrem); 
+            save = (SaveData )binaryFormatter.Deserialize (loadFileStream); 
             if(save.m_MapInfoArray.Length != 6){
                 int iPos = save.m_MapInfoArray.Length;
                 Debug.Log("Resize Map Array ");
@@ -72,7 +72,7 @@ public class SaveLoad {
                     save.m_MapInfoArray[i].UnitMoveArray = new int[2];
                 }
             }
-            loadFileStrem.Close ();
+            loadFileStream.Close ();
         }
         return save;
     }
