@@ -352,19 +352,19 @@ public static class SceneTable
 		SuperSprite ss = go.AddComponent<SuperSprite>();
 		foreach (string sAnim in anims)
 		{
-			string[] w = sAnim.Split(':');
-			int nLoops = w.Length > 2 ? int.Parse(w[2]) : 0;
-			string[] counts = w[1].Split('+');
+			string[] parts = sAnim.Split(':');
+			int nLoops = parts.Length > 2 ? int.Parse(parts[2]) : 0;
+			string[] counts = parts[1].Split('+');
 			SuperSpriteAnimElement[] elems = new SuperSpriteAnimElement[counts.Length];
 			for (int i = 0; i < counts.Length; i++)
 			{
-				string sClip = w[0] + (counts.Length > 1 ? i.ToString() : "");
+				string sClip = parts[0] + (counts.Length > 1 ? i.ToString() : "");
 				Array.Resize(ref ps.animations, ps.animations.Length + 1);
 				ps.animations[ps.animations.Length - 1] = new UVAnimation { name = sClip, frameCount = int.Parse(counts[i]), framerate = 15f, loopCycles = nLoops };
 				elems[i] = new SuperSpriteAnimElement { sprite = ps, animName = sClip };
 			}
 			Array.Resize(ref ss.animations, ss.animations.Length + 1);
-			ss.animations[ss.animations.Length - 1] = new SuperSpriteAnim { name = w[0], loopCycles = nLoops, spriteAnims = elems };
+			ss.animations[ss.animations.Length - 1] = new SuperSpriteAnim { name = parts[0], loopCycles = nLoops, spriteAnims = elems };
 		}
 		return ss;
 	}

@@ -253,7 +253,7 @@ public class ATT_EnemyActionsArray
 		}
 	}
 
-	public void SendTransformChange(int nId, float fPosX, float fPosY, float fScale)
+	public void SetTransform(int nId, float fPosX, float fPosY, float fScale)
 	{
 		if (IsValidId(nId))
 		{

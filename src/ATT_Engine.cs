@@ -555,9 +555,9 @@ public class ATT_Engine : Engine
 
     public string InitEnemies()
     {
-        // This is enemies per wagon, not a wagon count. The locomotive is left out of the divisor.
+        // The locomotive is left out of the divisor.
         // For example, 7 enemies and 5 wagons give ceil(7/4) = 2 per wagon.
-        int wagonCount = Mathf.CeilToInt((float)m_nEnemyCountToInstanciate / (float)(m_nWagonCountToInstanciate - 1));
+        int nEnemyPerWagon = Mathf.CeilToInt((float)m_nEnemyCountToInstanciate / (float)(m_nWagonCountToInstanciate - 1));
 
         string sSerial = string.Empty;
 
@@ -594,7 +594,7 @@ public class ATT_Engine : Engine
 
                         // Enemy i goes to wagon floor(i / perWagon) and slot i % perWagon. With 2
                         // per wagon, enemy 5 lands in wagon 2, slot 1.
-                        float fNumWagon = i / (float)wagonCount;
+                        float fNumWagon = i / (float)nEnemyPerWagon;
                         float fEnemyPlace = 0f;
                         int nNumWagon = Mathf.FloorToInt(fNumWagon);
                         float fEnemyPosX = (nNumWagon + fEnemyPlace) * WAGON_SIZE_X + Tools.GetSuperCameraScreenWidth() * 0.5f;
@@ -604,7 +604,7 @@ public class ATT_Engine : Engine
 
                         // Init returns the "wagon#placement" part, and the template index is
                         // appended after it. This produces the format AreEnemyInfosValid expects.
-                        sSerial += m_enemyArray[i].Init(fEnemyPosX, nNumWagon, i % wagonCount);
+                        sSerial += m_enemyArray[i].Init(fEnemyPosX, nNumWagon, i % nEnemyPerWagon);
 
                         sSerial += "#" + nNumEnemyTemplate;
 
@@ -1306,7 +1306,7 @@ public class ATT_Engine : Engine
 
         if( m_wheelWagonArray != null && m_wagonArray != null)
         {
-            float playerHalfSize = Tools.GetSuperCameraScreenWidth() * 0.5f;
+            float fHalfScreenWidth = Tools.GetSuperCameraScreenWidth() * 0.5f;
             int nCurrWheelPos = 0;
             int nWagonCount = this.GetWagonCount();
 
@@ -1323,7 +1323,7 @@ public class ATT_Engine : Engine
                     float fWagonPosY = wagon.GetY();
                     float fWagonDeltaY = wagon.GetDeltaY();
 
-                    if (fWagonPosX > -playerHalfSize - 50)
+                    if (fWagonPosX > -fHalfScreenWidth - 50)
                     {
                         Vector3 wheelPos = m_wheelWagonArray[nCurrWheelPos].transform.localPosition;
 
@@ -1631,7 +1631,7 @@ public class ATT_Engine : Engine
         if (m_defenderCtrl != GAME_CONTROLLER.GC_AI && m_arrowArray != null)
         {
             Vector3 v3ArrowPos = Vector3.zero;
-            float fScreenWidth = Tools.GetSuperCameraScreenWidth() * 0.5f;
+            float fHalfScreenWidth = Tools.GetSuperCameraScreenWidth() * 0.5f;
 
             int nMaxEnemyPerWagon = m_nEnemyByWagonMax + 1;
 
@@ -1665,7 +1665,7 @@ public class ATT_Engine : Engine
 
                         // Only arrows within 50 units of the screen edges take a pooled arrow.
                         // Extra visible windows beyond m_nArrowCount get no arrow.
-                        if (fX > -fScreenWidth - 50 && fX < fScreenWidth + 50)
+                        if (fX > -fHalfScreenWidth - 50 && fX < fHalfScreenWidth + 50)
                         {
                             if (nNumArrow < m_nArrowCount)
                             {
@@ -2131,11 +2131,11 @@ public class ATT_Engine : Engine
             {
                 if (m_smokeWheelsSpritesArray[i] != null)
                 {
-                    SuperSprite obj = m_smokeWheelsSpritesArray[i].GetComponent<SuperSprite>();
+                    SuperSprite sprite = m_smokeWheelsSpritesArray[i].GetComponent<SuperSprite>();
 
-                    if (obj != null)
+                    if (sprite != null)
                     {
-                        obj.PauseAnim();
+                        sprite.PauseAnim();
                     }
                 }
             }
@@ -2143,11 +2143,11 @@ public class ATT_Engine : Engine
 
         if (m_wheelLoco != null)
         {
-            PackedSprite obj = m_wheelLoco.GetComponent<PackedSprite>();
+            PackedSprite sprite = m_wheelLoco.GetComponent<PackedSprite>();
 
-            if (obj != null)
+            if (sprite != null)
             {
-                obj.PauseAnim();
+                sprite.PauseAnim();
             }
         }
 
@@ -2155,11 +2155,11 @@ public class ATT_Engine : Engine
         {
             for (int i = 0; i < m_AttConfig.m_nWheelWagonCount; ++i)
             {
-                PackedSprite obj = m_wheelWagonArray[i].GetComponent<PackedSprite>();
+                PackedSprite sprite = m_wheelWagonArray[i].GetComponent<PackedSprite>();
 
-                if (obj != null)
+                if (sprite != null)
                 {
-                    obj.PauseAnim();
+                    sprite.PauseAnim();
                 }
             }
         }
@@ -2204,11 +2204,11 @@ public class ATT_Engine : Engine
             {
                 if (m_smokeWheelsSpritesArray[i] != null)
                 {
-                    SuperSprite obj = m_smokeWheelsSpritesArray[i].GetComponent<SuperSprite>();
+                    SuperSprite sprite = m_smokeWheelsSpritesArray[i].GetComponent<SuperSprite>();
 
-                    if (obj != null)
+                    if (sprite != null)
                     {
-                        obj.UnpauseAnim();
+                        sprite.UnpauseAnim();
                     }
                 }
             }
@@ -2216,11 +2216,11 @@ public class ATT_Engine : Engine
 
         if (m_wheelLoco != null)
         {
-            PackedSprite obj = m_wheelLoco.GetComponent<PackedSprite>();
+            PackedSprite sprite = m_wheelLoco.GetComponent<PackedSprite>();
 
-            if (obj != null)
+            if (sprite != null)
             {
-                obj.UnpauseAnim();
+                sprite.UnpauseAnim();
             }
         }
 
@@ -2228,11 +2228,11 @@ public class ATT_Engine : Engine
         {
             for (int i = 0; i < m_AttConfig.m_nWheelWagonCount; ++i)
             {
-                PackedSprite obj = m_wheelWagonArray[i].GetComponent<PackedSprite>();
+                PackedSprite sprite = m_wheelWagonArray[i].GetComponent<PackedSprite>();
 
-                if (obj != null)
+                if (sprite != null)
                 {
-                    obj.UnpauseAnim();
+                    sprite.UnpauseAnim();
                 }
             }
         }
@@ -2376,7 +2376,7 @@ public class ATT_Engine : Engine
     {
         if (m_enemyActions != null)
         {
-            m_enemyActions.SendTransformChange(nId, fPosX, fPosY, fScale);
+            m_enemyActions.SetTransform(nId, fPosX, fPosY, fScale);
         }
     }
 

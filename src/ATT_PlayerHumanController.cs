@@ -48,11 +48,11 @@ public class ATT_PlayerHumanController : ATT_PlayerActions
 		// Hit box follows the runner up during the first jump clip and shrinks slightly while
 		// bending down.
 		float fSin = IsJumping() && index == 0 ? Mathf.Sin(fRatio * Mathf.PI) : 0;
-		float fCosBendDown = IsBendingDown() ? 1 : 0;
+		float fBendDown = IsBendingDown() ? 1 : 0;
 		Rect rWorldRect = new Rect(m_player.GetX() - 80,  
 		                           m_player.GetY() - 120 + fSin * 100, 
 		                           220,
-		                           200 - fSin * 10 - fCosBendDown * 10);
+		                           200 - fSin * 10 - fBendDown * 10);
 		Vector2 vMouseScreenPos = new Vector2(vPos.x, vPos.y);
 		bool bIsPlayerScreenPos = rWorldRect.Contains(vMouseScreenPos);			
 

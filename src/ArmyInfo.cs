@@ -152,21 +152,21 @@ public class ArmyInfo
 			}
 			nPreviousNewStren = nNewStren;
 
-			int nNbrArmArm = Mathf.Min (nNewStren / ArmyInfo.ART_STRENGTH, RegimentArmyCurrent.nArt);
-			RegimentArmyCurrent.nArt -= nNbrArmArm;
-			nNewStren -= (nNbrArmArm * ArmyInfo.ART_STRENGTH);
+			int nNbrArt = Mathf.Min (nNewStren / ArmyInfo.ART_STRENGTH, RegimentArmyCurrent.nArt);
+			RegimentArmyCurrent.nArt -= nNbrArt;
+			nNewStren -= (nNbrArt * ArmyInfo.ART_STRENGTH);
 
 			if (nNewStren > 0)
 			{
-				int nNbrArmCav = Mathf.Min (nNewStren / ArmyInfo.CAV_STRENGTH, RegimentArmyCurrent.nCav);
-				RegimentArmyCurrent.nCav -= nNbrArmCav;
-				nNewStren -= (nNbrArmCav * ArmyInfo.CAV_STRENGTH);
+				int nNbrCav = Mathf.Min (nNewStren / ArmyInfo.CAV_STRENGTH, RegimentArmyCurrent.nCav);
+				RegimentArmyCurrent.nCav -= nNbrCav;
+				nNewStren -= (nNbrCav * ArmyInfo.CAV_STRENGTH);
 			}
 			if (nNewStren > 0)
 			{
-				int nNbrArm = Mathf.Min (nNewStren / ArmyInfo.INF_STRENGTH, RegimentArmyCurrent.nInf);
-				RegimentArmyCurrent.nInf -= nNbrArm;
-				nNewStren -= (nNbrArm * ArmyInfo.INF_STRENGTH);
+				int nNbrInf = Mathf.Min (nNewStren / ArmyInfo.INF_STRENGTH, RegimentArmyCurrent.nInf);
+				RegimentArmyCurrent.nInf -= nNbrInf;
+				nNewStren -= (nNbrInf * ArmyInfo.INF_STRENGTH);
 			}
 
 			//reste une division pas exacte

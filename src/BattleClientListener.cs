@@ -86,10 +86,10 @@ public class BattleClientListener : MonoBehaviour
                 m_RegTargetArray[i] = Instantiate(AssetHolder.BattlePosition) as PackedSprite;
 				// Scale is saved before reparenting and restored after, because changing the
 				// parent can alter the local scale.
-				Vector3 vPos = m_RegTargetArray[i].transform.localScale;
+				Vector3 vScale = m_RegTargetArray[i].transform.localScale;
                 m_RegTargetArray[i].transform.parent = ParentTransform;
                 m_RegTargetArray[i].name = i + "_Client";
-				m_RegTargetArray[i].transform.localScale = vPos;
+				m_RegTargetArray[i].transform.localScale = vScale;
                 m_RegTargetArray[i].gameObject.SetActiveRecursively(false);
             }
         }

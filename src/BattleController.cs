@@ -285,12 +285,12 @@ public partial class BattleController
             if (Un1 != null)
             {
                 Units Un2;
-                float fPQ = Un1.GetPosX() + (Bs == BATTLE_SIDE.BS_Left ? 1 : -1) * RMe.GetfireOffsetX();
-                float fPYQ = Un1.GetPosY() + RMe.GetfireOffsetY(i);
+                float fFireX = Un1.GetPosX() + (Bs == BATTLE_SIDE.BS_Left ? 1 : -1) * RMe.GetfireOffsetX();
+                float fFireY = Un1.GetPosY() + RMe.GetfireOffsetY(i);
                 // The segment runs forward from the fire point, rightward on the left side and
                 // leftward on the right side.
-                float fXMin = (fRange > 0) ? fPQ : fPQ + fRange;
-                float fXMax = (fRange > 0) ? fPQ+ fRange : fPQ;
+                float fXMin = (fRange > 0) ? fFireX : fFireX + fRange;
+                float fXMax = (fRange > 0) ? fFireX+ fRange : fFireX;
 
                 for (j = 0; j < iCount2 ; j++)
                 {
@@ -299,7 +299,7 @@ public partial class BattleController
                     {
 						Rect rHit = Un2.GetHitRect();
 						#region mine 
-						bool bHit = fPYQ >= rHit.yMin && fPYQ <= rHit.yMax;
+						bool bHit = fFireY >= rHit.yMin && fFireY <= rHit.yMax;
 						bHit &= fXMin <= rHit.xMax && fXMax >= rHit.xMin;
 						if (bHit)
 						{
@@ -331,7 +331,7 @@ public partial class BattleController
         Units Un1;
 
         bool bNearestFind = false;
-        float fBestRegOffset = -1;
+        float fRegOffsetFireY = -1;
         Vector2 vOffseInit = Vector2.zero;
         
         if (map.IsaRiver() && RMe.m_UType != UNIT_TYPE.UType_Artillry)
@@ -341,13 +341,13 @@ public partial class BattleController
             SideInfo MeSide = map.GetRiverSide(vPosMe);
             
             Vector2 vPosOth = new Vector2(ROth.GetUnitX(), ROth.GetUnitLegY());
-            SideInfo vPosOthSide =  map.GetRiverSide(vPosOth);
+            SideInfo OthSide =  map.GetRiverSide(vPosOth);
           
             // On different river banks, not sharing a bridge, the regiment heads for the first
             // zone of fire instead of a shooting spot.
-            if (MeSide.RSide != vPosOthSide.RSide)
+            if (MeSide.RSide != OthSide.RSide)
             {
-                if (MeSide.nBridgeId != vPosOthSide.nBridgeId || MeSide.nBridgeId == -1)
+                if (MeSide.nBridgeId != OthSide.nBridgeId || MeSide.nBridgeId == -1)
                 {
                     vNearest = rArray[0].center;
                     if (RMe.m_UType == UNIT_TYPE.UType_Cavalry)
@@ -376,12 +376,12 @@ public partial class BattleController
             {
                 float fUnitPosX = Un1.GetPosX();
                 float fRegFire  = fUnitPosX + fRegOffsetFire;
-				fBestRegOffset  = RMe.GetfireOffsetY(i);
-                float fRegHit   = Un1.GetPosY() + fBestRegOffset;
+				fRegOffsetFireY  = RMe.GetfireOffsetY(i);
+                float fRegHit   = Un1.GetPosY() + fRegOffsetFireY;
                 float fXMin = (fRange > 0) ? fRegFire : fRegFire + fRange;
                 float fXMax = (fRange > 0) ? fRegFire + fRange : fRegFire;
 
-                float fRegYAbs = Mathf.Abs(fBestRegOffset);
+                float fRegYAbs = Mathf.Abs(fRegOffsetFireY);
                 Vector2 v2Reg = (Vector2)new Vector3(fRegFire, fRegHit);
 				for(int j=0;j<rArray.Length;j++)
 				{
@@ -390,13 +390,13 @@ public partial class BattleController
 						// The fire offsets are removed so the result is a unit position, not a
 						// fire point.
 						v2Nearest.x -= fRegOffsetFire;
-						v2Nearest.y -= fBestRegOffset;
+						v2Nearest.y -= fRegOffsetFireY;
 							
-						float fQ = (v2Nearest - new Vector2(fUnitPosX, Un1.GetPosY())).sqrMagnitude;
-						if (fQ < fMinDist )
+						float fSqrDist = (v2Nearest - new Vector2(fUnitPosX, Un1.GetPosY())).sqrMagnitude;
+						if (fSqrDist < fMinDist )
 						{
 							bNearestFind = true;
-							fMinDist = fQ;
+							fMinDist = fSqrDist;
 							vNearest = v2Nearest;
 							vOffseInit = Un1.m_OffsetVector;
 						}

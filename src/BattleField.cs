@@ -363,10 +363,10 @@ public class BattleField
 		
 		for(int i = 0; i < m_PropsArray.Length; ++i)
 		{
-			MapReactor tmp = m_PropsArray[i].MoveTo(vPos, ref vTgt);
-			if(tmp != MapReactor.MapR_Normal)
+			MapReactor curRes = m_PropsArray[i].MoveTo(vPos, ref vTgt);
+			if(curRes != MapReactor.MapR_Normal)
 			{
-				res = tmp;
+				res = curRes;
 			}
 		}
 		return res;
@@ -382,32 +382,32 @@ public class BattleField
 		}
 
 		MapReactor res = MapReactor.MapR_Normal;
-		MapReactor tmp = MapReactor.MapR_Normal;
+		MapReactor curRes = MapReactor.MapR_Normal;
 
 		for(int i = 0; i < m_PropsArray.Length; ++i)
 		{
-			tmp = m_PropsArray[i].RectMoveTo(ref finalRect);
+			curRes = m_PropsArray[i].RectMoveTo(ref finalRect);
 			
-			if(tmp != MapReactor.MapR_Normal)
+			if(curRes != MapReactor.MapR_Normal)
 			{
-				if(tmp == MapReactor.MapR_Block)
+				if(curRes == MapReactor.MapR_Block)
 				{
 					// nId keeps the index of the last blocking prop. It is what ComputeBlockMask
 					// and IsAvailableWay expect as nPropId.
 					nId = i;
 				}
-				res = tmp;
+				res = curRes;
 			}
 		}
 		
 		// The river is tested at the rect's bottom-centre. A river reaction overrides any prop
 		// reaction, and only the y value is written back.
 		Vector2 vPos = new Vector2(finalRect.x+finalRect.width/2f, finalRect.y);
-		tmp = ResolveTheRiver(ref vPos, true);
-		if(tmp != MapReactor.MapR_Normal)
+		curRes = ResolveTheRiver(ref vPos, true);
+		if(curRes != MapReactor.MapR_Normal)
 		{
 			finalRect.y = vPos.y;
-			return tmp;
+			return curRes;
 		}
 		
 		return res;
@@ -428,12 +428,12 @@ public class BattleField
 					if(m_BridgeArray[i]!=null)
 					{
 						
-						OnBridgeState bOnBridge = m_BridgeArray[i].IsOnBridge(vPos);
-						if(bOnBridge == OnBridgeState.Bri_OnSafe)
+						OnBridgeState onState = m_BridgeArray[i].IsOnBridge(vPos);
+						if(onState == OnBridgeState.Bri_OnSafe)
 						{
 							return MapReactor.MapR_OnBridge;
 						}
-						else if (bOnBridge == OnBridgeState.Bri_OnNoSafe && bSafety)
+						else if (onState == OnBridgeState.Bri_OnNoSafe && bSafety)
 						{
 							if(m_BridgeArray[i].GetSafeNearestPoint(ref vPos))
 							{
@@ -643,71 +643,71 @@ public class BattleField
 	/// </summary>
 	public int ComputeBlockMask(Rect rPos, Vector2 vDir, int nPropId)
 	{
-		Rect rRes = m_PropsArray[nPropId].m_RectInfos;
-		int bBlockMask = 0;
+		Rect rProp = m_PropsArray[nPropId].m_RectInfos;
+		int nBlockMask = 0;
 		float fXDelta = -1f, fYDelta = -1f;
 		
-		bool isVerBlock = vDir.y<0f && (int)(rRes.y + rRes.height) == (int)rPos.y;
-		bool isVerBlock2 = vDir.y>0f && (int)rRes.y == (int)(rPos.y + rPos.height);
-		bool isHorBlock = vDir.x>0f && (int)rRes.x == (int)(rPos.x + rPos.width);
-		bool isHorBlock2 = vDir.x<0f && (int)(rRes.x + rRes.width) == (int)rPos.x;
+		bool isDownBlock = vDir.y<0f && (int)(rProp.y + rProp.height) == (int)rPos.y;
+		bool isUpBlock = vDir.y>0f && (int)rProp.y == (int)(rPos.y + rPos.height);
+		bool isRightBlock = vDir.x>0f && (int)rProp.x == (int)(rPos.x + rPos.width);
+		bool isLeftBlock = vDir.x<0f && (int)(rProp.x + rProp.width) == (int)rPos.x;
 
-		if(isHorBlock || isHorBlock2)
+		if(isRightBlock || isLeftBlock)
 		{
-			float fLeft = Mathf.Abs(rRes.y-(rPos.y+rPos.height));
-			float fRight = Mathf.Abs(rRes.y + rRes.height-rPos.y);
-			int nRetEdge = IsAvailableWay(nPropId, 10f, isHorBlock?EDGE_LEFT:EDGE_RIGHT, rPos.y+rPos.height/2f);
+			float fDown = Mathf.Abs(rProp.y-(rPos.y+rPos.height));
+			float fUp = Mathf.Abs(rProp.y + rProp.height-rPos.y);
+			int nRetEdge = IsAvailableWay(nPropId, 10f, isRightBlock?EDGE_LEFT:EDGE_RIGHT, rPos.y+rPos.height/2f);
 			switch(nRetEdge)
 			{
 			case 0x0c:
 				// Both ways are free, so the slide follows the movement direction. With no
 				// vertical movement it takes the shorter detour.
-				fYDelta = Mathf.Min(fLeft, fRight);
+				fYDelta = Mathf.Min(fDown, fUp);
 				if(vDir.y == 0f)
 				{
-					bBlockMask |= (fLeft<fRight?0x8:0x4);
+					nBlockMask |= (fDown<fUp?0x8:0x4);
 				}
 				else
 				{
-					bBlockMask |= (vDir.y>0f?0x4:0x8);
+					nBlockMask |= (vDir.y>0f?0x4:0x8);
 				}
 				break;
 			case 0x08:
-				fYDelta = fLeft;
-				bBlockMask |= 0x8;
+				fYDelta = fDown;
+				nBlockMask |= 0x8;
 				break;
 			case 0x04:
-				fYDelta = fRight;
-				bBlockMask |= 0x4;
+				fYDelta = fUp;
+				nBlockMask |= 0x4;
 				break;
 			}
 		}
 
-		if(isVerBlock || isVerBlock2)
+		if(isDownBlock || isUpBlock)
 		{
-			float fLeft = Mathf.Abs(rRes.x-(rPos.x+rPos.width));
-			float fRight = Mathf.Abs(rRes.x + rRes.width-rPos.x);
-			int nRetEdge = IsAvailableWay(nPropId, 10f, isVerBlock?EDGE_UP:EDGE_DOWN, rPos.x+rPos.width/2f);
+			float fLeft = Mathf.Abs(rProp.x-(rPos.x+rPos.width));
+			float fRight = Mathf.Abs(rProp.x + rProp.width-rPos.x);
+			int nRetEdge = IsAvailableWay(nPropId, 10f, isDownBlock?EDGE_UP:EDGE_DOWN, rPos.x+rPos.width/2f);
 			switch(nRetEdge)
 			{
 			case 0x03:
 				fXDelta = Mathf.Min(fLeft, fRight);
 				if(vDir.x == 0f)
 				{
-					bBlockMask |= (fLeft<fRight?0x1:0x2);
+					nBlockMask |= (fLeft<fRight?0x1:0x2);
 				}
 				else
 				{
-					bBlockMask |= (vDir.x>0f?0x2:0x1);
+					nBlockMask |= (vDir.x>0f?0x2:0x1);
 				}
 				break;
 			case 0x01:
 				fXDelta = fLeft;
-				bBlockMask |= 0x1;
+				nBlockMask |= 0x1;
 				break;
 			case 0x02:
 				fXDelta = fRight;
-				bBlockMask |= 0x2;
+				nBlockMask |= 0x2;
 				break;
 			}
 		}
@@ -718,15 +718,15 @@ public class BattleField
 		{
 			if(fYDelta < fXDelta)
 			{
-				bBlockMask &= (0x8|0x4);
+				nBlockMask &= (0x8|0x4);
 			}
 			else
 			{
-				bBlockMask &= (0x2|0x1);
+				nBlockMask &= (0x2|0x1);
 			}
 		}
 
-		return bBlockMask;
+		return nBlockMask;
 	}
 	
 	/// <summary>
@@ -737,9 +737,9 @@ public class BattleField
 	public int IsAvailableWay(int nPropId, float fOffset, int nEdge, float fPos)
 	{
 		int nResEdge = 0;
-		Rect rRes = m_PropsArray[nPropId].m_RectInfos;
-		float fLeft = rRes.x, fRight = rRes.x + rRes.width;
-		float fDown = rRes.y, fUp = rRes.y + rRes.height;
+		Rect rProp = m_PropsArray[nPropId].m_RectInfos;
+		float fLeft = rProp.x, fRight = rProp.x + rProp.width;
+		float fDown = rProp.y, fUp = rProp.y + rProp.height;
 		switch(nEdge)
 		{
 		case EDGE_LEFT: 

@@ -82,10 +82,10 @@ public class CAP_EnemyAIController : CAP_EnemyActionsArray
             {
                 ChooseEnemyToShoot(nNumEnemyActionInfo);
                 
-                float f = m_actionArray[info.nNumEnemy].m_enemy.GetSpawnTime();
+                float fSpawnTime = m_actionArray[info.nNumEnemy].m_enemy.GetSpawnTime();
                 // An enemy spawned too recently cannot show yet, so the slot restarts its timer
                 // instead of warning.
-                if((Time.time - f) < CAP_Enemy.SPAWN_TIME_MIN)
+                if((Time.time - fSpawnTime) < CAP_Enemy.SPAWN_TIME_MIN)
                 {
                     InitNextTime(nNumEnemyActionInfo, false);
                 }

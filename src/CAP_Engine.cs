@@ -1060,55 +1060,55 @@ public class CAP_Engine : Engine
 
 	protected override void UpdateGameTuning()
 	{
-		CAP_Params o = m_settings.GetOriginalParams(m_nPlayerDifficulty, m_nEnemyDifficulty, (m_attackerCtrl != GAME_CONTROLLER.GC_AI)) as CAP_Params;
-		CAP_Params a = Params;
+		CAP_Params originalParams = m_settings.GetOriginalParams(m_nPlayerDifficulty, m_nEnemyDifficulty, (m_attackerCtrl != GAME_CONTROLLER.GC_AI)) as CAP_Params;
+		CAP_Params actualParams = Params;
 
-		m_gameTuning.SetValue(0, o.m_nHeartLifeCount, a.m_nHeartLifeCount);
-		m_gameTuning.SetValue(1, o.m_fPlayerShootDelay, a.m_fPlayerShootDelay);
-		m_gameTuning.SetValue(2, o.m_fPlayerHideEmptySpeed, a.m_fPlayerHideEmptySpeed);
-		m_gameTuning.SetValue(3, o.m_fPlayerHideFullSpeed, a.m_fPlayerHideFullSpeed);
-		m_gameTuning.SetValue(4, o.m_nBulletCount, a.m_nBulletCount);
-		m_gameTuning.SetValue(5, o.m_fBulletReloadTime, a.m_fBulletReloadTime);
-		m_gameTuning.SetValue(6, o.m_nEnemyCount, a.m_nEnemyCount);
-		m_gameTuning.SetValue(7, o.m_nEnemyAtSameTime, a.m_nEnemyAtSameTime);
-		m_gameTuning.SetValue(8, o.m_nHidingPlaceCount, a.m_nHidingPlaceCount);
-		m_gameTuning.SetValue(9, o.m_nHidingPlaceUsed, a.m_nHidingPlaceUsed);
-		m_gameTuning.SetValue(10, o.m_fEnemyIdleDelayMin, a.m_fEnemyIdleDelayMin);
-		m_gameTuning.SetValue(11, o.m_fEnemyIdleDelayMax, a.m_fEnemyIdleDelayMax);
-		m_gameTuning.SetValue(12, o.m_fEnemyShowDelayMin, a.m_fEnemyShowDelayMin);
-		m_gameTuning.SetValue(13, o.m_fEnemyShowDelayMax, a.m_fEnemyShowDelayMax);
-		m_gameTuning.SetValue(14, o.m_fEnemyShootDelayMin, a.m_fEnemyShootDelayMin);
-		m_gameTuning.SetValue(15, o.m_fEnemyShootDelayMax, a.m_fEnemyShootDelayMax);
-		m_gameTuning.SetValue(16, o.m_fEnemyHideDelayMin, a.m_fEnemyHideDelayMin);
-		m_gameTuning.SetValue(17, o.m_fEnemyHideDelayMax, a.m_fEnemyHideDelayMax);
-		m_gameTuning.SetValue(18, o.m_fEnemyTimeToSpawn, a.m_fEnemyTimeToSpawn);
-		m_gameTuning.SetValue(19, o.m_fEnemyEndPercentDelay, a.m_fEnemyEndPercentDelay);
+		m_gameTuning.SetValue(0, originalParams.m_nHeartLifeCount, actualParams.m_nHeartLifeCount);
+		m_gameTuning.SetValue(1, originalParams.m_fPlayerShootDelay, actualParams.m_fPlayerShootDelay);
+		m_gameTuning.SetValue(2, originalParams.m_fPlayerHideEmptySpeed, actualParams.m_fPlayerHideEmptySpeed);
+		m_gameTuning.SetValue(3, originalParams.m_fPlayerHideFullSpeed, actualParams.m_fPlayerHideFullSpeed);
+		m_gameTuning.SetValue(4, originalParams.m_nBulletCount, actualParams.m_nBulletCount);
+		m_gameTuning.SetValue(5, originalParams.m_fBulletReloadTime, actualParams.m_fBulletReloadTime);
+		m_gameTuning.SetValue(6, originalParams.m_nEnemyCount, actualParams.m_nEnemyCount);
+		m_gameTuning.SetValue(7, originalParams.m_nEnemyAtSameTime, actualParams.m_nEnemyAtSameTime);
+		m_gameTuning.SetValue(8, originalParams.m_nHidingPlaceCount, actualParams.m_nHidingPlaceCount);
+		m_gameTuning.SetValue(9, originalParams.m_nHidingPlaceUsed, actualParams.m_nHidingPlaceUsed);
+		m_gameTuning.SetValue(10, originalParams.m_fEnemyIdleDelayMin, actualParams.m_fEnemyIdleDelayMin);
+		m_gameTuning.SetValue(11, originalParams.m_fEnemyIdleDelayMax, actualParams.m_fEnemyIdleDelayMax);
+		m_gameTuning.SetValue(12, originalParams.m_fEnemyShowDelayMin, actualParams.m_fEnemyShowDelayMin);
+		m_gameTuning.SetValue(13, originalParams.m_fEnemyShowDelayMax, actualParams.m_fEnemyShowDelayMax);
+		m_gameTuning.SetValue(14, originalParams.m_fEnemyShootDelayMin, actualParams.m_fEnemyShootDelayMin);
+		m_gameTuning.SetValue(15, originalParams.m_fEnemyShootDelayMax, actualParams.m_fEnemyShootDelayMax);
+		m_gameTuning.SetValue(16, originalParams.m_fEnemyHideDelayMin, actualParams.m_fEnemyHideDelayMin);
+		m_gameTuning.SetValue(17, originalParams.m_fEnemyHideDelayMax, actualParams.m_fEnemyHideDelayMax);
+		m_gameTuning.SetValue(18, originalParams.m_fEnemyTimeToSpawn, actualParams.m_fEnemyTimeToSpawn);
+		m_gameTuning.SetValue(19, originalParams.m_fEnemyEndPercentDelay, actualParams.m_fEnemyEndPercentDelay);
 	}
 
 	protected override void SaveGameTuning()
 	{
-		CAP_Params a = Params;
+		CAP_Params actualParams = Params;
 
-		a.m_nHeartLifeCount = m_gameTuning.GetValueInt(0);
-		a.m_fPlayerShootDelay = m_gameTuning.GetValue(1);
-		a.m_fPlayerHideEmptySpeed = m_gameTuning.GetValue(2);
-		a.m_fPlayerHideFullSpeed = m_gameTuning.GetValue(3);
-		a.m_nBulletCount = m_gameTuning.GetValueInt(4);
-		a.m_fBulletReloadTime = m_gameTuning.GetValue(5);
-		a.m_nEnemyCount = m_gameTuning.GetValueInt(6);
-		a.m_nEnemyAtSameTime = m_gameTuning.GetValueInt(7);
-		a.m_nHidingPlaceCount = m_gameTuning.GetValueInt(8);
-		a.m_nHidingPlaceUsed = m_gameTuning.GetValueInt(9);
-		a.m_fEnemyIdleDelayMin = m_gameTuning.GetValue(10);
-		a.m_fEnemyIdleDelayMax = m_gameTuning.GetValue(11);
-		a.m_fEnemyShowDelayMin = m_gameTuning.GetValue(12);
-		a.m_fEnemyShowDelayMax = m_gameTuning.GetValue(13);
-		a.m_fEnemyShootDelayMin = m_gameTuning.GetValue(14);
-		a.m_fEnemyShootDelayMax = m_gameTuning.GetValue(15);
-		a.m_fEnemyHideDelayMin = m_gameTuning.GetValue(16);
-		a.m_fEnemyHideDelayMax = m_gameTuning.GetValue(17);
-		a.m_fEnemyTimeToSpawn = m_gameTuning.GetValue(18);
-		a.m_fEnemyEndPercentDelay = m_gameTuning.GetValue(19);
+		actualParams.m_nHeartLifeCount = m_gameTuning.GetValueInt(0);
+		actualParams.m_fPlayerShootDelay = m_gameTuning.GetValue(1);
+		actualParams.m_fPlayerHideEmptySpeed = m_gameTuning.GetValue(2);
+		actualParams.m_fPlayerHideFullSpeed = m_gameTuning.GetValue(3);
+		actualParams.m_nBulletCount = m_gameTuning.GetValueInt(4);
+		actualParams.m_fBulletReloadTime = m_gameTuning.GetValue(5);
+		actualParams.m_nEnemyCount = m_gameTuning.GetValueInt(6);
+		actualParams.m_nEnemyAtSameTime = m_gameTuning.GetValueInt(7);
+		actualParams.m_nHidingPlaceCount = m_gameTuning.GetValueInt(8);
+		actualParams.m_nHidingPlaceUsed = m_gameTuning.GetValueInt(9);
+		actualParams.m_fEnemyIdleDelayMin = m_gameTuning.GetValue(10);
+		actualParams.m_fEnemyIdleDelayMax = m_gameTuning.GetValue(11);
+		actualParams.m_fEnemyShowDelayMin = m_gameTuning.GetValue(12);
+		actualParams.m_fEnemyShowDelayMax = m_gameTuning.GetValue(13);
+		actualParams.m_fEnemyShootDelayMin = m_gameTuning.GetValue(14);
+		actualParams.m_fEnemyShootDelayMax = m_gameTuning.GetValue(15);
+		actualParams.m_fEnemyHideDelayMin = m_gameTuning.GetValue(16);
+		actualParams.m_fEnemyHideDelayMax = m_gameTuning.GetValue(17);
+		actualParams.m_fEnemyTimeToSpawn = m_gameTuning.GetValue(18);
+		actualParams.m_fEnemyEndPercentDelay = m_gameTuning.GetValue(19);
 
 		UpdateCountToInstantiate();
 	}

@@ -82,28 +82,28 @@ public class CreditsScript : MonoBehaviour
                 sTxt = sTxt.Substring(1);
             }
 
-            string[] stringArray = sTxt.Split('\n');
-            string txtTmp = string.Empty;
+            string[] sLineArray = sTxt.Split('\n');
+            string sCreditsTxt = string.Empty;
             // Skips the first line and the last piece after the final newline.
-            for (int i = 1; i < stringArray.Length - 1; i++)
+            for (int i = 1; i < sLineArray.Length - 1; i++)
             {
-                if (stringArray[i].Length > 0 && stringArray[i][0] == '#')
+                if (sLineArray[i].Length > 0 && sLineArray[i][0] == '#')
                 {
                     // A Color added to a string becomes its colour tag text; a leading '#' line is
                     // drawn orange and '%' cyan, then colour returns to white.
-                    txtTmp += new Color(1, 0.4f, 0.1f) + stringArray[i].Substring(1) + Color.white + '\n';
+                    sCreditsTxt += new Color(1, 0.4f, 0.1f) + sLineArray[i].Substring(1) + Color.white + '\n';
                 }
-                else if (stringArray[i].Length > 0 && stringArray[i][0] == '%')
+                else if (sLineArray[i].Length > 0 && sLineArray[i][0] == '%')
                 {
-                    txtTmp += new Color(0, 1, 1) + stringArray[i].Substring(1) + Color.white + '\n';
+                    sCreditsTxt += new Color(0, 1, 1) + sLineArray[i].Substring(1) + Color.white + '\n';
                 }
                 else
                 {
-                    txtTmp += stringArray[i] + '\n';
+                    sCreditsTxt += sLineArray[i] + '\n';
                 }
             }
 
-            LangManager.GetInstance().SetText(creditsText, txtTmp);
+            LangManager.GetInstance().SetText(creditsText, sCreditsTxt);
             // Starts 16 units below the bottom edge of the screen, so the text begins fully
             // hidden.
             START_Y = -SuperCamera.ScreenSize.height * 0.5f - 16f;

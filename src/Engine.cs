@@ -613,18 +613,18 @@ public class Engine : MonoBehaviour
         m_bQuitPressed = true;
 		if(this.m_NetBehavior!= NetworkBehavior.None)
 		{
-			int flag = GameSingleton.Instance.m_nHelpPopupReturnMask;
-			bool test = this.IsServerAttacker();
+			int nQuitMask = GameSingleton.Instance.m_nHelpPopupReturnMask;
+			bool bIsServerAttacker = this.IsServerAttacker();
 			// The help popup return mask 3 means both sides quit, which counts as a loss here.
 			// Otherwise, mask 1 is compared with whether the server is the attacker to decide who
 			// lost.
-			if(flag == 3)	//Quitter les deux
+			if(nQuitMask == 3)	//Quitter les deux
 				ChangeState(GAME_STATE.GS_LOSE);
 			else
 			{
-				bool flag2 = (flag == 1);
-				Debug.Log ("### OnQuitPress : "+ flag2 +" ## " + test);
-				if(test == flag2)
+				bool bHostQuit = (nQuitMask == 1);
+				Debug.Log ("### OnQuitPress : "+ bHostQuit +" ## " + bIsServerAttacker);
+				if(bIsServerAttacker == bHostQuit)
 					ChangeState(GAME_STATE.GS_LOSE);
 				else
 					ChangeState(GAME_STATE.GS_WIN);
@@ -639,12 +639,12 @@ public class Engine : MonoBehaviour
 	private void OnQuitPress(bool bIsMyOrder)
 	{
 		m_bQuitPressed = true;
-		bool test = this.IsServerAttacker();
+		bool bIsServerAttacker = this.IsServerAttacker();
 		if(this.m_NetBehavior!= NetworkBehavior.None)
 		{
 			// In network play the quit goes against the side that gave the order: if the order
 			// flag matches IsServerAttacker, this side loses, otherwise it wins.
-			if(bIsMyOrder == test)
+			if(bIsMyOrder == bIsServerAttacker)
 				ChangeState(GAME_STATE.GS_LOSE);
 			else
 				ChangeState(GAME_STATE.GS_WIN);		
@@ -1505,10 +1505,10 @@ public class Engine : MonoBehaviour
                     }
                 case GAME_STATE.GS_PAUSE:
                     {
-                        bool ShowHelp = GameSingleton.Instance.IsHelpShow();
+                        bool bIsHelpShown = GameSingleton.Instance.IsHelpShow();
                         // Escape during pause resumes only when no help popup is open and this
                         // side owns the menu.
-                        if(!ShowHelp)
+                        if(!bIsHelpShown)
                         {
                             if(m_MenuPopup.IsMeTheOwner())
                             {

@@ -126,13 +126,13 @@ public class MenuPopup : MonoBehaviour
 		{
 			float fBtnHeight = m_BtnArray[0].height;
 			float fMargin = 1.3f;
-			float fHeight = (float)m_BtnArray.Length;
+			float fRowCount = (float)m_BtnArray.Length;
 			if (null != MenuTitle)
-				fHeight++;
+				fRowCount++;
 			
-			// Centres the stack on the local origin: with 4 buttons plus a title (fHeight 5) and
+			// Centres the stack on the local origin: with 4 buttons plus a title (fRowCount 5) and
 			// button height 10, the first row sits at 4*10*1.3/2 = 26, and each row steps down 13.
-			vButtonLocation.y = (fHeight-1) * fBtnHeight*fMargin/2;
+			vButtonLocation.y = (fRowCount-1) * fBtnHeight*fMargin/2;
 			vButtonLocation.z = -10.0f;
 			
 			if (null != MenuTitle)
@@ -151,7 +151,7 @@ public class MenuPopup : MonoBehaviour
 			if (null != m_BoxCollider)
 			{
 				// Calibrate the size of the panel
-				float fPanelH = fBtnHeight * fMargin * fHeight;
+				float fPanelH = fBtnHeight * fMargin * fRowCount;
 				// The width only ever grows, never shrinks below the collider's current width, so
 				// a wide panel set in the scene keeps its size.
 				float fPanelW = Mathf.Max(m_BtnArray[0].width*fMargin, m_BoxCollider.size.x);

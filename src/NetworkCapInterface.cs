@@ -272,10 +272,10 @@ public class NetworkCapInterface : MonoBehaviour
         networkView.RPC("UpdateShootSpriteRPC", RPCMode.OthersBuffered, new Vector3(v2ShootPos.x, v2ShootPos.y, 0.0f), bIsOwner, bHasTouched, bDefender);
     }
     [RPC]
-    public void UpdateShootSpriteRPC(Vector3 v2ShootPos, bool bIsOwner, bool bHasTouched, bool bDefender)
+    public void UpdateShootSpriteRPC(Vector3 v3ShootPos, bool bIsOwner, bool bHasTouched, bool bDefender)
     {
         if(m_Cap != null)
-            m_Cap.UpdateShootSprite((Vector2)v2ShootPos, bIsOwner, bHasTouched, bDefender);
+            m_Cap.UpdateShootSprite((Vector2)v3ShootPos, bIsOwner, bHasTouched, bDefender);
     }
 
     public void ShowHideWarningPs(int nId, bool bShow)

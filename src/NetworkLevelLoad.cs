@@ -73,11 +73,11 @@ public class NetworkLevelLoad : MonoBehaviour
 	    Network.SetSendingEnabled(0, true);
 		
 		// Notify our objects that the level and the network is ready
-		Transform[] go = FindObjectsOfType(typeof(Transform)) as Transform[];
+		Transform[] TransformArray = FindObjectsOfType(typeof(Transform)) as Transform[];
 		// Every Transform in the scene gets the message. DontRequireReceiver keeps objects without
 		// an OnNetworkLoadedLevel handler from raising errors.
-		for (int i = 0; i < go.Length; i++)
-	        go[i].SendMessage("OnNetworkLoadedLevel", SendMessageOptions.DontRequireReceiver);
+		for (int i = 0; i < TransformArray.Length; i++)
+	        TransformArray[i].SendMessage("OnNetworkLoadedLevel", SendMessageOptions.DontRequireReceiver);
 	}
 	
 	/// <summary>

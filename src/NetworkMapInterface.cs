@@ -59,8 +59,8 @@ public class NetworkMapInterface : MonoBehaviour
 		if (cm) {
 			// Only children named exactly "PlayedArmy" are affected, so renaming that sprite
 			// breaks this marker.
-			PackedSprite[] Lcp = cm.gameObject.GetComponentsInChildren<PackedSprite>();
-			foreach (PackedSprite obj in Lcp) {
+			PackedSprite[] sprites = cm.gameObject.GetComponentsInChildren<PackedSprite>();
+			foreach (PackedSprite obj in sprites) {
 				if (obj.name == "PlayedArmy")
 					obj.gameObject.renderer.enabled = bShow;
 			}

@@ -84,7 +84,7 @@ public class Regiment
     public int m_nForceUnitCount = -1;
 
     public RegFormation m_RegFormation;
-    public float m_bIsEnnemyTargetTime = -1.0f;
+    public float m_fEnnemyTargetTime = -1.0f;
     public int m_nYPosition = 1;
 
     public Regiment()
@@ -96,9 +96,9 @@ public class Regiment
     {
         // -1 means no enemy marker is showing; the enemy target marker hides itself 0.4 seconds
         // after it was set.
-        if (m_bIsEnnemyTargetTime != -1.0f && Time.time - m_bIsEnnemyTargetTime > TARGETENNEMY_SHOWTIME)
+        if (m_fEnnemyTargetTime != -1.0f && Time.time - m_fEnnemyTargetTime > TARGETENNEMY_SHOWTIME)
         {
-            m_bIsEnnemyTargetTime = -1.0f;
+            m_fEnnemyTargetTime = -1.0f;
             DisableTargetPosition();
         }
 
@@ -278,7 +278,7 @@ public class Regiment
         {
             InitializeSoundSource();
         }
-        bool bMake = false;
+        bool bPlayed = false;
 
         int iSource = 0;
         // The same clip is never played twice at once in one regiment; the request is refused
@@ -295,7 +295,7 @@ public class Regiment
 
 
         // Uses the first idle source of the two; if both are busy the sound is dropped.
-        for (iSource = 0; !bMake && iSource < SOUNDSOURCEBYREGIMENT; iSource++)
+        for (iSource = 0; !bPlayed && iSource < SOUNDSOURCEBYREGIMENT; iSource++)
         {
             if (m_AudioSource[iSource] != null &&
                !m_AudioSource[iSource].isPlaying)
@@ -303,7 +303,7 @@ public class Regiment
                 m_AudioSource[iSource].volume = GameSingleton.Instance.saveData.m_OptionsInfo.fSfxVolume;
                 m_AudioSource[iSource].clip = clip;
                 m_AudioSource[iSource].Play();
-                bMake = true;
+                bPlayed = true;
                 return true;
             }
         }
@@ -352,7 +352,7 @@ public class Regiment
                 {
                     // With a root, the target is taken back into root-local space by removing the
                     // parent offset, and x is restored for the next unit.
-                    float xTemp = vPos.x;
+                    float fRetreatX = vPos.x;
                     float fXpos = m_UnitArray[iUnit].m_Obj.transform.localPosition.x
                         + (m_UnitArray[iUnit].m_unit).transform.parent.localPosition.x;
                     vPos.x -= fXpos - m_UnitArray[iUnit].m_Obj.transform.localPosition.x;
@@ -362,7 +362,7 @@ public class Regiment
                     
                         m_UnitArray[iUnit].m_TargetPosition = vPos;
 
-                    vPos.x = xTemp;
+                    vPos.x = fRetreatX;
                 }
             }
         }
@@ -585,7 +585,7 @@ public class Regiment
             return;
         }
         int nNumUnit = 0;
-        int unit = 0;
+        int iUnit = 0;
 
         float xmin = 0;
         float xmax = 0;
@@ -596,12 +596,12 @@ public class Regiment
         bool bIsInit = false;
         float x;
         float y;
-        for (unit = 0; unit < m_UnitArray.Length; unit++)
+        for (iUnit = 0; iUnit < m_UnitArray.Length; iUnit++)
         {
-            if (m_UnitArray[unit] != null)
+            if (m_UnitArray[iUnit] != null)
             {
-                x = m_UnitArray[unit].m_Obj.transform.position.x;
-                y = m_UnitArray[unit].m_Obj.transform.position.y;
+                x = m_UnitArray[iUnit].m_Obj.transform.position.x;
+                y = m_UnitArray[iUnit].m_Obj.transform.position.y;
 
                 if (!bIsInit)
                 {
@@ -631,12 +631,12 @@ public class Regiment
             Vector3 vDiff = m_Root.transform.position - vPos;
             m_Root.transform.position = vPos;
 
-            for (unit = 0; unit < m_UnitArray.Length; unit++)
+            for (iUnit = 0; iUnit < m_UnitArray.Length; iUnit++)
             {
-                if (m_UnitArray[unit] != null)
+                if (m_UnitArray[iUnit] != null)
                 {
-                    Tools.TranslateInLocal(m_UnitArray[unit].m_Obj.transform, vDiff);
-                    m_UnitArray[unit].m_TargetPosition = m_UnitArray[unit].m_Obj.transform.localPosition;
+                    Tools.TranslateInLocal(m_UnitArray[iUnit].m_Obj.transform, vDiff);
+                    m_UnitArray[iUnit].m_TargetPosition = m_UnitArray[iUnit].m_Obj.transform.localPosition;
                 }
             }
         }
@@ -645,7 +645,7 @@ public class Regiment
     public Vector2 ComputeRegCenter()
     {
         int nNumUnit = 0;
-        int unit = 0;
+        int iUnit = 0;
 
         // Starting at plus or minus 65535 means the first unit sets the bounds; with no unit left
         // it falls back to m_vPosition.
@@ -655,12 +655,12 @@ public class Regiment
         float ymin = 65535;
         float ymax = -65535;
 
-        for (unit = 0; unit < m_UnitArray.Length; unit++)
+        for (iUnit = 0; iUnit < m_UnitArray.Length; iUnit++)
         {
-            if (m_UnitArray[unit] != null)
+            if (m_UnitArray[iUnit] != null)
             {
-                float xpos = m_UnitArray[unit].m_Obj.transform.localPosition.x;
-                float ypos = m_UnitArray[unit].GetUnitLegY();
+                float xpos = m_UnitArray[iUnit].m_Obj.transform.localPosition.x;
+                float ypos = m_UnitArray[iUnit].GetUnitLegY();
                 if (xpos < xmin) xmin = xpos;
                 if (xpos > xmax) xmax = xpos;
                 if (ypos < ymin) ymin = ypos;
@@ -764,24 +764,24 @@ public class Regiment
         m_Army = Ar;
     }
 
-    public void ReorganizeByFormation(RegFormation reg, bool bInit)
+    public void ReorganizeByFormation(RegFormation formation, bool bInit)
     {
-        m_RegFormation = reg;
+        m_RegFormation = formation;
 
         // Compacts the array first so that unit indices map onto consecutive grid slots with no
         // gaps left by dead units.
         RecomputeUnitArray();
 
-        int nCols = Math.Min(m_UnitArray.Length, reg.nCols);
+        int nCols = Math.Min(m_UnitArray.Length, formation.nCols);
         // Row count is the ceiling of units over columns, capped by the formation; with 7 units
         // and 3 columns it gives 3 rows. nCols must be at least 1, or the division and modulo
         // throw.
-        int nRows = Math.Min(m_UnitArray.Length / nCols + ((m_UnitArray.Length % nCols) == 0 ? 0 : 1), reg.nRows);
+        int nRows = Math.Min(m_UnitArray.Length / nCols + ((m_UnitArray.Length % nCols) == 0 ? 0 : 1), formation.nRows);
 
         // Centres the grid on zero: with 3 columns spaced 40 apart the first column sits at -40
         // and the last at +40, using integer division.
-        int xpos = -(reg.nColSpace * (nCols - 1)) / 2;
-        int ypos = -(reg.nRowSpace * (nRows - 1)) / 2;
+        int xpos = -(formation.nColSpace * (nCols - 1)) / 2;
+        int ypos = -(formation.nRowSpace * (nRows - 1)) / 2;
 
         bool bNoRoot = BattleSingleton.Instance.IsMoveWithoutRoot();
         Vector2 rootPos = ComputeRegCenter();
@@ -789,8 +789,8 @@ public class Regiment
         {
             if (m_UnitArray[iUnit] != null)
             {
-                float x = xpos + (iUnit % nCols) * reg.nColSpace;
-                float y = ypos + (iUnit / nCols) * reg.nRowSpace;
+                float x = xpos + (iUnit % nCols) * formation.nColSpace;
+                float y = ypos + (iUnit / nCols) * formation.nRowSpace;
 
                 Vector3 vNewPos = new Vector3(x, y, 0);
 
@@ -819,20 +819,20 @@ public class Regiment
 
     public Vector2 GetPositionInFormation(int nId)
     {
-        RegFormation reg = GetFormation();
+        RegFormation formation = GetFormation();
 
-        if (reg != null)
+        if (formation != null)
         {
-            int nCols = Math.Min(m_UnitArray.Length, reg.nCols);
+            int nCols = Math.Min(m_UnitArray.Length, formation.nCols);
             // Same grid formula as ReorganizeByFormation, using the current array length; that
             // gives the slot of index nId, centred on zero.
-            int nRows = Math.Min(m_UnitArray.Length / nCols + ((m_UnitArray.Length % nCols) == 0 ? 0 : 1), reg.nRows);
+            int nRows = Math.Min(m_UnitArray.Length / nCols + ((m_UnitArray.Length % nCols) == 0 ? 0 : 1), formation.nRows);
 
-            int nXpos = -(reg.nColSpace * (nCols - 1)) / 2;
-            int nYpos = -(reg.nRowSpace * (nRows - 1)) / 2;
+            int nXpos = -(formation.nColSpace * (nCols - 1)) / 2;
+            int nYpos = -(formation.nRowSpace * (nRows - 1)) / 2;
 
-            float x = nXpos + (nId % nCols) * reg.nColSpace;
-            float y = nYpos + (nId / nCols) * reg.nRowSpace;
+            float x = nXpos + (nId % nCols) * formation.nColSpace;
+            float y = nYpos + (nId / nCols) * formation.nRowSpace;
 
             return new Vector2(x, y);
         }
@@ -967,16 +967,16 @@ public class Regiment
             }
         }
         // Returns true once no unit is left, including when the array is empty.
-        bool b = true;
+        bool bNoUnitLeft = true;
         for (int iUnit = 0; iUnit < m_UnitArray.Length; iUnit++)
         {
             if (m_UnitArray[iUnit] != null)
             {
-                b = false;
+                bNoUnitLeft = false;
             }
         }
 
-        return b;
+        return bNoUnitLeft;
     }
 
     public void FreeHorse(Vector3 vPos, BattleField map)
@@ -1043,16 +1043,16 @@ public class Regiment
             }
         }
 
-        bool b = true;
+        bool bNoUnitLeft = true;
         for (int iUnit = 0; iUnit < m_UnitArray.Length; iUnit++)
         {
             if (m_UnitArray[iUnit] != null)
             {
-                b = false;
+                bNoUnitLeft = false;
             }
         }
 
-        return b;
+        return bNoUnitLeft;
     }
 
     public virtual void ClearMoveMask()
@@ -1272,7 +1272,7 @@ public class Regiment
             position.z = 200;
             m_bIsTargetPosition = true;
             // Cancels the enemy-marker timer so that Update does not hide this destination marker.
-            m_bIsEnnemyTargetTime = -1.0f;
+            m_fEnnemyTargetTime = -1.0f;
 
             if (m_Army.m_bIsClient)
             {
@@ -1333,14 +1333,14 @@ public class Regiment
 
     public bool GetClampedMoveWithMask(ref Vector2 vPos, float fX)
     {
-        bool bWChanged = false;
+        bool bChanged = false;
         // A blocked direction holds x at the unit's current value; with fX 50 and a target of 80
         // while right is blocked, the result is 50.
         if ((m_nMoveMask & (int)InputMask.Input_Right) == 0)
         {
             if (vPos.x > fX)
             {
-                bWChanged = true;
+                bChanged = true;
                 vPos.x = fX;
             }
         }
@@ -1348,11 +1348,11 @@ public class Regiment
         {
             if (vPos.x < fX)
             {
-                bWChanged = true;
+                bChanged = true;
                 vPos.x = fX;
             }
         }
-        return bWChanged;
+        return bChanged;
     }
 
     public void SetEnnemyTargetPosition(Vector2 vPos, Regiment reg)
@@ -1364,7 +1364,7 @@ public class Regiment
             SelectTargetReg(false);
             m_pTargetReg = reg;
             SelectTargetReg(true);
-            m_bIsEnnemyTargetTime = Time.time;
+            m_fEnnemyTargetTime = Time.time;
 
             Vector3 position = vPos;
             position.z = 100;
@@ -1424,7 +1424,7 @@ public class Regiment
     public void DisableTargetPosition(bool bForce)
     {
         // Unless forced, this leaves a running enemy marker alone until its timer hides it.
-        if (m_PsTarget != null && (bForce || m_bIsEnnemyTargetTime == -1.0f))
+        if (m_PsTarget != null && (bForce || m_fEnnemyTargetTime == -1.0f))
         {
             if (m_Army.m_bIsClient)
             {
@@ -1443,7 +1443,7 @@ public class Regiment
         DisableTargetPosition(false);
     }
 
-    public virtual RegimentAction ComputeFire(Vector2 vTgt, float m_fHitPrecision, float fSpeed)
+    public virtual RegimentAction ComputeFire(Vector2 vTgt, float fHitPrecision, float fSpeed)
     {
         return RegimentAction.ActR_Count;
     }
@@ -1640,17 +1640,17 @@ public class Regiment
 
     public float GetMaxOffsetX()
     {
-        float nMaxOff = 0;
+        float fMaxOff = 0;
         if (m_UnitArray != null)
         {
             for (int i = 0; i < m_UnitArray.Length; ++i)
             {
-                if (m_UnitArray[i] != null && Mathf.Abs(m_UnitArray[i].m_OffsetVector.x) > nMaxOff)
+                if (m_UnitArray[i] != null && Mathf.Abs(m_UnitArray[i].m_OffsetVector.x) > fMaxOff)
                 {
-                    nMaxOff = Mathf.Abs(m_UnitArray[i].m_OffsetVector.x);
+                    fMaxOff = Mathf.Abs(m_UnitArray[i].m_OffsetVector.x);
                 }
             }
         }
-        return nMaxOff;
+        return fMaxOff;
     }
 }

@@ -65,12 +65,12 @@ public class SaveData : ISerializable {
 		int nRes = -1;
 		int nProfil = m_OptionsInfo.nSelectedProfile;
 		
-		ArmyInfo sArmy = m_MapInfoArray[nProfil].ArmyArray[nArmyId];
+		ArmyInfo armyInfo = m_MapInfoArray[nProfil].ArmyArray[nArmyId];
 		
 		// A null army skips the move, but the merge check below still runs.
-		if (sArmy != null) {
-			sArmy.nMapId = nMapId;
-			sArmy.bAlreadyPlay = true;
+		if (armyInfo != null) {
+			armyInfo.nMapId = nMapId;
+			armyInfo.bAlreadyPlay = true;
 		}
 
 		if (bIsMerge) {

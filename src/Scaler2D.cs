@@ -35,7 +35,7 @@ public class Scaler2D : MonoBehaviour {
             foreach (Transform t in uniformlyScaledObjects)
             {
                 float min = Mathf.Min(v.x, v.y);
-                Vector3 v2 = Vector3.one;
+                Vector3 uniformScale = Vector3.one;
 
                 bool isChildOfPropObj = false;
                 foreach (Transform pso in proportionalyScaledObjects)
@@ -49,15 +49,15 @@ public class Scaler2D : MonoBehaviour {
 
                 if (isChildOfPropObj)
                 {
-                    v2 = new Vector3(min / v.x, min / v.y, 1);
+                    uniformScale = new Vector3(min / v.x, min / v.y, 1);
                 }
                 else
                 {
-                    v2 = v;
-                    v2.x = v2.y = min;
+                    uniformScale = v;
+                    uniformScale.x = uniformScale.y = min;
                 }
 
-                t.localScale = Vector3.Scale(t.localScale, v2);
+                t.localScale = Vector3.Scale(t.localScale, uniformScale);
 
                 //-- ensure sprite componenet size can adapt to parent new sise
                 t.BroadcastMessage("SetCamera", cam, SendMessageOptions.DontRequireReceiver);

@@ -39,9 +39,9 @@ public class ToggleButtons : MonoBehaviour
     public void SetButtonState(int nState)
     {
         this.m_nState = nState;
-        bool bState0 = (nState == ((int)STATE_OFF));
-        m_buttonOff.gameObject.SetActiveRecursively(bState0);
-        m_buttonOn.gameObject.SetActiveRecursively(!bState0);
+        bool bIsOff = (nState == ((int)STATE_OFF));
+        m_buttonOff.gameObject.SetActiveRecursively(bIsOff);
+        m_buttonOn.gameObject.SetActiveRecursively(!bIsOff);
     }
 
     public void SetButtonEnable(bool bEnable)

@@ -580,8 +580,8 @@ public class Units
         m_Lifeinfo.nLife = nLifeMax;
         m_Lifeinfo.nLifeMax = nLifeMax;
 		
-		float fTotalWidth = 0.0f;
-		float fTotalHeight = 24.0f;
+		float fPosX = 0.0f;
+		float fPosY = 24.0f;
         // Initialisation des points d'hp
 		m_Lifeinfo.PSArray = new PackedSprite[m_Lifeinfo.nLifeMax];
         for (int i = 0; i < m_Lifeinfo.nLifeMax; i++)
@@ -591,9 +591,9 @@ public class Units
             m_Lifeinfo.PSArray[i].transform.parent = m_Obj.transform;
 			m_Lifeinfo.PSArray[i].transform.localScale = origScale;
 			// Markers sit 8 units apart around the center: with four, x is -12, -4, 4, 12.
-			fTotalWidth = ((float)i - (float)(m_Lifeinfo.nLifeMax-1)/2.0f ) * 8.0f;
+			fPosX = ((float)i - (float)(m_Lifeinfo.nLifeMax-1)/2.0f ) * 8.0f;
             // A negative z equal to the sprite height puts the markers in front of the unit.
-            m_Lifeinfo.PSArray[i].transform.localPosition = new Vector3(fTotalWidth, fTotalHeight, -m_unit.height);
+            m_Lifeinfo.PSArray[i].transform.localPosition = new Vector3(fPosX, fPosY, -m_unit.height);
         }
     }
 
