@@ -132,7 +132,7 @@ public class ATT_Engine : Engine
     #region Public Functions
 
     public static new ATT_Engine Instance { get { return s_instance as ATT_Engine; } }
-    public new ATT_Params Params { get { return m_params as ATT_Params; } }
+    public ATT_Params Params { get { return m_params as ATT_Params; } }
     #endregion
 
     #region Private Functions
@@ -380,7 +380,7 @@ public class ATT_Engine : Engine
 
                     // Windows are only rebuilt when a non-empty window part follows the '!'.
                     // Without one, Init keeps its own window layout.
-                    if (strInfosForCurrentWagon.Length > 1 && strInfosForCurrentWagon[1] != null && strInfosForCurrentWagon[1] != string.Empty && strInfosForCurrentWagon[1] != string.Empty)
+                    if (strInfosForCurrentWagon.Length > 1 && strInfosForCurrentWagon[1] != null && strInfosForCurrentWagon[1] != string.Empty)
                     {
                         m_wagonArray[i].InitWindows(strInfosForCurrentWagon[1]);
                     }

@@ -124,7 +124,7 @@ public class ATT_Wagon : MonoBehaviour
 	public void InitWindows(string sTxt)
 	{
 		string[] tabTxt = sTxt.Split( new string[]{ "%" }, System.StringSplitOptions.None );
-		int nLength = (int)tabTxt.Length;
+		int nLength = tabTxt.Length;
 		m_nWindowIdxArray = new int[nLength];
 
  		for (int i = 0; i < nLength; i++)

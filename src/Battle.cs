@@ -658,7 +658,7 @@ public class Battle : MonoBehaviour
                 // sets bit i, so with two armies a value of 3 means both dropped out together.
                 nBDrop |= (m_ArmyArray[i].Update(m_BattleField, m_ArmyArray[m_ArmyArray.Length- 1 - i])
                             ? 0: 
-                            1 << (i & 31));
+                            1 << i);
             }
         }
 
@@ -705,7 +705,7 @@ public class Battle : MonoBehaviour
                     // Unlike the drop loop above, here a true return from Resolve sets the bit for
                     // that army.
                     nBFrameDrop |= (m_ArmyArray[i].Resolve(ref pShotContainer, m_BattleField)
-                                    ? 1 << (i & 31):
+                                    ? 1 << i:
                                     0);
                 }
             }

@@ -382,7 +382,7 @@ public partial class BattleController
                 float fXMax = (fRange > 0) ? fRegFire + fRange : fRegFire;
 
                 float fRegYAbs = Mathf.Abs(fRegOffsetFireY);
-                Vector2 v2Reg = (Vector2)new Vector3(fRegFire, fRegHit);
+                Vector2 v2Reg = new Vector2(fRegFire, fRegHit);
 				for(int j=0;j<rArray.Length;j++)
 				{
 					if (ComputeNearestPositionToRect(rArray[j], v2Reg , fXMax, fXMin, iAlignment, fRegOffsetFire, fRegYAbs, fRange, out v2Nearest))

@@ -206,8 +206,8 @@ public class FacebookScreen : MonoBehaviour
 	/// </summary>
 	public static void ScanCameras()
 	{
-		float width  = (float)UnityEngine.Screen.width;
-		float height = (float)UnityEngine.Screen.height;
+		float width  = UnityEngine.Screen.width;
+		float height = UnityEngine.Screen.height;
         float aspectRatio = width/height;
 		// Width stretch relative to 4:3; 1024x768 gives 1.0, 1280x720 gives about 1.33.
 		float screenScale = aspectRatio / 1.33333333f;

@@ -155,7 +155,7 @@ public class InfoPopup : MonoBehaviour
 			{
 				// Height from the displayed lines. Example: 3 lines, characterSize 20, scale 1
 				// gives 60, rounded to whole units.
-				float				fYSize	            = (float)Mathf.RoundToInt((float)m_InfoText.GetDisplayLineCount() * m_InfoText.characterSize * (float)m_InfoText.transform.localScale.y);
+				float				fYSize	            = Mathf.RoundToInt(m_InfoText.GetDisplayLineCount() * m_InfoText.characterSize * m_InfoText.transform.localScale.y);
 				if(isiphone3Gs)
 				{
 					fYSize *=1.2f;
@@ -165,15 +165,15 @@ public class InfoPopup : MonoBehaviour
 				{
 					// Room for the button: one button height below the text plus one above the
 					// centre.
-					fYSize +=(float)m_PopupButton.height *2f;
+					fYSize +=m_PopupButton.height *2f;
 					TransfPos                   = m_PopupButton.transform.localPosition;
 					// Puts the button one height above the bottom edge. Example: fYSize 100,
 					// height 20 gives y = -30.
-					TransfPos.y                 = -fYSize / 2 + (float)m_PopupButton.height;
+					TransfPos.y                 = -fYSize / 2 + m_PopupButton.height;
 					TransfPos.x                 = 0f;
 					TransfPos.z                 = -1f;
 					m_PopupButton.transform.localPosition   = TransfPos;
-					m_InfoText.transform.localPosition      = new Vector3(0f, (float)m_PopupButton.height, -1f);
+					m_InfoText.transform.localPosition      = new Vector3(0f, m_PopupButton.height, -1f);
 					
 				}
 				//Position Freemiumbutton
@@ -238,7 +238,7 @@ public class InfoPopup : MonoBehaviour
 			LangInstance.SetText(m_InfoText,sText);
 			if(m_BoxCollider != null)
 			{
-				float				fYSize	        = (float)Mathf.RoundToInt((float)m_InfoText.GetDisplayLineCount() * m_InfoText.characterSize * (float)m_InfoText.transform.localScale.y);
+				float				fYSize	        = Mathf.RoundToInt(m_InfoText.GetDisplayLineCount() * m_InfoText.characterSize * m_InfoText.transform.localScale.y);
 				if(isiphone3Gs)
 				{
 					fYSize *= 1.2f;
@@ -246,21 +246,21 @@ public class InfoPopup : MonoBehaviour
 				Vector3             TransfPos;
 				if(m_PopupButton != null)
 				{
-					fYSize +=(float)m_PopupButton.height *2f;
+					fYSize +=m_PopupButton.height *2f;
 					TransfPos               = m_PopupButton.transform.localPosition;
-					TransfPos.y             = -fYSize / 2 + (float)m_PopupButton.height;
+					TransfPos.y             = -fYSize / 2 + m_PopupButton.height;
 					// OK and Cancel sit symmetrically, each 3/5 of a button width from the centre.
-					TransfPos.x             = -(float)m_PopupButton.width * 3f/5f;
+					TransfPos.x             = -m_PopupButton.width * 3f/5f;
 					TransfPos.z             = -1f;
 					m_PopupButton.transform.localPosition   = TransfPos;
-					m_InfoText.transform.localPosition      = new Vector3(0f, (float)m_PopupButton.height, -1f);
+					m_InfoText.transform.localPosition      = new Vector3(0f, m_PopupButton.height, -1f);
 				}
 				
 				if(m_CancelButton != null)
 				{
 					TransfPos               = m_CancelButton.transform.localPosition;
-					TransfPos.y             = -fYSize / 2 + (float)m_CancelButton.height;
-					TransfPos.x             = (float)m_CancelButton.width * 3f/5f;
+					TransfPos.y             = -fYSize / 2 + m_CancelButton.height;
+					TransfPos.x             = m_CancelButton.width * 3f/5f;
 					TransfPos.z             = -1f;
 					m_CancelButton.transform.localPosition  = TransfPos;
 					ShowCancelButton(true);

@@ -121,7 +121,7 @@ public class MNU_Title : MNU_Common
             {
                 // Data 3 is the slot offset for online games, so they use slots 3 to 5 while solo
                 // uses 0 to 2.
-                Tools.SetBtnDelegate(m_OnlineBtn, new EZValueChangedDelegate(OnPlayButton), (int)3);
+                Tools.SetBtnDelegate(m_OnlineBtn, new EZValueChangedDelegate(OnPlayButton), 3);
             }
             else
             {
@@ -130,7 +130,7 @@ public class MNU_Title : MNU_Common
         }
         Tools.SetBtnDelegate(m_OnlineJoinBtn, new EZValueChangedDelegate(OnOnlineBtn), null);
 
-        Tools.SetBtnDelegate(m_playBtn, new EZValueChangedDelegate(OnPlayButton), (int)0);
+        Tools.SetBtnDelegate(m_playBtn, new EZValueChangedDelegate(OnPlayButton), 0);
         if (m_OnlinePopup != null)
         {
             m_OnlinePopup.ShowHide(false);
@@ -145,7 +145,7 @@ public class MNU_Title : MNU_Common
             m_MultiLocalBtn.data = MultiMode.Online;
             m_MultiLocalBtn.SetValueChangedDelegate(OnMultiLaunch);
         }
-        Tools.SetBtnDelegate(m_MulticancelBtn, new EZValueChangedDelegate(OnMultiCancel), (int)0);
+        Tools.SetBtnDelegate(m_MulticancelBtn, new EZValueChangedDelegate(OnMultiCancel), 0);
 
         // Back on the title screen quits; each panel swaps this handler and restores it when
         // closed.

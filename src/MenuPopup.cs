@@ -126,7 +126,7 @@ public class MenuPopup : MonoBehaviour
 		{
 			float fBtnHeight = m_BtnArray[0].height;
 			float fMargin = 1.3f;
-			float fRowCount = (float)m_BtnArray.Length;
+			float fRowCount = m_BtnArray.Length;
 			if (null != MenuTitle)
 				fRowCount++;
 			

@@ -6,8 +6,7 @@ using System.Xml.Serialization;
 
 
 /// <summary>
-/// Records which side holds the territory nId. nSide is stored as the enum and read back through an
-/// int cast.
+/// Records which side holds the territory nId. nSide is stored as the enum.
 /// </summary>
 [Serializable]
 public class OccupiedCountry
@@ -22,7 +21,7 @@ public class OccupiedCountry
     {
 
 		nId = (int) info.GetValue("nId", typeof(int));
-		nSide = (ARMY_SIDE) (int) info.GetValue ("nSide", typeof(ARMY_SIDE));
+		nSide = (ARMY_SIDE) info.GetValue ("nSide", typeof(ARMY_SIDE));
 	}
 
 	public void GetObjectData (System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext ctxt)

@@ -32,7 +32,7 @@ public class ScenarioItem : MonoBehaviour
 
     public void SetSceBtnDel(EZValueChangedDelegate Dlg, int nId)
     {
-        Tools.SetBtnDelegate(ScenarioBtn, Dlg, (int)nId);
+        Tools.SetBtnDelegate(ScenarioBtn, Dlg, nId);
     }
 
     public void SetHelpBtnDel(EZValueChangedDelegate Dlg, string sTxtId)

@@ -39,7 +39,7 @@ public class ToggleButtons : MonoBehaviour
     public void SetButtonState(int nState)
     {
         this.m_nState = nState;
-        bool bIsOff = (nState == ((int)STATE_OFF));
+        bool bIsOff = (nState == STATE_OFF);
         m_buttonOff.gameObject.SetActiveRecursively(bIsOff);
         m_buttonOn.gameObject.SetActiveRecursively(!bIsOff);
     }

@@ -372,12 +372,12 @@ public class TransitionPopup : MonoBehaviour
                     // When the attack is avoided, the plural side name is used; otherwise the
                     // singular one. The id is kept in sTxtAdd so the client string carries the
                     // same id as the local text.
-                    sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes";
+                    sTxtAdd = infos.GetCountrySide(nEventMapId) == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes";
                     sTxtCountry = langMgr.GetString(sTxtAdd);
                 }
                 else
                 {
-                    sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste";
+                    sTxtAdd = infos.GetCountrySide(nEventMapId) == ARMY_SIDE.AS_North ? "str_nordiste" : "str_sudiste";
                     sTxtCountry = langMgr.GetString(sTxtAdd);
                 }
 
@@ -394,7 +394,7 @@ public class TransitionPopup : MonoBehaviour
                 break;
             case TransitionType.Trans_RenfortSuccess:
                 sTxt = langMgr.GetString("str_trans_15");
-                sTxtAdd = (int)infos.GetCountrySide(nEventMapId) == (int)ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes";
+                sTxtAdd = infos.GetCountrySide(nEventMapId) == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes";
                 sTxtCountry = langMgr.GetString(sTxtAdd);
                 sTxt = sTxt.Replace("%CAMP%", sTxtCountry);
                 sTxtClient = "str_trans_15" + "#%CAMP%;" + sTxtAdd;

@@ -254,7 +254,7 @@ public class Units
 	public UNIT_ANIM GetMoveAnim(Vector2 vMove)
 	{
         // An unfinished fire or fight animation is kept, so movement does not cut it short.
-        if ((int)(m_LastAnim) >= (int)(UNIT_ANIM.Anim_Fire) && (int)(m_LastAnim) <= (int)(UNIT_ANIM.Anim_RunFight) && IsUnitAnimating())
+        if (m_LastAnim >= UNIT_ANIM.Anim_Fire && m_LastAnim <= UNIT_ANIM.Anim_RunFight && IsUnitAnimating())
         {
             return m_LastAnim;
         }
@@ -532,7 +532,7 @@ public class Units
         if (m_bBrake)
         {
 			// any running anims not finished yet ? 
-			if ( (int)(m_LastAnim) < (int)(UNIT_ANIM.Anim_Fire) || (int)(m_LastAnim) > (int)(UNIT_ANIM.Anim_RunFight) || !IsUnitAnimating() )
+			if ( m_LastAnim < UNIT_ANIM.Anim_Fire || m_LastAnim > UNIT_ANIM.Anim_RunFight || !IsUnitAnimating() )
 			{
             	// Brake is played only once any fire or fight animation has finished.
             	PlayAnim( m_bBrakeAvailable ? UNIT_ANIM.Anim_Brake : UNIT_ANIM.Anim_StandLeft );
@@ -540,12 +540,12 @@ public class Units
 		}
 		else
 		{
-			if ( (int)(m_LastAnim) >= (int)(UNIT_ANIM.Anim_FireLeft) && (int)(m_LastAnim) <= (int)(UNIT_ANIM.Anim_RunFightRight) )
+			if ( m_LastAnim >= UNIT_ANIM.Anim_FireLeft && m_LastAnim <= UNIT_ANIM.Anim_RunFightRight )
 			{
 				PlayAnim(UNIT_ANIM.Anim_StandLeft);
 			}
 			// ANIM TERMINE ?
-			if ( (int)(m_LastAnim) >= (int)(UNIT_ANIM.Anim_Fire) && !IsUnitAnimating() )
+			if ( m_LastAnim >= UNIT_ANIM.Anim_Fire && !IsUnitAnimating() )
 			{
 				// Set for one frame only; the next Update clears it.
 				m_bJustStopFire = true;
@@ -591,7 +591,7 @@ public class Units
             m_Lifeinfo.PSArray[i].transform.parent = m_Obj.transform;
 			m_Lifeinfo.PSArray[i].transform.localScale = origScale;
 			// Markers sit 8 units apart around the center: with four, x is -12, -4, 4, 12.
-			fPosX = ((float)i - (float)(m_Lifeinfo.nLifeMax-1)/2.0f ) * 8.0f;
+			fPosX = (i - (m_Lifeinfo.nLifeMax-1)/2.0f ) * 8.0f;
             // A negative z equal to the sprite height puts the markers in front of the unit.
             m_Lifeinfo.PSArray[i].transform.localPosition = new Vector3(fPosX, fPosY, -m_unit.height);
         }
