@@ -1597,8 +1597,7 @@ public class ATT_Engine : Engine
         if (m_AttConfig.m_bMoveTrainInY)
         {
             // The bob is |cos(t)|*10, always between 0 and 10.
-            float coef = (Mathf.Abs(Mathf.Cos(Time.time)));
-            fWagonDeltaY = coef * 10;
+            fWagonDeltaY = Mathf.Abs(Mathf.Cos(Time.time)) * 10;
         }
 
         // The server sends the same position it applies, so clients follow exactly.
@@ -2080,8 +2079,7 @@ public class ATT_Engine : Engine
 
     override protected bool IsHelp()
     {
-        MapInfo map = GameSingleton.Instance.GetMapInfo();
-        return map.IsHelpShow(SceneFrom.From_Train);
+        return GameSingleton.Instance.GetMapInfo().IsHelpShow(SceneFrom.From_Train);
     }
 
     protected override void OnPause()
@@ -2247,8 +2245,7 @@ public class ATT_Engine : Engine
         // success, otherwise to the other army.
         if(m_NetBehavior != NetworkBehavior.Client)
         {
-            MapInfo map = gameSingleton.GetMapInfo();
-            MapInfo info = map;
+            MapInfo info = gameSingleton.GetMapInfo();
             int nArmy;
 
             if (gameContext.m_TrainInfo.Tr == TrainResult.TR_Att_Complete)

@@ -81,9 +81,7 @@ public class ArmyInfo
 	{	
 		int nArmyStren = GetArmyStrength ();
 		int nStandardArmyStren = GetStandardArmyStrength ();
-		int nArmySize = Math.Min (2, (nArmyStren - 1) / nStandardArmyStren);
-
-		return nArmySize;
+		return Math.Min (2, (nArmyStren - 1) / nStandardArmyStren);
 	}
 
 	public int GetSoldiersCount ()

@@ -107,7 +107,7 @@ public class ArmyInfoPopup : MonoBehaviour
 		if( sCtry != String.Empty && m_CountryLabel != null )
 		{
 			LangManager lmanager	= LangManager.GetInstance();
-			LangManager.GetInstance().SetText( m_CountryLabel, lmanager.GetString( sCtry ) );
+			lmanager.SetText( m_CountryLabel, lmanager.GetString( sCtry ) );
 		}
 		if( m_Character != null )
 		{
@@ -129,7 +129,7 @@ public class ArmyInfoPopup : MonoBehaviour
 		if( Ctry != null && m_CountryLabel != null )
 		{
 			LangManager lmanager	= LangManager.GetInstance();
-			LangManager.GetInstance().SetText( m_CountryLabel, lmanager.GetString( Ctry.m_Infos.m_sName ) );
+			lmanager.SetText( m_CountryLabel, lmanager.GetString( Ctry.m_Infos.m_sName ) );
 		}
 		
 		for( int i=0; i<m_RegInfoArray.Length; ++i )

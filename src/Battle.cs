@@ -818,8 +818,7 @@ public class Battle : MonoBehaviour
         else
         {
 	        //! Get Results
-	        int Result = (bIsRetreat ? 0 : 2) + nDefeatArmyId;
-	        switch (Result)
+	        switch ((bIsRetreat ? 0 : 2) + nDefeatArmyId)
 	        {
 	            case (int)ARMY_SIDE.AS_North:
 	                pContext.m_BattleInfo.Br = pContext.m_BattleInfo.AttackerSide == ARMY_SIDE.AS_North ? BattleResult.BR_Att_Retreat : BattleResult.BR_Def_Retreat;

@@ -258,8 +258,7 @@ public partial class BattleController
 
         // Charge always survives the CanMove filter.
         int iCanMoveMask = Reg.CanMove() | (int)RegimentAction.MActR_Charge;
-        int iMTot = iMouvMask & iCanMoveMask;
-        return iMTot;
+        return iMouvMask & iCanMoveMask;
     }
     #endregion
 

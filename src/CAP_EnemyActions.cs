@@ -167,8 +167,7 @@ public class CAP_EnemyActions : EnemyActions
 	{
         if(Contains(Tools.GetMousePosition(), bIsDefender) == true)
         {
-            ENEMY_ACTION action	= GetActionToTest();
-            return action == CAP_EnemyActions.ENEMY_ACTION.EA_SHOW;
+            return GetActionToTest() == CAP_EnemyActions.ENEMY_ACTION.EA_SHOW;
         }
 		return false;
 	}

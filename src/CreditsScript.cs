@@ -74,10 +74,9 @@ public class CreditsScript : MonoBehaviour
         if (sTxt != null && sTxt != string.Empty)
         {
             //fix BOM
-            char first = sTxt[0];
             // A leading U+FEFF byte order mark is dropped so it does not appear in the first
             // credits line.
-            if (first == '\uFEFF')
+            if (sTxt[0] == '\uFEFF')
             {
                 sTxt = sTxt.Substring(1);
             }

@@ -223,8 +223,7 @@ public class Engine : MonoBehaviour
 	protected void InitControllers(ARMY_SIDE attacker)
 	{
 
-		GameSingleton gs = GameSingleton.Instance;
-        GameContext context = gs.gameContext;
+        GameContext context = GameSingleton.Instance.gameContext;
 		// Outside the map flow the inspector or debug controllers are kept, and only the human
 		// flag is refreshed.
 		if (context.m_FromScene != SceneFrom.From_Map)
@@ -704,12 +703,10 @@ public class Engine : MonoBehaviour
 		// resuming without an earlier pause returns to play.
 		ChangeState(m_nStateBeforePause);
 
-		float fCurPauseTime = GetPauseTime();
-
 		// ChangeState just reset the state start time to now. Adding the pause length shifts it
 		// back so timed checks ignore time spent paused. Example: entered GS_WIN at 10 s, paused
 		// at 11 s, resumed at 15 s: start becomes 15 + 4 = 19.
-		m_fStateStartTime += fCurPauseTime;
+		m_fStateStartTime += GetPauseTime();
 	}
 
 	public float GetPauseTime()

@@ -189,11 +189,9 @@ public class InfoPopup : MonoBehaviour
 				//check multiclickpos
 				if(m_MultiClickInfo != null && m_MultiClickInfo.BoxGroup != null)
 				{
-					Vector3             Position;
 					// Pinned near the lower-left corner: 10 units in from the left, 15 up from the
 					// bottom.
-					Position                    = new Vector3(-fXSize / 2 + 10, (-fYSize / 2) + (15), -1.0f);
-					m_MultiClickInfo.BoxGroup.transform.localPosition = Position;
+					m_MultiClickInfo.BoxGroup.transform.localPosition = new Vector3(-fXSize / 2 + 10, (-fYSize / 2) + (15), -1.0f);
 				}
 				
 				// Keeps the collider depth; only width and height follow the text.
@@ -271,9 +269,7 @@ public class InfoPopup : MonoBehaviour
                 float				fXSize	        = Mathf.Max(m_PopupButton.width*2.4f,Mathf.Min(m_InfoText.maxWidth, m_InfoText.TotalWidth * 1.5f));
                 if(m_MultiClickInfo != null && m_MultiClickInfo.BoxGroup != null)
                 {
-                    Vector3 Position;
-                    Position            = new Vector3(-fXSize / 2 + 10, (-fYSize / 2) + (15), -1.0f);
-                    m_MultiClickInfo.BoxGroup.transform.localPosition = Position;
+                    m_MultiClickInfo.BoxGroup.transform.localPosition = new Vector3(-fXSize / 2 + 10, (-fYSize / 2) + (15), -1.0f);
                     
                 }
                 m_BoxCollider.size      = new Vector3(fXSize, fYSize, m_BoxCollider.size.z);

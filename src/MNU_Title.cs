@@ -547,8 +547,7 @@ public class MNU_Title : MNU_Common
 
     private void OnSuccessButton()
     {
-        GameSingleton instance = GameSingleton.Instance;
-        instance.sNextScene = "Success";
+        GameSingleton.Instance.sNextScene = "Success";
         PlaySfx((int)SOUNDS.S_OK);
         Application.LoadLevel("Loading");
     }

@@ -69,10 +69,9 @@ public class MapEditor : MonoBehaviour {
 						foreach (Country kCountry in m_map.m_CountryList) {
 							
 							m_ArmyArray[nCountry] = Instantiate(ArmyPrefab) as PackedSprite;
-							NetworkView networkView = m_ArmyArray[nCountry].gameObject.GetComponent<NetworkView>();
 							// The prefab's NetworkView is removed so the editor copies of the
 							// marker do not take part in networking.
-							Destroy(networkView);
+							Destroy(m_ArmyArray[nCountry].gameObject.GetComponent<NetworkView>());
 															
 							m_ArmyArray[nCountry].transform.parent = m_map.BackGroundMap.transform;
 							

@@ -230,9 +230,7 @@ public class MapEvent {
 		bool bCanDo = false;
 		
 		if (fPercent != -1) {
-			float fRand = Random.Range(0,1.0f);
-			
-			bCanDo = fPercent >= fRand;
+			bCanDo = fPercent >= Random.Range(0,1.0f);
 		} else {
 			int nCurrentDate = GameSingleton.Instance.GetDate();
 			bCanDo = (nCurrentDate % nTurnModulo) == 0;
@@ -263,8 +261,7 @@ public class MapEvent {
 			}
 			
 			if (validCountryArray.Length > 0) {
-				int nSelection = Random.Range(0,validCountryArray.Length);
-				return validCountryArray[nSelection];
+				return validCountryArray[Random.Range(0,validCountryArray.Length)];
 			}
 			
 		}

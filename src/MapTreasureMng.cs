@@ -128,8 +128,7 @@ private TreasureMap[] m_TreasureMapArray;
 				if(m_TreasureMapArray[i].info.nMapId == nMapId){
 					int nReward = m_TreasureMapArray[i].info.nValue;
 					DeleteTreasure(nMapId);
-					MapInfo map =  GameSingleton.Instance.GetMapInfo();
-					map.DeleteTreasure(nMapId);
+					GameSingleton.Instance.GetMapInfo().DeleteTreasure(nMapId);
 					return nReward;
 				}
 			}

@@ -894,8 +894,7 @@ public class NetworkMapInterface : MonoBehaviour
 	private void SetBattleMapIdRPC(int nId)
 	{
 		// This writes the game context directly, so it applies even when no MapSpec is attached.
-		GameContext gc = GameSingleton.Instance.gameContext;
-		gc.BattleMapId = nId;
+		GameSingleton.Instance.gameContext.BattleMapId = nId;
 	}
 
 

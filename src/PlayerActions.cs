@@ -48,8 +48,7 @@ public class PlayerActions
 
         // The action start time always moves forward by the pause length, even when no animation
         // was paused, so action timers ignore the pause.
-        float fPauseTime = Engine.Instance.GetPauseTime();
-        m_fActionStartTime += fPauseTime;
+        m_fActionStartTime += Engine.Instance.GetPauseTime();
     }
 
     #endregion

@@ -1128,8 +1128,7 @@ public class Regiment
         {
             if (m_UnitArray[i] != null)
             {
-                float y = m_UnitArray[i].GetPosY();
-                return y;
+                return m_UnitArray[i].GetPosY();
             }
         }
         return 0;
@@ -1181,9 +1180,8 @@ public class Regiment
         {
             if (m_UnitArray[i] != null)
             {
-                float x = m_UnitArray[i].m_Obj.transform.localPosition.x
+                return m_UnitArray[i].m_Obj.transform.localPosition.x
                     + m_Root.transform.localPosition.x;
-                return x;
             }
         }
         return 0;

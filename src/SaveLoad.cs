@@ -92,14 +92,12 @@ public class SaveLoad {
     public static string UTF8ByteArrayToString (byte[] characters)
     {
         UTF8Encoding encoding = new UTF8Encoding();
-        string constructedString = encoding.GetString (characters);
-        return (constructedString);
+        return encoding.GetString (characters);
     }
     
     public static byte[] StringToUTF8ByteArray(string pXmlString)
     {
         UTF8Encoding encoding = new UTF8Encoding();
-        byte[] byteArray = encoding.GetBytes(pXmlString);
-        return byteArray;
+        return encoding.GetBytes(pXmlString);
     }
 }

@@ -199,8 +199,7 @@ public class ScenarioMng : MNU_Common
 
     public void OnHelpPress(IUIObject obj)
     {
-        string sTxt = (string)obj.Data;
-        GameSingleton.Instance.ShowInfoText(true, GameSingleton.OnClosePopup, sTxt, 1);
+        GameSingleton.Instance.ShowInfoText(true, GameSingleton.OnClosePopup, (string)obj.Data, 1);
     }
 
     public void OnScePress(IUIObject obj)

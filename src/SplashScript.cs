@@ -12,9 +12,7 @@ public class SplashScript : MonoBehaviour
     // Use this for initialization
     IEnumerator Start()
     {
-        GameSingleton pGame = GameSingleton.Instance;
-        bool bEnable = pGame.m_GameSetting.bIsSplash;
-        if (bEnable)
+        if (GameSingleton.Instance.m_GameSetting.bIsSplash)
         {
             if (videoPlayer != null)
             {

@@ -460,8 +460,7 @@ public class Units
 			case MapReactor.MapR_Block:
             {
                 // recompute true position...
-                Vector2 TruePos = GetPosFromRect(uRect);
-                vNewPos = TruePos - vParentPos;
+                vNewPos = GetPosFromRect(uRect) - vParentPos;
                 realMovement = vNewPos - (Vector2)m_Obj.transform.localPosition;
                 SetLocalPosition(vNewPos);
                 m_TargetPosition = vNewPos;
