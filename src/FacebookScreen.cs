@@ -279,8 +279,8 @@ public class FacebookScreen : MonoBehaviour
 	public static Resolution GetScreenSize()
 	{
 		Resolution res = new Resolution();
-		res.width = 1024;
-		res.height = 768;
+		res.width = Tools.REF_WIDTH;
+		res.height = Tools.REF_HEIGHT;
 		
 		return res;
 	}

@@ -50,11 +50,11 @@ public class SaveLoad {
             using Stream loadFileStream = File.Open (filePath, FileMode.Open); 
             BinaryFormatter binaryFormatter = new BinaryFormatter (); binaryFormatter.Binder = new VersionDeserializationBinder(); 
             save = (SaveData )binaryFormatter.Deserialize (loadFileStream); 
-            if(save.m_MapInfoArray.Length != 6){
+            if(save.m_MapInfoArray.Length != SaveData.PROFIL_COUNT){
                 int iPos = save.m_MapInfoArray.Length;
                 Debug.Log("Resize Map Array ");
-                Array.Resize<MapInfo>(ref save.m_MapInfoArray, 6);
-                for(int i= iPos; i < 6; i++){
+                Array.Resize<MapInfo>(ref save.m_MapInfoArray, SaveData.PROFIL_COUNT);
+                for(int i= iPos; i < SaveData.PROFIL_COUNT; i++){
                     save.m_MapInfoArray[i] = new MapInfo();
                 }
             }

@@ -80,7 +80,7 @@ public class MapTests
 		MapInfo info = NewCampaign(AUTOMATIC);
 		Assert.Equal(ARMY_SIDE.AS_North, info.nSideTurn);
 		Assert.Equal("April", Month());
-		Assert.Equal(4, info.MoneyArray[0]);
+		Assert.Equal(4, info.MoneyArray[(int)ARMY_SIDE.AS_North]);
 
 		Tap(1, 0);
 		MapSpec map = TestGame.Find<MapSpec>(m => true);
@@ -90,7 +90,7 @@ public class MapTests
 		int nArmy = -1;
 		Assert.Equal(ARMY_SIDE.AS_North, info.GetArmyOnMapId(5, ref nArmy));
 		Assert.Equal(ARMY_SIDE.AS_North, info.GetCountrySide(5));
-		Assert.Equal(6, info.MoneyArray[0]);
+		Assert.Equal(6, info.MoneyArray[(int)ARMY_SIDE.AS_North]);
 		Assert.True(info.ArmyArray[nArmy].bAlreadyPlay);
 
 		Move(3, 1, 3, 0);
@@ -219,7 +219,7 @@ public class MapTests
 		Assert.Equal(ARMY_SIDE.AS_North, info.GetArmyOnMapId(5, ref nArmy));
 		Assert.True(info.ArmyArray[nArmy].bAlreadyPlay);
 		Assert.Equal(ARMY_SIDE.AS_North, info.nSideTurn);
-		Assert.Equal(6, info.MoneyArray[0]);
+		Assert.Equal(6, info.MoneyArray[(int)ARMY_SIDE.AS_North]);
 		Assert.True(Program.FindObject("Kentucky").active);
 	}
 
@@ -232,13 +232,13 @@ public class MapTests
 		Program.Press("m_ShopButton");
 		Program.Press("SI_Umbrella");
 		Program.Press("m_CloseBtn");
-		Assert.Equal(1, info.MoneyArray[0]);
+		Assert.Equal(1, info.MoneyArray[(int)ARMY_SIDE.AS_North]);
 		Assert.Equal(1, GameSingleton.Instance.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella));
 
-		// Months go by (10% storms) until the umbrella (the North's bonus slot 0) is gone.
+		// Months go by (10% storms) until the umbrella (the North's umbrella slot) is gone.
 		int nDate;
-		do { nDate = info.nDate; EndNorthTurn(); } while (info.BonusArray[0] == 1 && info.nDate < 12);
-		Assert.Equal(0, info.BonusArray[0]);
+		do { nDate = info.nDate; EndNorthTurn(); } while (info.BonusArray[(int)ShopItemList.SI_Umbrella] == 1 && info.nDate < 12);
+		Assert.Equal(0, info.BonusArray[(int)ShopItemList.SI_Umbrella]);
 		Assert.Equal(nDate + 1, info.nDate);
 		// Unsheltered, the North is at its moves again only a month later than its turn.
 		do { nDate = info.nDate; EndNorthTurn(); } while (info.nDate == nDate + 1 && info.nDate < 12);
