@@ -112,7 +112,7 @@ public class MapEditor : MonoBehaviour {
 			if (Input.GetMouseButtonDown(0)) {
 				// Clicks in the 200x200 menu box at the top-left corner are ignored so pressing a
 				// menu button does not also reselect a region.
-				if (m_map != null && (Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height- 200)) {
+				if (m_map != null && IsOutsideMenuBox()) {
 					SelectCountry(false);
 					m_SelectedCountry = m_map.GetCountryByPos(vInputPos);
 					SelectCountry(true);
@@ -122,7 +122,7 @@ public class MapEditor : MonoBehaviour {
 		case EditMode.EditNeighbourg:
 			{
 				// Clicks in the menu box are left to its buttons, as when selecting.
-				if (Input.GetMouseButtonDown(0) && (Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height- 200)) {
+				if (Input.GetMouseButtonDown(0) && IsOutsideMenuBox()) {
 					Country country = m_map.GetCountryByPos(vInputPos);
 					if (country != null && m_SelectedCountry != null) {
 						CountryInfos infos = m_SelectedCountry.m_Infos;
@@ -239,6 +239,11 @@ public class MapEditor : MonoBehaviour {
 		}
 		
 		return bUpdated;
+	}
+	
+	// False inside the menu box.
+	private static bool IsOutsideMenuBox () {
+		return Input.mousePosition.x > 200 || Input.mousePosition.y < Screen.height- 200;
 	}
 	
 	private void ToggleArmy () {
